@@ -1,0 +1,32 @@
+using Android.Graphics.Drawables;
+using Android.Graphics.Drawables.Shapes;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Color = Xamarin.Forms.Color;
+using View = Android.Views.View;
+
+namespace Dorviro.Mobile.Droid.Renderers
+{
+    public class CustomDatePickerRenderer : DatePickerRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<DatePicker> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control != null)
+            {
+                // Keeps horizontal padding and sets 5 px top and bottom so text sits inside the
+                // border.
+                Control.SetPadding(Control.PaddingLeft, 5, Control.PaddingRight, 5);
+
+                // A stroked rectangle draws a light grey outline in place of the platform
+                // underline.
+                var gd = new ShapeDrawable(new RectShape());
+                gd.Paint.Color = Color.FromHex("#c0c0c0").ToAndroid();
+                gd.Paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
+
+                Control.SetBackground(gd);
+            }
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android;
+using Android.Content;
+using Android.OS;
+using Android.Support.V4.App;
+using Dorviro.Mobile.Core.Services.Platform;
+using Dorviro.Mobile.Droid.Views;
+using Application = Android.App.Application;
+using Xamarin.Forms;
+
+namespace Dorviro.Mobile.Droid.Services
+{
+    /// <summary>
+    /// Turns the app's Permission values into Android runtime permissions and asks only for the
+    /// ones not yet granted, completing a task when the request round is over.
+    /// </summary>
+    public class PermissionService : IPermissionService
+    {
+        private readonly MainActivity _context;
+
+        public PermissionService()
+        {
+            _context = (MainActivity)Xamarin.Forms.Forms.Context;
+        }
+
+        private static ConcurrentDictionary<int, TaskCompletionSource<bool>> _delegates =
+            new ConcurrentDictionary<int, TaskCompletionSource<bool>>();
+
+        /// <summary>
+        /// Below Android 6.0 permissions are granted at install time, so the result is true without
+        /// asking.
+        /// </summary>
+        public Task<bool> RequestPermissionsAsync(Permission[] permissions)
+        {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
+            {
+                return Task.FromResult(true);
+            }
+
+            var permsNames = new List<string>();
+
+            foreach (var permission in permissions)
+            {
+                switch (permission)
+                {
+                    case Permission.NetworkState:
+                        // One app-level Permission can map to several Android permissions; all of
+                        // them are requested together.
+                        permsNames.AddRange(new[]
+                        {
+                            Manifest.Permission.AccessNetworkState,
+                            Manifest.Permission.AccessWifiState
+                        });
+                        break;
+                    case Permission.Camera:
+                        permsNames.AddRange(new[] {Manifest.Permission.Camera});
+                        break;
+                    case Permission.Location:
+                        permsNames.AddRange(new[]
+                        {
+                            Manifest.Permission.AccessCoarseLocation, Manifest.Permission.AccessFineLocation
+                        });
+                        break;
+                    case Permission.Media:
+                        permsNames.AddRange(new[] { Manifest.Permission.ReadExternalStorage });
+                        permsNames.AddRange(new[] { Manifest.Permission.WriteExternalStorage });
+                        break;
+                }
+            }
+
+            TaskCompletionSource<bool> taskCompletiton = new TaskCompletionSource<bool>();
+
+            // Checking and requesting run on the main thread because the request shows system
+            // dialogs from the activity.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+            {
+                // Iterates over a copy so granted entries can be removed from the list while
+                // looping.
+                foreach (var d in permsNames.ToList())
+                {
+                    var status = _context.CheckSelfPermission(d);
+                    if (status == Android.Content.PM.Permission.Granted)
+                    {
+                        permsNames.Remove(d);
+                    }
+                }
+
+                IEnumerable<bool> result = null;
+
+                if (permsNames.Count > 0)
+                {
+                    // Every request uses the fixed code 1234, so only one pending task is tracked
+                    // at a time; a later call replaces nothing and keeps the first stored task.
+                    _context.RequestPermissions(permsNames.ToArray(), 1234);
+                    _delegates.AddOrUpdate(1234, taskCompletiton, (key, value) => { return value; });
+                }
+                else
+                {
+                    // result is always null here, so when everything is already granted the task
+                    // completes with true.
+                    taskCompletiton.SetResult(result == null || result.All(r => r));
+                }
+            });
+
+            return taskCompletiton.Task;
+        }
+
+        /// <summary>
+        /// Must be called from the activity's permission callback with the same request code,
+        /// otherwise the awaiting task never completes.
+        /// </summary>
+        public static void OnRequestPermissionsResult(int requestCode)
+        {
+            TaskCompletionSource<bool> taskCompletion;
+            if (_delegates.TryRemove(requestCode, out taskCompletion))
+            {
+                // Completes with true whatever the user chose; callers need to recheck the
+                // permission to know the outcome.
+                taskCompletion.SetResult(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using Dorviro.Mobile.Infrastructure.CustomControls;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MultipleChiceControl : ContentView
+    {
+        public static readonly BindableProperty SelectedProperty = BindableProperty.Create("Selected", typeof(string),
+            typeof(MultipleChiceControl), default(string),
+            propertyChanged: (obj, old, @new) =>
+            {
+                if (@new != null && !(@new is string))
+                    return;
+                (obj as MultipleChiceControl)?.SelectedChanged((string)old, (string)@new);
+            },
+            defaultBindingMode: BindingMode.TwoWay);
+
+
+        public static readonly BindableProperty OptionsProperty = BindableProperty.Create("Options", typeof(IEnumerable<object>),
+            typeof(MultipleChiceControl), default(IEnumerable<object>),
+            defaultBindingMode: BindingMode.TwoWay);
+
+
+        public static readonly BindableProperty IsMultipleAnswersProperty = BindableProperty.Create("IsMultipleAnswers", typeof(bool),
+            typeof(MultipleChiceControl), false,
+            defaultBindingMode: BindingMode.TwoWay);
+
+        public ICommand SaveDataCommand
+        {
+            get
+            {
+                return new Command((obj) =>
+                {
+                    SaveData(obj);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Labels of the switched-on rows in multiple-choice mode; duplicate labels share one
+        /// entry.
+        /// </summary>
+        private HashSet<string> myHashSet = new HashSet<string>();
+
+        public MultipleChiceControl()
+        {
+            InitializeComponent();
+
+        }
+        /// <summary>
+        /// IsMultipleAnswers is still false here, so these rows always get single-choice handlers.
+        /// </summary>
+        public MultipleChiceControl(IEnumerable<string> options)
+        {
+            InitializeComponent();
+            BuildOptions(options);
+        }
+
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            if (propertyName == "Options")
+            {
+                // Only a List<string> builds rows; any other sequence type bound to Options is
+                // ignored. Each build appends rows without removing earlier ones.
+                if (Options is List<string> options)
+                {
+                    BuildOptions(options);
+                }
+            }
+
+            base.OnPropertyChanged(propertyName);
+        }
+
+        private void BuildOptions(IEnumerable<string> options)
+        {
+            foreach (var option in options)
+            {
+                // Null or empty options get no row.
+                if (!string.IsNullOrEmpty(option))
+                {
+                    var stk = new StackLayout()
+                    {
+                        HorizontalOptions = LayoutOptions.FillAndExpand,
+                        Orientation = StackOrientation.Horizontal
+                    };
+
+                    var label = new CustomLabel()
+                    {
+                        Text = option,
+                        HorizontalOptions = LayoutOptions.StartAndExpand
+                    };
+
+
+                    var sw = new Switch
+                    {
+                        HorizontalOptions = LayoutOptions.End
+                    };
+
+
+                    // The handler is chosen once, when the row is built, so IsMultipleAnswers must
+                    // already be set before Options arrives; changing it later does not rewire
+                    // existing switches.
+                    if (IsMultipleAnswers)
+                    {
+                        sw.Toggled += Sw_Toggled;
+                    }
+                    else
+                    {
+                        sw.Toggled += Sw_Toggled_Not_Multiple_Answers;
+                    }
+
+                    stk.Children.Add(label);
+                    stk.Children.Add(sw);
+
+                    Container.Children.Add(stk);
+                }
+            }
+        }
+
+        private void Sw_Toggled_Not_Multiple_Answers(object sender, ToggledEventArgs e)
+        {
+            var parent = ((Switch)sender).Parent;
+            if (parent.GetType() == typeof(StackLayout))
+                foreach (View child in ((StackLayout)parent).Children)
+                {
+                    // Exact type match, so a label derived from CustomLabel would not be found.
+                    if (child.GetType() == typeof(CustomLabel))
+                    {
+                        var selectedItem = ((Label)child).Text;
+
+                        // Switching the chosen option off leaves Selected as it was.
+                        if (((Switch)sender).IsToggled)
+                        {
+                            Selected = selectedItem;
+                        }
+
+                        // Switching other rows off raises their Toggled events, but with IsToggled
+                        // false they leave Selected unchanged.
+                        foreach (View child1 in Container.Children)
+                        {
+                            var child2 = child1 as StackLayout;
+                            // Relies on every row having the layout BuildOptions creates: label at
+                            // index 0, switch at index 1.
+                            var Lb = ((CustomLabel)((StackLayout)child2).Children[0]).Text;
+                            if (Lb != Selected)
+                            {
+                                ((Switch)((StackLayout)child2).Children[1]).IsToggled = false;
+                            }
+                        }
+                    }
+                }
+        }
+
+        private void Sw_Toggled(object sender, ToggledEventArgs e)
+        {
+            var parent = ((Switch)sender).Parent;
+            if (parent.GetType() == typeof(StackLayout))
+                foreach (View child in ((StackLayout)parent).Children)
+                {
+                    if (child.GetType() == typeof(CustomLabel))
+                    {
+                        var selectedItem = ((Label)child).Text;
+
+                        if (((Switch)sender).IsToggled)
+                        {
+                            myHashSet.Add(selectedItem);
+                        }
+                        else
+                        {
+                            myHashSet.Remove(selectedItem);
+                        }
+                    }
+                }
+            // Labels are joined in HashSet order, e.g. "Red" and "Blue" on gives "Red,Blue" or
+            // "Blue,Red". A label containing a comma cannot be told apart afterwards.
+            Selected = string.Join(",", myHashSet);
+        }
+
+        void SelectedChanged(string oldSelected, string newSelected)
+        {
+            // Only null or empty clears. Each switch turned off fires its Toggled handler, which
+            // in multiple-choice mode also empties myHashSet. A non-empty value never turns
+            // switches on.
+            if (string.IsNullOrEmpty(newSelected))
+            {
+                foreach (View child in Container.Children)
+                {
+                    if (child is StackLayout)
+                    {
+                        foreach (View child1 in ((StackLayout)child).Children)
+                        {
+                            if (child1 is Switch)
+                            {
+                                ((Switch)child1).IsToggled = false;
+                            }
+                        }
+                    }
+                }
+            }
+
+        }
+
+        public string Selected
+        {
+            get { return (string)GetValue(SelectedProperty); }
+            set { SetValue(SelectedProperty, value); }
+        }
+
+        public IEnumerable<object> Options
+        {
+            get { return (IEnumerable<object>)GetValue(OptionsProperty); }
+            set { SetValue(OptionsProperty, value); }
+        }
+
+        public bool IsMultipleAnswers
+        {
+            get { return (bool)GetValue(IsMultipleAnswersProperty); }
+            set { SetValue(IsMultipleAnswersProperty, value); }
+        }
+
+        void SaveData(object obj)
+        {
+
+        }
+    }
+}

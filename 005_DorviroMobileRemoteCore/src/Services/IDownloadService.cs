@@ -1,0 +1,18 @@
+using Dorviro.Mobile.Remote.Core.Models;
+using System;
+using System.Threading.Tasks;
+
+namespace Dorviro.Mobile.Remote.Core.Services
+{
+    /// <summary>
+    /// Downloads files and raises OnFileDownloaded with the saved path and outcome.
+    /// </summary>
+    public interface IDownloadService
+    {
+        Task DownloadFileAsync(string url, string filename);
+
+        void DownloadFile(string url, string folder);
+
+        event EventHandler<DownloadEventArgs> OnFileDownloaded;
+    }
+}
