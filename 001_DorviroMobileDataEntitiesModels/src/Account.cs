@@ -1,5 +1,6 @@
 using Dorviro.Mobile.Data.Entities.Models.Base;
 using SQLite;
+using MaxLength = SQLite.MaxLengthAttribute;
 using System.ComponentModel.DataAnnotations;
 
 namespace Dorviro.Mobile.Data.Entities.Models

@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using SQLite;
+using MaxLength = SQLite.MaxLengthAttribute;
 using Dorviro.Mobile.Data.Entities.Models.Base;
 
 namespace Dorviro.Mobile.Data.Entities.Models

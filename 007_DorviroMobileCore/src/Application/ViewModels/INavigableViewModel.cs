@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Dorviro.Mobile.Core.Application.ViewModels
+{
+    public interface INavigableViewModel
+    {
+        Task OnNavigatedAsync(object parameter);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Dorviro.Mobile.Core.Models
+{
+    public interface IUserIdentity
+    {
+        DateTimeOffset ExpiresIn { get; }
+    }
+}

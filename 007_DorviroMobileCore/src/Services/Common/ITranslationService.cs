@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Dorviro.Mobile.Core.Services.Common
+{
+    public interface ITranslationService
+    {
+        string this[string key] { get; }
+
+        Task Initialize(string screenKey);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorviro.Mobile.Core.Services.Platform
+{
+    public interface IDeviceService
+    {
+        string GetVersion();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dorviro.Mobile.Core.Services.Platform
+{
+    public interface ILocationService
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Dorviro.Mobile.Core.Services.Platform
+{
+    public interface IPackageManager
+    {
+        Task<bool> CheckAppInstalled(string uri);
+
+        Task OpenApp(string uri);
+    }
+}
