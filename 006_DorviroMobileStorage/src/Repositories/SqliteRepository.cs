@@ -80,7 +80,9 @@ namespace Dorviro.Mobile.Storage.Repositories
 
         public async Task RemoveAsync<TKey>(IEnumerable<TKey> list)
         {
-            await _dbAsync.DeleteAllAsync(list, true);
+            // The cascade needs the rows themselves, so the keys are looked up first; missing keys are skipped.
+            var items = await Task.WhenAll(list.Select(id => _dbAsync.FindAsync<TEntity>(id)));
+            await _dbAsync.DeleteAllAsync(items.Where(item => item != null), true);
         }
 
         public async Task SaveAsync(TEntity item)
