@@ -1,0 +1,238 @@
+// Host part of this stand-in device (no vendor type): the Xamarin.Forms platform services Forms.Init installs.
+// Work posted to the main thread runs at once, timers and the animation ticker run on System.Threading timers,
+// downloads go through HttpClient and the Forms download cache lives in a folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Dorviro.Host
+{
+    internal sealed class PlatformServices : IPlatformServices
+    {
+        private static readonly HttpClient s_httpClient = new HttpClient();
+        // A timer nothing refers to may be collected before it fires, so running timers are kept here.
+        private static readonly HashSet<Timer> s_timers = new HashSet<Timer>();
+
+        public bool IsInvokeRequired => false;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            action();
+        }
+
+        public Ticker CreateTicker()
+        {
+            return new TimerTicker();
+        }
+
+        public Assembly[] GetAssemblies()
+        {
+            return AppDomain.CurrentDomain.GetAssemblies();
+        }
+
+        public string GetHash(string input)
+        {
+            return GetMD5Hash(input);
+        }
+
+        public string GetMD5Hash(string input)
+        {
+            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+        }
+
+        /// <summary>
+        /// The sizes, in scaled pixels, that Forms gives named font sizes on Android.
+        /// </summary>
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro:
+                    return 10;
+                case NamedSize.Small:
+                    return 14;
+                case NamedSize.Medium:
+                    return 18;
+                case NamedSize.Large:
+                    return 22;
+                case NamedSize.Body:
+                    return 16;
+                case NamedSize.Caption:
+                    return 12;
+                case NamedSize.Header:
+                    return 96;
+                case NamedSize.Title:
+                    return 24;
+                case NamedSize.Subtitle:
+                    return 16;
+                default:
+                    return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name)
+        {
+            return Color.Default;
+        }
+
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            var response = await s_httpClient.GetAsync(uri, cancellationToken);
+
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
+        }
+
+        public IIsolatedStorageFile GetUserStoreForApplication()
+        {
+            return new FolderStore(Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Dorviro.Host", "store"));
+        }
+
+        public void OpenUriAction(Uri uri)
+        {
+            Console.WriteLine($"[open {uri}]");
+        }
+
+        /// <summary>
+        /// The callback runs once per interval, never overlapping itself, until it returns false.
+        /// </summary>
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(state =>
+            {
+                if (callback())
+                {
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                }
+                else
+                {
+                    lock (s_timers)
+                    {
+                        s_timers.Remove(timer);
+                    }
+
+                    timer.Dispose();
+                }
+            });
+
+            lock (s_timers)
+            {
+                s_timers.Add(timer);
+            }
+
+            timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        public void QuitApplication()
+        {
+            Environment.Exit(0);
+        }
+
+        /// <summary>
+        /// Nothing is drawn on this device, so a view without a renderer takes no room.
+        /// </summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            return new SizeRequest(Size.Zero);
+        }
+
+        /// <summary>
+        /// Signals the running animations about sixty times a second while any is running.
+        /// </summary>
+        private sealed class TimerTicker : Ticker
+        {
+            private Timer _timer;
+
+            protected override void EnableTimer()
+            {
+                lock (this)
+                {
+                    _timer = new Timer(Tick, null, 16, Timeout.Infinite);
+                }
+            }
+
+            protected override void DisableTimer()
+            {
+                lock (this)
+                {
+                    _timer?.Dispose();
+                    _timer = null;
+                }
+            }
+
+            private void Tick(object state)
+            {
+                SendSignals(-1);
+
+                lock (this)
+                {
+                    _timer?.Change(16, Timeout.Infinite);
+                }
+            }
+        }
+
+        private sealed class FolderStore : IIsolatedStorageFile
+        {
+            private readonly string _root;
+
+            public FolderStore(string root)
+            {
+                _root = root;
+                Directory.CreateDirectory(root);
+            }
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                Directory.CreateDirectory(Path.Combine(_root, path));
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path)
+            {
+                return Task.FromResult(Directory.Exists(Path.Combine(_root, path)));
+            }
+
+            public Task<bool> GetFileExistsAsync(string path)
+            {
+                return Task.FromResult(File.Exists(Path.Combine(_root, path)));
+            }
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path)
+            {
+                return Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Path.Combine(_root, path))));
+            }
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access)
+            {
+                return Task.FromResult<Stream>(File.Open(Path.Combine(_root, path), mode, access));
+            }
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                return Task.FromResult<Stream>(File.Open(Path.Combine(_root, path), mode, access, share));
+            }
+        }
+    }
+
+    internal sealed class SystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources()
+        {
+            return new ResourceDictionary();
+        }
+    }
+}
