@@ -8,7 +8,9 @@ using Urho.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Urho.Application;
+using Dorviro.Mobile.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(Custom3dControl), typeof(Custom3dRenderer))]
 namespace Dorviro.Mobile.Droid.Renderers
 {
     /// <summary>

@@ -4,7 +4,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using View = Android.Views.View;
+using Dorviro.Mobile.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(DatePicker), typeof(CustomDatePickerRenderer))]
 namespace Dorviro.Mobile.Droid.Renderers
 {
     public class CustomDatePickerRenderer : DatePickerRenderer

@@ -4,7 +4,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using View = Android.Views.View;
+using Dorviro.Mobile.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(Editor), typeof(CustomEditorRenderer))]
 namespace Dorviro.Mobile.Droid.Renderers
 {
     public class CustomEditorRenderer : EditorRenderer

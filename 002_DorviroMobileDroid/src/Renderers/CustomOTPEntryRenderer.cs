@@ -8,7 +8,9 @@ using Dorviro.Mobile.Infrastructure.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ViewGroup = Android.Views.ViewGroup;
+using Dorviro.Mobile.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(CustomOTPEntry), typeof(CustomOTPEntryRenderer))]
 namespace Dorviro.Mobile.Droid.Renderers
 {
     [Obsolete]

@@ -8,7 +8,9 @@ using Dorviro.Mobile.Infrastructure.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
+using Dorviro.Mobile.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(DiscreteSlider), typeof(DiscreteSliderRenderer))]
 namespace Dorviro.Mobile.Droid.Renderers
 {
     /// <summary>
