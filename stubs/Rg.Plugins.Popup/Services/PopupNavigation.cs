@@ -1,0 +1,66 @@
+// Stand-in for Rg.Plugins.Popup's PopupNavigation (assembly Rg.Plugins.Popup): a real stack of popup
+// pages; the screen of the host shows the top one.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Services
+{
+    public class PopupNavigation
+    {
+        readonly List<PopupPage> _popupStack = new List<PopupPage>();
+
+        public static PopupNavigation Instance { get; } = new PopupNavigation();
+
+        /// <summary>
+        /// Bottom first, top last.
+        /// </summary>
+        public IReadOnlyList<PopupPage> PopupStack
+        {
+            get { return _popupStack; }
+        }
+
+        /// <summary>
+        /// The popup joins the application, so its dynamic resources resolve, and appears.
+        /// </summary>
+        public Task PushAsync(PopupPage page, bool animate = true)
+        {
+            _popupStack.Add(page);
+            page.Parent = Application.Current;
+            page.SendAppearing();
+
+            return Task.CompletedTask;
+        }
+
+        public Task PopAsync(bool animate = true)
+        {
+            if (_popupStack.Count == 0)
+            {
+                throw new InvalidOperationException("No popup to pop.");
+            }
+
+            Remove(_popupStack[_popupStack.Count - 1]);
+
+            return Task.CompletedTask;
+        }
+
+        public Task PopAllAsync(bool animate = true)
+        {
+            while (_popupStack.Count > 0)
+            {
+                Remove(_popupStack[_popupStack.Count - 1]);
+            }
+
+            return Task.CompletedTask;
+        }
+
+        void Remove(PopupPage page)
+        {
+            _popupStack.Remove(page);
+            page.SendDisappearing();
+            page.Parent = null;
+        }
+    }
+}
