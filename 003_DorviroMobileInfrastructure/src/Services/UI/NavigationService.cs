@@ -12,6 +12,8 @@ using Syncfusion.XForms.TabView;
 
 namespace Dorviro.Mobile.Infrastructure.Services.UI
 {
+    using Application = Xamarin.Forms.Application;
+
     /// <summary>
     /// Navigates through the module's NavigationPage when there is one. It also keeps its own stack
     /// of selected tab view types for modules that have no NavigationPage.

@@ -1,5 +1,6 @@
 using Dorviro.Mobile.Core.Application.ViewModels;
 using Dorviro.Mobile.Core.Attributes;
+using Dorviro.Mobile.Core.Services.Common;
 using Dorviro.Mobile.Core.Services.IoC;
 using Dorviro.Mobile.Core.Services.UI;
 using System;

@@ -1,0 +1,8 @@
+using Syncfusion.XForms.Buttons;
+
+namespace Dorviro.Mobile.Infrastructure.CustomControls
+{
+    public class CustomButton : SfButton
+    {
+    }
+}

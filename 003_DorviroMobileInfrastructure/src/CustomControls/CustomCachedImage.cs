@@ -1,0 +1,8 @@
+using FFImageLoading.Forms;
+
+namespace Dorviro.Mobile.Infrastructure.CustomControls
+{
+    public class CustomCachedImage : CachedImage
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Syncfusion.XForms.Cards;
+
+namespace Dorviro.Mobile.Infrastructure.CustomControls
+{
+    public class CustomCard : SfCardLayout
+    {
+    }
+}
