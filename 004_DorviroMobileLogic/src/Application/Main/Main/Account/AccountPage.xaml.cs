@@ -31,6 +31,10 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Account
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
+        public AccountPage()
+        {
+            InitializeComponent();
+        }
     }
 
     [ScreenKey("NewAccount")]

@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Core.Application;
+using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Logic.Application.Login;
+using Dorviro.Mobile.Storage.Core.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Dorviro.Mobile.Logic
+{
+    /// <summary>
+    /// The Forms application. The platform registers its services with Bootstrap before creating
+    /// it; the constructor registers the parts' services and opens the login module.
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class App : Xamarin.Forms.Application
+    {
+        /// <summary>
+        /// The settings downloaded by the last sync (the GeneralSettings row), read on each use;
+        /// null before the first sync.
+        /// </summary>
+        public static GeneralSettings Configuration
+        {
+            get
+            {
+                var database = DependencyResolver.Current.Get<IDatabaseService>();
+                return Task.Run(async () => await database.GetRepository<GeneralSettings>().GetAllAsync()).Result.FirstOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// The interview tab's navigation page; the interview page sets it when it is built.
+        /// </summary>
+        public static NavigationPage SurveyNavigationPage { get; set; }
+
+        public App()
+        {
+            InitializeComponent();
+
+            Infrastructure.Setup.Initialize();
+            Storage.Setup.Initialize();
+            Remote.Setup.Initialize();
+            Setup.Initialize();
+
+            DependencyResolver.Current.Get<IApplicationLoader>().NavigateToModuleAsync<LoginModule>();
+        }
+    }
+}
