@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Application;
+using Dorviro.Mobile.Core.Services;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Logic.Application.Login;
 using Dorviro.Mobile.Storage.Core.Services;
@@ -41,7 +42,9 @@ namespace Dorviro.Mobile.Logic
 
             Infrastructure.Setup.Initialize();
             Storage.Setup.Initialize();
-            Remote.Setup.Initialize();
+            // The backend address comes from the platform's configuration service, registered before
+            // the App is created.
+            Remote.Setup.Initialize(((Services.ConfigurationService)DependencyResolver.Current.Get<IConfigurationService>()).ServiceUrl);
             Setup.Initialize();
 
             DependencyResolver.Current.Get<IApplicationLoader>().NavigateToModuleAsync<LoginModule>();
