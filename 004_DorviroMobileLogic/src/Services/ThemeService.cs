@@ -1,7 +1,6 @@
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Infrastructure.Logging;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
 using Dorviro.Mobile.Remote.Core.Services;
 using Dorviro.Mobile.Storage.Core.Services;

@@ -1,5 +1,3 @@
-using Dorviro.Mobile.Core.Dialog;
-using Dorviro.Mobile.Core.Services.Notification;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

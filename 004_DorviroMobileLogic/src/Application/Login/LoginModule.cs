@@ -3,7 +3,6 @@ using Dorviro.Mobile.Core.Services;
 using Dorviro.Mobile.Core.Services.IoC;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Infrastructure.Application;
-using Dorviro.Mobile.Infrastructure.Services.Sync;
 using Dorviro.Mobile.Logic.Application.Login.Login;
 using Dorviro.Mobile.Logic.Application.Login.Offline;
 using Xamarin.Forms;

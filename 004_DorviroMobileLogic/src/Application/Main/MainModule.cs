@@ -42,7 +42,7 @@ namespace Dorviro.Mobile.Logic.Application.Main
         /// </summary>
         public override async void InitializeModule()
         {
-            Resources.SetCustomAppTheme();
+            Helpers.Resources.SetCustomAppTheme();
             await Task.Delay(800);
             await NavigationService.NavigateToAsync<MainPage>(null, Core.Services.UI.NavigationMode.Skip, false);
         }

@@ -4,16 +4,13 @@ using System.Windows.Input;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core.Attributes;
-using Dorviro.Mobile.Logic.Application.Config;
 using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
 using Dorviro.Mobile.Logic.Services;
-using Dorviro.Mobile.Core.Services.Diagnostic;
 using Dorviro.Mobile.Data.Entities;
 using Dorviro.Mobile.Logic.Application.Main;
-using Dorviro.Mobile.Logic.Services.Localization;
 using Xamarin.Essentials;
 
 namespace Dorviro.Mobile.Logic.Application.Login.Login

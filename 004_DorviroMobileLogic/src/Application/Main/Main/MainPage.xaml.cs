@@ -1,4 +1,3 @@
-using Dorviro.Mobile.Core.ViewModels.Main.Main;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

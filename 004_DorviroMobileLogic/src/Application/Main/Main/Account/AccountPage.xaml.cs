@@ -1,5 +1,4 @@
 using Dorviro.Mobile.Core.Attributes;
-using Dorviro.Mobile.Infrastructure.Localization;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
 using System;
 using System.Collections;
@@ -14,7 +13,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Input;
-using Dorviro.Mobile.Core.ExtensionMethods;
 using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Services;

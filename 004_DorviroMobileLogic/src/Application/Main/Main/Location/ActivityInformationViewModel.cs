@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core.Extensions;
-using Dorviro.Mobile.Core.Models.Templates;
 using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Data.Entities.Models;

@@ -11,6 +11,8 @@ using Xamarin.Essentials;
 
 namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 {
+    using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+
     /// <summary>
     /// One visit row on a route. Selecting it makes it the only selected row in _items and loads it
     /// into the picker.

@@ -1,9 +1,3 @@
-using Dorviro.Mobile.Logic.Application.Event;
-using Dorviro.Mobile.Logic.Application.Information;
-using Dorviro.Mobile.Logic.Application.Main.Visits;
-using Dorviro.Mobile.Logic.Application.Resources;
-using Dorviro.Mobile.Logic.Application.Styles.Themes;
-using Dorviro.Mobile.Logic.Common.Logic.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

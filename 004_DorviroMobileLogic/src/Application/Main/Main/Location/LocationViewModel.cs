@@ -20,6 +20,8 @@ using DependencyResolver = Dorviro.Mobile.Core.DependencyResolver;
 
 namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 {
+    using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+
     [ScreenKey("LocationActivity")]
     public class LocationViewModel : BindableViewModel
     {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Dorviro.Mobile.Core.Services.Common;
 using Dorviro.Mobile.Core.ViewModels;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Logic.Application.Main.ActivityCreation.Tabs.Repart.Selection;
 using Dorviro.Mobile.Logic.Services;
 using Dorviro.Mobile.Remote.Core.Services;
 using Dorviro.Mobile.Storage.Core.Services;

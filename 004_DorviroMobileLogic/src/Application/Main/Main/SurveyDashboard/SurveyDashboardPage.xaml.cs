@@ -1,10 +1,7 @@
-using Dorviro.Mobile.Logic.Application.Core;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Dorviro.Mobile.Logic.Application.Core.Abstracts;
-using Dorviro.Mobile.Core.Exceptions;
 using Dorviro.Mobile.Logic.Application.Main.Main;
 using Dorviro.Mobile.Core;
 namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyDashboard
