@@ -11,6 +11,8 @@ namespace Dorviro.Mobile.Storage.Core.Repositories
 
         Task<TEntity> GetAsync<TKey>(TKey id);
 
+        Task<int> Count(Func<TEntity, bool> where = null);
+
         Task SaveAsync(TEntity item);
 
         Task SaveAsync(IEnumerable<TEntity> items);

@@ -292,6 +292,20 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
             T.Initialize(GetType().GetTypeInfo().GetCustomAttribute<ScreenKeyAttribute>().ScreenKey);
         }
 
+        /// <summary>
+        /// Takes the services from the main view model and wires the city and outlet choices to
+        /// the interview, the outlet list and the address fields.
+        /// </summary>
+        public Task Initialize()
+        {
+            DatabaseService = MainViewModel.DependencyService.Get<IDatabaseService>();
+            Theme = MainViewModel.DependencyService.Get<ThemeService>();
+            Interview = MainViewModel.DependencyService.Get<InterviewService>();
+            RegisterChange(nameof(MunicipalitySelected), ValidateMunicipality, InitializeAccounts, InitializeAddressData);
+            RegisterChange(nameof(AccountSelected), ValidateAccount, InitializeAddressData);
+            return Task.FromResult(0);
+        }
+
         public async Task OnNavigated(object parameter)
         {
             await InitializeMunicipality();

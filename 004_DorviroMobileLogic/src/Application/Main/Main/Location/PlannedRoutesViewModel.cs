@@ -15,6 +15,8 @@ using Municipality = Dorviro.Mobile.Data.Entities.Models.Municipality;
 
 namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 {
+    using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+
     public class PlannedRoutesViewModel : BindableViewModel
     {
         private ObservableCollection<AmbassadorAccountViewModel> _ambassadorAccountsToShow = new ObservableCollection<AmbassadorAccountViewModel>();

@@ -20,6 +20,8 @@ using Dorviro.Mobile.Storage.Core.Repositories;
 
 namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyDashboard
 {
+    using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+
     /// <summary>
     /// Shows today's survey totals per product and counts today's finished interviews.
     /// </summary>

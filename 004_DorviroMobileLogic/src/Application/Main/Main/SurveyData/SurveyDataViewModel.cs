@@ -22,6 +22,8 @@ using Xamarin.Forms;
 
 namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyData
 {
+    using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+
     /// <summary>
     /// Screen listing stored activities that have surveys; activities found with no surveys are
     /// removed from the database while the list loads.
