@@ -21,25 +21,25 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
     {
         private async Task InitilizeConclusionFiledsAsync()
         {
-            var products = await _databaseService.GetRepository<Product>().GetAllAsync();
+            var products = await _databaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync();
             var enableFreeProducts = _configuration.EnableFreeProducts;
             var stockAnalysis = await _databaseService.GetRepository<StockAnalysis>().GetAllAsync();
             // Set only when the activity type names a product that is present and active; used as
             // the last fallback below.
-            Product currentActivityProduct = null;
+            Data.Entities.Models.Product currentActivityProduct = null;
             if (_interviewService.CurrentActivityType != null)
                 if (_interviewService.CurrentActivityType.ProductId != null)
                     currentActivityProduct = products.FirstOrDefault(c => c.Id == _interviewService.CurrentActivityType.ProductId && !c.Inactive);
             var selectedProduct = _interviewService.SelectedProduct;
             Brand = selectedProduct?.SubBrandName;
             CurrentProduct = selectedProduct?.Name;
-            ProposedProductsToShow = new ObservableCollection<Product>();
+            ProposedProductsToShow = new ObservableCollection<Data.Entities.Models.Product>();
             if (enableFreeProducts)
             {
                 if (_interviewService.AllProducts != null)
                 {
                     var currentProducts = _interviewService.ProposedProducts;
-                    var extraProducts = new List<Product>(_interviewService.AllProducts.Where(o => o.IsSOLVATIAProduct == true));
+                    var extraProducts = new List<Data.Entities.Models.Product>(_interviewService.AllProducts.Where(o => o.IsSOLVATIAProduct == true));
                     if (currentProducts != null)
                     {
                         var ids = currentProducts.Select(x => x.Id);
@@ -75,7 +75,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 ProposedProductSelected = _interviewService.ProposedProduct;
             }
 
-            var productsToShowNoOutOfStock = new ObservableCollection<Product>();
+            var productsToShowNoOutOfStock = new ObservableCollection<Data.Entities.Models.Product>();
             foreach (var productToShowitem in ProposedProductsToShow)
             {
                 // A product is collected here when any stock analysis row marks it out of stock,
@@ -91,7 +91,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             if (productsToShowNoOutOfStock.Any())
             {
                 var result = ProposedProductsToShow.Except(productsToShowNoOutOfStock).ToList();
-                ProposedProductsToShow = new ObservableCollection<Product>();
+                ProposedProductsToShow = new ObservableCollection<Data.Entities.Models.Product>();
                 ProposedProductsToShow.AddRange(result);
                 InitialProposedProduct = ProposedProductSelected = ProposedProductsToShow.FirstOrDefault();
             }
@@ -246,7 +246,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
         private async Task InitializeBrand()
         {
             var brands = await _databaseService.GetRepository<Brand>().GetAllAsync();
-            var products = await _databaseService.GetRepository<Product>().GetAllAsync(filter: product => !product.Inactive);
+            var products = await _databaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(filter: product => !product.Inactive);
             var subBrands = await _databaseService.GetRepository<SubBrand>().GetAllAsync(filter: sub => !sub.Inactive);
 
             // Only brands that have an active sub-brand with at least one active product are

@@ -40,7 +40,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 await _interviewService.GetValidSwitchBoardMatrix();
 
             var stockAnalysises = await _databaseService.GetRepository<StockAnalysis>().GetAllAsync(10000);
-            var products = await _databaseService.GetRepository<Product>().GetAllAsync(10000);
+            var products = await _databaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(10000);
             var proposedFactorProductId = false;
 
             // Aggregate keeps the left pair on ties, so the first-added criterion (Taste) becomes
