@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Dorviro.Mobile.Core.ViewModels.Interview;
 using Syncfusion.XForms.ComboBox;
 using Dorviro.Mobile.Infrastructure.CustomControls;
 using Syncfusion.XForms.TextInputLayout;

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Converters;
 using Dorviro.Mobile.Core.Extensions;
 using Dorviro.Mobile.Core.ViewModels;
 using Dorviro.Mobile.Infrastructure.CustomControls;
-using Dorviro.Mobile.Logic.Application.Activity.Activity.ReportPanel;
 using Dorviro.Mobile.Remote.Core.Models;
 using Color = Xamarin.Forms.Color;
 

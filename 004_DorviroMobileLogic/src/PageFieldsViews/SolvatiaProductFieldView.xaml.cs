@@ -1,4 +1,3 @@
-using Dorviro.Mobile.Logic.PageFieldsViewModels;
 using System;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;

@@ -1,7 +1,5 @@
 using Dorviro.Mobile.Core.Application;
-using Dorviro.Mobile.Core.Services.Connectivity;
 using Dorviro.Mobile.Core.Services.IoC;
-using Dorviro.Mobile.Core.Services.Logger;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Infrastructure.Application;

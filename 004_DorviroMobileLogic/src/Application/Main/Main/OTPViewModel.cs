@@ -11,23 +11,13 @@ using Dorviro.Mobile.Core.Models;
 using Dorviro.Mobile.Core.Services.Common;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Data.Entities.Models.Enumerable;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Information;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusion;
-using Dorviro.Mobile.Logic.Application.Shared.Atoms.Cards;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
 using Dorviro.Mobile.Logic.Application.Sync;
-using Dorviro.Mobile.Logic.CastleLogic;
-using Dorviro.Mobile.Logic.CastleLogic.Interfaces;
-using Dorviro.Mobile.Logic.ExpressionEvaluator;
-using Dorviro.Mobile.Logic.ExpressionEvaluator.Classes;
-using Dorviro.Mobile.Logic.ExpressionEvaluator.Classes.ErrorReport;
-using Dorviro.Mobile.Logic.Extensions;
 using Dorviro.Mobile.Logic.Services;
 using Dorviro.Mobile.Remote.Core.Models;
-using Dorviro.Mobile.Storage.Core.Extensions;
-using Dorviro.Mobile.Storage.Core.Models;
 using Dorviro.Mobile.Storage.Core.Services;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.Buttons;
@@ -456,7 +446,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             await InitializeAsync();
             GlobalPhoneNumber = "880" + GlobalPhoneNumber;
             currentPhoneNo = GlobalPhoneNumber;
-            var repo = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().Count(c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1);
+            var repo = (await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0, c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1)).Count;
             if (otpConfiguration.OtpLimit > repo)
             {
                 isValid = true;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Core.Extensions;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusion;

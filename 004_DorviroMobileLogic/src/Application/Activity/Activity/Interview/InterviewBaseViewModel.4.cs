@@ -4,21 +4,12 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Dorviro.Mobile.Core.Constants;
-using Dorviro.Mobile.Core.Enums;
-using Dorviro.Mobile.Core.Exceptions;
-using Dorviro.Mobile.Core.ExpressionEvaluators;
 using Dorviro.Mobile.Core.Extensions;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Logic.Application.Shared.Enums;
-using Dorviro.Mobile.Logic.Application.Shared.Extensions;
 using Dorviro.Mobile.Logic.Application.Shared.Models;
-using Dorviro.Mobile.Logic.Application.Shared.Services.Localization;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
-using Dorviro.Mobile.Storage.Core.Enums;
 using Syncfusion.SfRotator.XForms;
 using Xamarin.Forms;
-using Dorviro.Mobile.Data.Entities.DataContracts.API.Requests;
 
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 {

@@ -9,18 +9,13 @@ using Splat;
 
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Common;
-using Dorviro.Mobile.Core.Media;
-using Dorviro.Mobile.Core.Navigation;
+using Dorviro.Mobile.Core.Extensions;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Data.Entities.Enums;
-using Dorviro.Mobile.Data.Entities.Jsons;
 
 using Dorviro.Mobile.Storage.Core.Services;
-using Dorviro.Mobile.Logic.Items;
 using Dorviro.Mobile.Logic.Services;
 
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
-using Dorviro.Mobile.Logic.Application.Shared.Services;
 
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 {

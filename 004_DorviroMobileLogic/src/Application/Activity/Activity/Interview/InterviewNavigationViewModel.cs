@@ -16,7 +16,6 @@ using Dorviro.Mobile.Logic.Application.Login.OTP;
 using Dorviro.Mobile.Logic.Application.Main;
 using Dorviro.Mobile.Logic.Application.Main.Main;
 using Dorviro.Mobile.Logic.Application.Shared.Templates;
-using Dorviro.Mobile.Logic.ExtensionMethods;
 using Dorviro.Mobile.Logic.PageFieldsViews;
 using Dorviro.Mobile.Logic.Services;
 using MvvmHelpers;
@@ -542,11 +541,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 result.BindingContext = bindingQuestionary;
 
                 var questionary = questionnariePage.GetType().GetProperty("questionary").GetValue(questionnariePage) as DynamicQuestionary;
-                var questions = questionnariePage.GetType().GetProperty("questions").GetValue(questionnariePage) as IEnumerable<Question>;
+                var screenQuestions = questionnariePage.GetType().GetProperty("questions").GetValue(questionnariePage) as IEnumerable<Question>;
                 var questionsValues = questionnariePage.GetType().GetProperty("questionsValues").GetValue(questionnariePage) as IEnumerable<QuestionsValues>;
                 var i = (int)questionnariePage.GetType().GetProperty("i").GetValue(questionnariePage);
 
-                var questionsList = bindingQuestionary.ConvertToCustomQuestions(questionary, questions, questionsValues, i);
+                var questionsList = bindingQuestionary.ConvertToCustomQuestions(questionary, screenQuestions, questionsValues, i);
                 // Questions is keyed by pageId, so building the same pageId twice on the same view
                 // model throws.
                 bindingQuestionary.Questions.Add(pageId, questionsList);

@@ -8,6 +8,7 @@ using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core.Attributes;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Core;
+using Splat;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

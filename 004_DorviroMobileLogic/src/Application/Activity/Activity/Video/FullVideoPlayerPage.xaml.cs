@@ -12,7 +12,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Video
         /// </summary>
         public FullVideoPlayerPage()
         {
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
         }
 

@@ -4,7 +4,6 @@ using System;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core.Common;
 using Xamarin.Forms;
-using Ps=Dorviro.Mobile.Logic.Application.Shared.PageServices;
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Video
 {
     [ScreenKey("OtherMultimediaContent")]

@@ -12,7 +12,6 @@ using Dorviro.Mobile.Logic.Application.Login.OTP;
 using Dorviro.Mobile.Logic.Application.Main.Main;
 using Dorviro.Mobile.Logic.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Rg.Plugins.Popup.Services;
 
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.ConsumerProfile

@@ -6,6 +6,8 @@ using Dorviro.Mobile.Logic.Services;
 
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.ConsumerProfile
 {
+    using Product = Dorviro.Mobile.Data.Entities.Models.Product;
+
     /// <summary>
     /// Holds a selectable copy of the respondent's current products.
     /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using FFImageLoading.Forms;
 using Dorviro.Mobile.Infrastructure.CustomControls;
-using Dorviro.Mobile.Infrastructure.Extensions;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.Shared;
 using MvvmHelpers;
 using Urho.Resources;

@@ -11,16 +11,12 @@ using Dorviro.Mobile.Core.Application.ViewModels;
 using Dorviro.Mobile.Core.Attributes;
 using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core.ViewModels;
-using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.MainStackView.Pages;
 using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.Details;
-using Dorviro.Mobile.Logic.Application.Activity.Activity.Routing.Pages;
-using Dorviro.Mobile.Data.Entities.Enums;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Storage.Core.Services;
 using Xamarin.Forms;
 using DependencyResolver = Dorviro.Mobile.Core.DependencyResolver;
 using Dorviro.Mobile.Core.Services.UI;
-using Dorviro.Mobile.Logic.Application.Activity.Activity.Analyzes.ViewModels;
 using Dorviro.Mobile.Logic.Application.Shared.Models;
 using Dorviro.Mobile.Data.Entities.Models.Base;
 using Xamarin.Essentials;
@@ -571,7 +567,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             {
                 // First throws when a candidate's stock image row is missing. The catch then
                 // leaves the whole strip empty instead of showing a partial one.
-                ProductsOfTheSameBrand = new ObservableCollection<ImageEntry>(filteredProducts.Select(o => new ImageEntry(content.First(c => c.Id == o.ContentStockScreenId).Url, prodId: o.Id, onPressed: (id =>
+                ProductsOfTheSameBrand = new ObservableCollection<ImageEntry>(filteredProducts.Select(o => new ImageEntry(content.First(c => c.Id == o.ContentStockScreenId).Url, id: o.Id, onClick: (id =>
                 {
                     var prod = filteredProducts.FirstOrDefault(a => a.Id == id);
                     if (prod != null)
