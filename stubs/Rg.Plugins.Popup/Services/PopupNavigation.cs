@@ -15,6 +15,14 @@ namespace Rg.Plugins.Popup.Services
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
         /// <summary>
+        /// Raised after a popup is shown and after it is removed, so the platform can take it over and
+        /// give it back.
+        /// </summary>
+        public event EventHandler<PopupPage> Pushed;
+
+        public event EventHandler<PopupPage> Popped;
+
+        /// <summary>
         /// Bottom first, top last.
         /// </summary>
         public IReadOnlyList<PopupPage> PopupStack
@@ -30,6 +38,7 @@ namespace Rg.Plugins.Popup.Services
             _popupStack.Add(page);
             page.Parent = Application.Current;
             page.SendAppearing();
+            Pushed?.Invoke(this, page);
 
             return Task.CompletedTask;
         }
@@ -61,6 +70,7 @@ namespace Rg.Plugins.Popup.Services
             _popupStack.Remove(page);
             page.SendDisappearing();
             page.Parent = null;
+            Popped?.Invoke(this, page);
         }
     }
 }
