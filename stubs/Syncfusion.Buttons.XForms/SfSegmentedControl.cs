@@ -51,6 +51,7 @@ namespace Syncfusion.XForms.Buttons
         public string IconFont { get; set; }
     }
 
+    [ContentProperty(nameof(ItemsSource))]
     public class SfSegmentedControl : View
     {
         public static readonly BindableProperty ItemsSourceProperty =
