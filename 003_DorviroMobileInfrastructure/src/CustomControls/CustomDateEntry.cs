@@ -17,7 +17,8 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
 
         public static readonly BindableProperty FormatDateProperty =
             BindableProperty.Create(nameof(FormatDate), typeof(string), typeof(CustomDateEntry), "d",
-                propertyChanged: (bindable, oldValue, newValue) => ((CustomDateEntry)bindable).ShowDate());
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomDateEntry)bindable).ShowDate(),
+                coerceValue: (bindable, value) => value ?? "d");
 
         public DateTimeOffset Date
         {
