@@ -18,7 +18,6 @@ using AndroidPermission = Android.Content.PM.Permission;
 
 namespace Dorviro.Mobile.Tests.Droid
 {
-    [Collection("Forms")]
     public class DroidTests : IDisposable
     {
         /// <summary>
