@@ -446,7 +446,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             await InitializeAsync();
             GlobalPhoneNumber = "880" + GlobalPhoneNumber;
             currentPhoneNo = GlobalPhoneNumber;
-            var repo = (await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0, c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1)).Count;
+            var repo = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().Count(c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1);
             if (otpConfiguration.OtpLimit > repo)
             {
                 isValid = true;

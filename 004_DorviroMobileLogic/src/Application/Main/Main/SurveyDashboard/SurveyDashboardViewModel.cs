@@ -21,6 +21,7 @@ using Dorviro.Mobile.Storage.Core.Repositories;
 namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyDashboard
 {
     using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+    using Activity = Dorviro.Mobile.Data.Entities.Models.Activity;
 
     /// <summary>
     /// Shows today's survey totals per product and counts today's finished interviews.

@@ -23,6 +23,7 @@ using Xamarin.Forms;
 namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyData
 {
     using Account = Dorviro.Mobile.Data.Entities.Models.Account;
+    using Activity = Dorviro.Mobile.Data.Entities.Models.Activity;
 
     /// <summary>
     /// Screen listing stored activities that have surveys; activities found with no surveys are
