@@ -1,7 +1,7 @@
 // Host part of this stand-in device (no vendor type): the terminal screen. It prints what the device would show -
 // a pending alert or action sheet, else the top popup, else the current page - as numbered lines, and carries out
 // the user's commands on them: tap N, type N text, pick N i, back, ok, cancel, quit (an empty line shows the
-// screen again).
+// screen again; it also shows again by itself when what the app shows has changed).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -21,13 +22,18 @@ namespace Dorviro.Host
 {
     public sealed class TerminalScreen
     {
+        // How often, in milliseconds, the screen looks for changes the app made by itself.
+        private const int RefreshInterval = 500;
+
         private readonly Application _application;
         private readonly Func<IReadOnlyList<Page>> _popups;
         private readonly Action _closePopup;
         // Views made from an items view's template, one per item, kept so they keep their state between screens.
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews =
             new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        private readonly object _screenLock = new object();
         private List<Line> _lines = new List<Line>();
+        private string _shownScreen;
 
         /// <param name="popups">The open popups, the top one last.</param>
         /// <param name="closePopup">Closes the top popup when back is not handled by it.</param>
@@ -40,27 +46,35 @@ namespace Dorviro.Host
 
         /// <summary>
         /// Shows the screen, then runs each command read until quit or the end of the input; a failing command
-        /// is reported and the screen shown again.
+        /// is reported and the screen shown again. The app also changes what it shows by itself (a page it goes
+        /// to after work in the background, an alert), so the screen is looked at every RefreshInterval and
+        /// shown again when it has changed.
         /// </summary>
         public void Run(TextReader input, TextWriter output)
         {
-            output.Write(Render());
-            string commandLine;
-            while ((commandLine = input.ReadLine()) != null)
+            using (new Timer(state => Show(output, false), null, RefreshInterval, RefreshInterval))
             {
-                try
+                Show(output, true);
+                string commandLine;
+                while ((commandLine = input.ReadLine()) != null)
                 {
-                    if (!Execute(commandLine))
+                    lock (_screenLock)
                     {
-                        return;
+                        try
+                        {
+                            if (!Execute(commandLine))
+                            {
+                                return;
+                            }
+                        }
+                        catch (Exception e)
+                        {
+                            output.WriteLine("! " + e.Message);
+                        }
                     }
-                }
-                catch (Exception e)
-                {
-                    output.WriteLine("! " + e.Message);
-                }
 
-                output.Write(Render());
+                    Show(output, true);
+                }
             }
         }
 
@@ -117,6 +131,33 @@ namespace Dorviro.Host
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Writes the screen when asked to or when it has changed. A look taken while the app is still changing
+        /// its pages may fail; the next one shows them.
+        /// </summary>
+        private void Show(TextWriter output, bool always)
+        {
+            lock (_screenLock)
+            {
+                string screen;
+                try
+                {
+                    screen = Render();
+                }
+                catch (Exception) when (!always)
+                {
+                    return;
+                }
+
+                if (always || screen != _shownScreen)
+                {
+                    output.Write(screen);
+                }
+
+                _shownScreen = screen;
+            }
         }
 
         private Line LineAt(string number)
