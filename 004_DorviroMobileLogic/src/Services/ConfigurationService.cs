@@ -25,8 +25,8 @@ namespace Dorviro.Mobile.Logic.Services
         public IUserIdentity Identity
         {
             // A set override wins; otherwise the identity is read from stored settings under the
-            // key "Identity", blocking until the read completes.
-            get { return _impersonatedIdentity ?? System.Threading.Tasks.Task.Run(async () => await GetConfiguration<UserIdentity>(nameof(Identity))).Result; }
+            // key "UserIdentity" that sign-in writes, blocking until the read completes.
+            get { return _impersonatedIdentity ?? System.Threading.Tasks.Task.Run(async () => await GetConfiguration<UserIdentity>("UserIdentity")).Result; }
             // This only sets the override and stores nothing; assigning null falls back to the
             // stored identity.
             set { _impersonatedIdentity = value; }
