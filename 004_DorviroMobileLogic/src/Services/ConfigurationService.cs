@@ -25,7 +25,7 @@ namespace Dorviro.Mobile.Logic.Services
         public IUserIdentity Identity
         {
             // A set override wins; otherwise the identity is read from stored settings under the
-            // key "UserIdentity" (where sign-in stores it), blocking until the read completes.
+            // key "UserIdentity" that sign-in writes, blocking until the read completes.
             get { return _impersonatedIdentity ?? System.Threading.Tasks.Task.Run(async () => await GetConfiguration<UserIdentity>("UserIdentity")).Result; }
             // This only sets the override and stores nothing; assigning null falls back to the
             // stored identity.
