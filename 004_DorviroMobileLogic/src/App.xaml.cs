@@ -1,10 +1,16 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Application;
 using Dorviro.Mobile.Core.Services;
+using Dorviro.Mobile.Core.Services.Common;
+using Dorviro.Mobile.Infrastructure.Application;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Logic.Application.Login;
+using Dorviro.Mobile.Logic.Application.Login.Login;
+using Dorviro.Mobile.Logic.Application.Login.Offline;
+using Dorviro.Mobile.Remote.Core.Services;
 using Dorviro.Mobile.Storage.Core.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -47,7 +53,45 @@ namespace Dorviro.Mobile.Logic
             Remote.Setup.Initialize(((Services.ConfigurationService)DependencyResolver.Current.Get<IConfigurationService>()).ServiceUrl);
             Setup.Initialize();
 
-            DependencyResolver.Current.Get<IApplicationLoader>().NavigateToModuleAsync<LoginModule>();
+            StartAsync();
+        }
+
+        /// <summary>
+        /// Synchronises before the login page, so it has the settings and translations; when the
+        /// backend fails, the offline page follows the login page and its Try Again synchronises again.
+        /// Offline, the login page comes at once, for an offline sign-in.
+        /// </summary>
+        private async void StartAsync()
+        {
+            var synchronizationService = DependencyResolver.Current.Get<ISynchronizationService>();
+            Exception failure = null;
+
+            try
+            {
+                if (synchronizationService.isOnline())
+                {
+                    await synchronizationService.Synchronize();
+                }
+            }
+            catch (Exception ex)
+            {
+                failure = ex;
+                DependencyResolver.Current.Get<IDiagnosticService>().WriteException(ex);
+            }
+
+            await DependencyResolver.Current.Get<IApplicationLoader>().NavigateToModuleAsync<LoginModule>();
+
+            if (failure != null)
+            {
+                var module = (BaseModule)MainPage;
+
+                for (var i = 0; i < 100 && !(module.CurrentPage is LoginPage); i++)
+                {
+                    await Task.Delay(50);
+                }
+
+                await module.NavigationService.NavigateToAsync<OfflinePage>();
+            }
         }
     }
 }

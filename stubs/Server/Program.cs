@@ -64,6 +64,10 @@ namespace Dorviro.Server
                 return Results.Ok(Identity(store.FindUser(userId.Value), store.IssueToken(userId.Value)));
             });
 
+            // Reference data is served before sign-in too: the app synchronises at its start, before the login page.
+            app.MapGet("api/v1/sync/{entity}", (string entity, string since) =>
+                List(store.Rows(entity, since == null ? null : Store.ParseDate(since))));
+
             app.MapGet("files/{name}", (string name) =>
             {
                 var path = Path.Combine(filesFolder, Path.GetFileName(name));
@@ -92,9 +96,6 @@ namespace Dorviro.Server
                 }
                 return await next(context);
             });
-
-            api.MapGet("sync/{entity}", (string entity, string since) =>
-                List(store.Rows(entity, since == null ? null : Store.ParseDate(since))));
 
             api.MapPost("activities", (JsonObject body) => store.Save("activity", body));
             api.MapGet("activities", () => List(store.Rows("activity", null)));

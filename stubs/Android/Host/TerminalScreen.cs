@@ -247,7 +247,7 @@ namespace Dorviro.Host
 
             foreach (var item in page.ToolbarItems)
             {
-                Add($"[{item.Text}]", tap: ((IMenuItemController)item).Activate);
+                Add($"[{item.Text ?? (item.IconImageSource as FileImageSource)?.File}]", tap: ((IMenuItemController)item).Activate);
             }
 
             Walk(page, false);
@@ -386,6 +386,15 @@ namespace Dorviro.Host
                 var on = (bool)toggle.GetValue(element);
                 Add($"[{(on ? "x" : " ")}] {TextOf(element) ?? type.Name}", tap: () => toggle.SetValue(element, !on));
                 return true;
+            }
+            else if (PropertyOf(type, "DataSource")?.GetValue(element) is IEnumerable source && PropertyOf(type, "SelectedItem") is PropertyInfo selectedItem)
+            {
+                // A combo box: its items shown through DisplayMemberPath, the pick sets the selected item.
+                var items = source.Cast<object>().ToList();
+                var member = PropertyOf(type, "DisplayMemberPath")?.GetValue(element) as string;
+                var selected = selectedItem.GetValue(element);
+                var choices = items.Select((item, i) => $"{i}:{(string.IsNullOrEmpty(member) ? ItemText(item) : PropertyOf(item.GetType(), member)?.GetValue(item))}" + (Equals(item, selected) ? "*" : string.Empty));
+                Add($"{PropertyOf(type, "Placeholder")?.GetValue(element)} [{string.Join(" ", choices)}]", pick: i => selectedItem.SetValue(element, items[i]));
             }
             else if (selectedIndex?.PropertyType == typeof(int) && selectedIndex.CanWrite)
             {
