@@ -161,6 +161,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Account
             set
             {
                 _classificationSelected = value;
+                ClassificationId = value?.Id;
                 OnPropertyChanged(nameof(ClassificationSelected));
             }
         }
