@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Dorviro.Server
 {
@@ -26,14 +27,16 @@ namespace Dorviro.Server
 
         /// <summary>
         /// Builds the server on http://127.0.0.1:port (port 0 picks a free one; after StartAsync the
-        /// bound address is in app.Urls). The caller starts and stops it.
+        /// bound address is in app.Urls; its Store is in app.Services). The caller starts and stops it.
         /// </summary>
         public static WebApplication Build(string dataFile, int port)
         {
             var store = new Store(dataFile);
             var filesFolder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "files");
 
-            var app = WebApplication.CreateBuilder().Build();
+            var builder = WebApplication.CreateBuilder();
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
             app.Urls.Add("http://127.0.0.1:" + port);
 
             #region ### SIGN-IN AND FILES (anonymous) ###

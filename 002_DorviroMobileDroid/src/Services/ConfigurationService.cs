@@ -10,7 +10,7 @@ namespace Dorviro.Mobile.Droid.Services
 {
     /// <summary>
     /// Keeps the app's data in its data folder and its settings, each serialised as JSON under its key, in a file
-    /// there; Configuration comes from the settings file shipped beside the app.
+    /// there; Configuration comes from the settings file shipped beside the app, or from one put in the data folder.
     /// </summary>
     public class ConfigurationService : Logic.Services.ConfigurationService
     {
@@ -24,8 +24,9 @@ namespace Dorviro.Mobile.Droid.Services
         {
             StoragePath = FileSystem.AppDataDirectory;
             _settingsPath = Path.Combine(StoragePath, SettingsFileName);
-            Configuration = JsonConvert.DeserializeObject<Configuration>(
-                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, ConfigurationFileName)));
+            var configurationPath = Path.Combine(StoragePath, ConfigurationFileName);
+            Configuration = JsonConvert.DeserializeObject<Configuration>(File.ReadAllText(
+                File.Exists(configurationPath) ? configurationPath : Path.Combine(AppContext.BaseDirectory, ConfigurationFileName)));
         }
 
         public override string StoragePath { get; }
