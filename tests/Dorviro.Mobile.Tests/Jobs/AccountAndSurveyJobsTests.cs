@@ -1,5 +1,10 @@
+using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Storage.Core.Services;
 using Xunit;
 
 namespace Dorviro.Mobile.Tests.Jobs
@@ -60,9 +65,81 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Equal(2, session.Store.Rows("account", null).Count);
         }
 
+        [Fact]
+        public async Task SurveyDataListsTheStoredActivityAndSendsItToTheBackend()
+        {
+            using var session = await SignedIn();
+            var start = DateTime.Today.AddHours(6);
+            await StoreVisit(start, new Survey { Id = -1, ProductQuantity = 1, CurrentProductId = 1 }, new Survey { Id = -2, ProductQuantity = 2, CurrentProductId = 1 });
+
+            session.Execute($"tap {session.LineOf("[Info.png]")}");
+            session.WaitFor("[btnSurveyData]");
+            session.Execute($"tap {session.LineOf("[btnSurveyData]")}");
+            session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:HH:mm tt} | 2 - 3 - 0");
+            session.Execute($"tap {session.LineOf("[lblSend]")}");
+
+            session.WaitFor("== MainPage");
+            var sent = session.Store.Rows("activity", null).Single();
+            Assert.Equal(2, sent["surveys"].AsArray().Count);
+            Assert.Empty(await Database.GetRepository<Activity>().GetAllAsync());
+            Assert.Empty(await Database.GetRepository<Survey>().GetAllAsync());
+        }
+
+        [Fact]
+        public async Task SurveyDashboardCountsTodaysFinishedSurveysPerProduct()
+        {
+            using var session = await SignedIn();
+            var today = DateTime.Today.AddHours(6);
+            await StoreVisit(today,
+                new Survey { Id = -1, CurrentProductId = 1, RealDateTimeActivity = today },
+                new Survey { Id = -2, CurrentProductId = 1, RealDateTimeActivity = today },
+                new Survey { Id = -3, CurrentProductId = 2, RealDateTimeActivity = today },
+                new Survey { Id = -4, CurrentProductId = 2, RealDateTimeActivity = today.AddDays(-1) });
+
+            session.Execute($"tap {session.LineOf("[Info.png]")}");
+            session.WaitFor("[btnSurveyDashboard]");
+            session.Execute($"tap {session.LineOf("[btnSurveyDashboard]")}");
+            var screen = session.WaitFor("== SurveyDashboardPage");
+
+            Assert.Contains($"{today:d-MMM-yyyy}\n", screen);
+            Assert.Matches("Completed\n +[0-9]+ 3\n", screen);
+            Assert.Contains("- Red 20 | 2\n", screen);
+            Assert.Contains("- Red 10 | 1\n", screen);
+        }
+
+        private static IDatabaseService Database => DependencyResolver.Current.Get<IDatabaseService>();
+
+        /// <summary>
+        /// Stores a visit to Kiosk Plaza as an interview done offline leaves it (InterviewService NewActivity,
+        /// NewSurvey, CloseSurvey): the activity and its surveys under local ids, not uploaded.
+        /// </summary>
+        private static async Task StoreVisit(DateTimeOffset start, params Survey[] surveys)
+        {
+            await Database.GetRepository<Activity>().SaveAsync(new Activity
+            {
+                Id = -1, UpdatedId = -1, ActivityGuid = Guid.NewGuid(), ActivityTypeId = 1, UserId = 1, AccountId = 1,
+                MunicipalityId = 1, DateActivity = start, StartTimeActivity = start,
+                EndTimeActivity = new DateTimeOffset(1970, 1, 1, 1, 1, 1, TimeSpan.Zero)
+            });
+            foreach (var survey in surveys)
+            {
+                survey.ActivityId = -1;
+                survey.SurveyGuid = Guid.NewGuid();
+                survey.RealDateTimeActivity = survey.RealDateTimeActivity == default ? start : survey.RealDateTimeActivity;
+                await Database.GetRepository<Survey>().SaveAsync(survey);
+            }
+        }
+
+        /// <summary>
+        /// Signed in on the example data, with two products of its own.
+        /// </summary>
         private static async Task<AppSession> SignedIn()
         {
-            var session = await AppSession.Start();
+            var data = JsonNode.Parse(AppSession.ExampleData);
+            data["product"] = JsonNode.Parse(
+                "[{ \"id\": 1, \"lastUpdate\": \"2026-01-01T00:00:00Z\", \"delete\": false, \"code\": \"R20\", \"name\": \"Red 20\" }," +
+                " { \"id\": 2, \"lastUpdate\": \"2026-01-01T00:00:00Z\", \"delete\": false, \"code\": \"R10\", \"name\": \"Red 10\" }]");
+            var session = await AppSession.Start(data.ToJsonString());
             session.WaitFor("== LoginPage");
             session.Execute($"type {session.LineOf("Username")} ana");
             session.Execute($"type {session.LineOf("Password")} secret");
