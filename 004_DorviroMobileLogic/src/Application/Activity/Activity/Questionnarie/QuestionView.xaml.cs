@@ -135,6 +135,9 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                         // QuestionValue from its argument straight away.
                         var Response1 = CreateQuestion(question.ResponseQuestion1);
                         var Response2 = CreateQuestion(question.ResponseQuestion2);
+                        // Each follow-up binds to its own question, not to the conditional one.
+                        Response1.BindingContext = question.ResponseQuestion1;
+                        Response2.BindingContext = question.ResponseQuestion2;
 
                         // Both follow-ups start hidden and stay out of the layout until the first
                         // selection.

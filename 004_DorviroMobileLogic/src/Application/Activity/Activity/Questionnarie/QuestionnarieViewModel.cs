@@ -223,7 +223,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
 
             // This needs an entry in Questions for the current page id. Without one, the
             // dictionary indexer throws.
-            emailFields = Questions[this.CurrentPageId].Where(c => c.QuestionType.Equals("EmailFieldView", StringComparison.OrdinalIgnoreCase));
+            emailFields = Questions[this.CurrentPageId].Where(c => c.QuestionType.Equals("E-mail", StringComparison.OrdinalIgnoreCase));
             if (emailFields.Any())
             {
                 for (int i = 0; i < emailFields.Count(); i++)
@@ -445,7 +445,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
 
                 // Manual save checks the e-mail fields of every section, while ValidateAsync
                 // checks only the current page's entries in Questions.
-                emailFields = Sections.SelectMany(o => o.Questions).Where(c => c.QuestionType.Equals("EmailFieldView", StringComparison.OrdinalIgnoreCase));
+                emailFields = Sections.SelectMany(o => o.Questions).Where(c => c.QuestionType.Equals("E-mail", StringComparison.OrdinalIgnoreCase));
                 if (emailFields.Any())
                 {
                     for (int i = 0; i < emailFields.Count(); i++)
@@ -476,8 +476,9 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                     // first new answer gets -7.
                     answerId = answersInDb.Min(o => o.Id) - 1;
                 }
-                //We convert the items of the view to answers
-                var answersToSave = Sections.SelectMany(o => o.Questions).Select(c => new QuestionAnswer
+                //We convert the items of the view, with their follow-up questions, to answers
+                var answersToSave = Sections.SelectMany(o => o.Questions)
+                    .SelectMany(c => new[] { c, c.ResponseQuestion1, c.ResponseQuestion2 }).Where(c => c != null).Select(c => new QuestionAnswer
                 {
                     Id = --answerId,
                     QuestionId = c.Id,
