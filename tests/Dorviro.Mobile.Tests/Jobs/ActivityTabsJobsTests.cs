@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Storage.Core.Services;
+using SignaturePad.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Dorviro.Mobile.Tests.Jobs
+{
+    /// <summary>
+    /// The tabs of a started Promotion activity (example data): questionnaire, multimedia, stock and information.
+    /// </summary>
+    public class ActivityTabsJobsTests
+    {
+        [Fact]
+        public async Task QuestionnaireAnswersAreCheckedAndSaved()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 2");
+            session.WaitFor("Smoker?");
+
+            session.Execute($"pick {session.LineOf("Smoker?")} 0");
+            session.Execute($"type {session.LineOf("Name:")} Ana");
+            session.Execute($"type {session.LineOf("E-mail:")} not-an-email");
+            session.Execute($"pick {session.LineOf("Tried our brand?") + 1} 0");
+            session.Execute($"type {session.LineOf("What did you like?")} The taste");
+            session.Execute($"pick {session.LineOf("slider:")} 4");
+            session.Execute($"tap {session.LineOf("Kiosk") + 1}");
+            session.CurrentPage.Descendants().OfType<SignaturePadView>().Single().AddStroke(new[] { new Point(1, 1), new Point(20, 5) });
+
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            Assert.Contains("E-mail", session.WaitFor("== Alert: Error"));
+            session.Execute("ok");
+            Assert.Empty(await Answers());
+
+            session.Execute($"type {session.LineOf("E-mail:")} ana@example.com");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("Questionarie saved");
+            var answers = (await Answers()).ToDictionary(a => a.QuestionId.Value, a => a.AnswerValue);
+            Assert.Equal(new[] { "Yes", "Ana", "ana@example.com", "Yes", "The taste", "4", "Kiosk" },
+                new[] { 1, 2, 3, 5, 6, 8, 11 }.Select(id => answers[id]));
+            Assert.NotEmpty(answers[12]);
+        }
+
+        /// <summary>
+        /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
+        /// </summary>
+        private static async Task<AppSession> StartPromotion()
+        {
+            var session = await AppSession.Start();
+            session.WaitFor("== LoginPage");
+            session.Execute($"type {session.LineOf("Username")} ana");
+            session.Execute($"type {session.LineOf("Password")} secret");
+            session.Execute($"tap {session.LineOf("[Login]")}");
+            session.WaitFor("Centro");
+            session.Execute($"pick {session.LineOf("Centro")} 0");
+            session.WaitFor("Kiosk Plaza");
+            session.Execute($"pick {session.LineOf("Kiosk Plaza")} 0");
+            session.Execute($"pick {session.LineOf("Promotion")} 0");
+            session.Execute($"tap {session.LineOf("[btnStartActivity]")}");
+            session.WaitFor("== Popup");
+            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.WaitFor("[btnAbortInteraction]");
+            return session;
+        }
+
+        private static Task<IList<QuestionAnswer>> Answers()
+        {
+            return DependencyResolver.Current.Get<IDatabaseService>().GetRepository<QuestionAnswer>().GetAllAsync(10000, 0);
+        }
+    }
+}
