@@ -45,6 +45,23 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.NotEmpty(answers[12]);
         }
 
+        [Fact]
+        public async Task StockCountSavesTheOutOfStockProducts()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 4");
+            session.WaitFor("- Light | Light 20");
+
+            session.Execute($"tap {session.LineOf("[Classic 10]")}");
+            session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
+            session.WaitFor("Stock saved");
+
+            var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
+            Assert.Equal(new[] { 1, 2, 3 }, rows.Select(r => r.ProductId).OrderBy(id => id));
+            Assert.Equal(2, rows.Single(r => r.OutOfStock).ProductId);
+            Assert.Single(rows.Select(r => r.ActivityId).Distinct());
+        }
+
         /// <summary>
         /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
         /// </summary>
