@@ -2,9 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Infrastructure.CustomControls;
 using Dorviro.Mobile.Storage.Core.Services;
 using SignaturePad.Forms;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -62,6 +65,35 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Single(rows.Select(r => r.ActivityId).Distinct());
         }
 
+        [Fact]
+        public async Task MultimediaPlaysVideosOpensWebContentAndGames()
+        {
+            using var session = await StartPromotion();
+            var apps = new InstalledApps();
+            Bootstrap.RegisterSingleton<IPackageManager>(resolver => apps);
+            session.Execute("tap 3");
+            session.WaitFor("[Brand film]");
+
+            session.Execute($"tap {session.LineOf("[Brand film]")}");
+            session.WaitFor("== VideoPlayerPage");
+            Assert.Equal("https://media.example.com/brand-film.mp4", session.CurrentPage.Descendants().OfType<VideoPlayer>().Single().Source);
+            session.Execute($"tap {session.LineOf("[Back]")}");
+            session.WaitFor("== MultimediaPage");
+
+            session.Execute($"tap {session.LineOf("[Pack in 3D]")}");
+            session.WaitFor("== WebPlayerPage");
+            Assert.Equal("https://ar.example.com/pack", ((UrlWebViewSource)session.CurrentPage.Descendants().OfType<WebView>().Single().Source).Url);
+            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.WaitFor("== MultimediaPage");
+
+            var game = session.LineOf("Pack Puzzle") - 1;
+            session.Execute($"tap {game}");
+            Assert.Equal("https://play.example.com/store/apps/details?id=com.dorviro.puzzle", Launcher.LastOpenedUri.ToString());
+            apps.Installed = true;
+            session.Execute($"tap {game}");
+            Assert.Equal("dorviro-puzzle://start", apps.Opened);
+        }
+
         /// <summary>
         /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
         /// </summary>
@@ -87,6 +119,26 @@ namespace Dorviro.Mobile.Tests.Jobs
         private static Task<IList<QuestionAnswer>> Answers()
         {
             return DependencyResolver.Current.Get<IDatabaseService>().GetRepository<QuestionAnswer>().GetAllAsync(10000, 0);
+        }
+
+        /// <summary>
+        /// A device where the game's app may be installed; it records the app opened.
+        /// </summary>
+        private sealed class InstalledApps : IPackageManager
+        {
+            public bool Installed;
+            public string Opened;
+
+            public Task<bool> CheckAppInstalled(string uri)
+            {
+                return Task.FromResult(Installed);
+            }
+
+            public Task OpenApp(string uri)
+            {
+                Opened = uri;
+                return Task.CompletedTask;
+            }
         }
     }
 }

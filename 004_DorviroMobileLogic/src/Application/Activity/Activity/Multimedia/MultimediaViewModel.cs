@@ -146,7 +146,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Multimedia
                     }
                     else if(o.Kind == (int)GameKind.Web)
                     {
-                        await NavigationService.NavigateToAsync<WebPlayerPage>(o.LaunchUri, NavigationMode.PopUp);
+                        await NavigationService.NavigateToAsync<WebPlayerPage>(o.LaunchUri, NavigationMode.Modal);
                     }
                 })));
 
@@ -155,14 +155,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Multimedia
             Videos = new ObservableCollection<ImageEntry>(content.Where(o => o.CategoryId == 13)
                 .Select(o => new ImageEntry(Device.RuntimePlatform == "iOS" ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
                 {
-                    await NavigationService.NavigateToAsync<VideoPlayerPage>(o.Url, NavigationMode.PopUp);
+                    await NavigationService.NavigateToAsync<VideoPlayerPage>(o.Url, NavigationMode.Modal);
                 })));
             // Augmented-reality items reuse the video icon but open their Url in the web player,
             // not the video player.
             AugmentedReality = new ObservableCollection<ImageEntry>(content.Where(o => o.CategoryId == 18)
                 .Select(o => new ImageEntry(Device.RuntimePlatform == "iOS" ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
                 {
-                    await NavigationService.NavigateToAsync<WebPlayerPage>(o.Url, NavigationMode.PopUp);
+                    await NavigationService.NavigateToAsync<WebPlayerPage>(o.Url, NavigationMode.Modal);
                 })));
         }
         #endregion
