@@ -254,8 +254,8 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 			RegisterChange(nameof(DateSelected), () =>
 			{
 				// Unlike the handlers above, this and the next handler do not check Interview for
-				// null.
-				Interview.DateActivity = DateSelected;
+				// null. Only the day is kept: the activity adds the start time to it.
+				Interview.DateActivity = DateSelected.Date;
 				return Task.FromResult(0);
 			});
 			RegisterChange(nameof(StartTime), () =>
