@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Services.Platform;
@@ -53,14 +54,14 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = await StartPromotion();
             session.Execute("tap 4");
-            session.WaitFor("- Light | Light 20");
+            session.WaitFor("[Solvatia Blue 20]");
 
-            session.Execute($"tap {session.LineOf("[Classic 10]")}");
+            session.Execute($"tap {session.LineOf("[Solvatia Red 10]")}");
             session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
             session.WaitFor("Stock saved");
 
             var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
-            Assert.Equal(new[] { 1, 2, 3 }, rows.Select(r => r.ProductId).OrderBy(id => id));
+            Assert.Equal(new[] { 1, 2, 4 }, rows.Select(r => r.ProductId).OrderBy(id => id));
             Assert.Equal(2, rows.Single(r => r.OutOfStock).ProductId);
             Assert.Single(rows.Select(r => r.ActivityId).Distinct());
         }
@@ -94,6 +95,35 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Equal("dorviro-puzzle://start", apps.Opened);
         }
 
+        [Fact]
+        public async Task InformationTabShowsTheActivityAndClosesIt()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 2");
+            session.WaitFor("Smoker?");
+            session.Execute($"type {session.LineOf("Name:")} Ana");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("Questionarie saved");
+            session.Execute("ok");
+
+            session.Execute("tap 5");
+            var screen = session.WaitFor("Kiosk Plaza");
+            Assert.Contains("Promotion", screen);
+            Assert.Contains("Ana Lopez (ana)", screen);
+
+            session.Execute($"tap {session.LineOf("[btnCloseActivity]")}");
+            session.WaitFor("Visit comment");
+            session.Execute($"pick {session.LineOf("[0:Daily 1:Weekly]")} 1");
+            session.Execute($"type {session.LineOf("Visit comment") + 1} Busy day");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("== MainPage");
+
+            var activity = session.Store.Rows("activity", null).Single();
+            Assert.Equal(new[] { "3", "Weekly", "Busy day" }, new[] { "activityTypeId", "valuesConsumerFrequencyAnswer", "genericQuestionAnswer" }.Select(p => activity[p]?.ToString()));
+            var answers = session.Store.Rows("survey", null).Single()["questionsAnswers"].AsArray();
+            Assert.Contains(answers, a => a["answerValue"]?.ToString() == "Ana");
+        }
+
         /// <summary>
         /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
         /// </summary>
@@ -108,7 +138,8 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"pick {session.LineOf("Centro")} 0");
             session.WaitFor("Kiosk Plaza");
             session.Execute($"pick {session.LineOf("Kiosk Plaza")} 0");
-            session.Execute($"pick {session.LineOf("Promotion")} 0");
+            var activityTypes = session.WaitFor("Promotion").Split('\n').First(l => l.Contains("Promotion"));
+            session.Execute($"pick {session.LineOf("Promotion")} {Regex.Match(activityTypes, @"(\d+):Promotion").Groups[1].Value}");
             session.Execute($"tap {session.LineOf("[btnStartActivity]")}");
             session.WaitFor("== Popup");
             session.Execute($"tap {session.LineOf("[btnBack]")}");
