@@ -1,0 +1,175 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Dorviro.Mobile.Core;
+using Dorviro.Mobile.Core.Services.Platform;
+using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Infrastructure.CustomControls;
+using Dorviro.Mobile.Storage.Core.Services;
+using SignaturePad.Forms;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Dorviro.Mobile.Tests.Jobs
+{
+    /// <summary>
+    /// The tabs of a started Promotion activity (example data): questionnaire, multimedia, stock and information.
+    /// </summary>
+    public class ActivityTabsJobsTests
+    {
+        [Fact]
+        public async Task QuestionnaireAnswersAreCheckedAndSaved()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 2");
+            session.WaitFor("Smoker?");
+
+            session.Execute($"pick {session.LineOf("Smoker?")} 0");
+            session.Execute($"type {session.LineOf("Name:")} Ana");
+            session.Execute($"type {session.LineOf("E-mail:")} not-an-email");
+            session.Execute($"pick {session.LineOf("Tried our brand?") + 1} 0");
+            session.Execute($"type {session.LineOf("What did you like?")} The taste");
+            session.Execute($"pick {session.LineOf("slider:")} 4");
+            session.Execute($"tap {session.LineOf("Kiosk") + 1}");
+            session.CurrentPage.Descendants().OfType<SignaturePadView>().Single().AddStroke(new[] { new Point(1, 1), new Point(20, 5) });
+
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            Assert.Contains("E-mail", session.WaitFor("== Alert: Error"));
+            session.Execute("ok");
+            Assert.Empty(await Answers());
+
+            session.Execute($"type {session.LineOf("E-mail:")} ana@example.com");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("Questionarie saved");
+            var answers = (await Answers()).ToDictionary(a => a.QuestionId.Value, a => a.AnswerValue);
+            Assert.Equal(new[] { "Yes", "Ana", "ana@example.com", "Yes", "The taste", "4", "Kiosk" },
+                new[] { 1, 2, 3, 5, 6, 8, 11 }.Select(id => answers[id]));
+            Assert.NotEmpty(answers[12]);
+        }
+
+        [Fact]
+        public async Task StockCountSavesTheOutOfStockProducts()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 4");
+            session.WaitFor("[Solvatia Blue 20]");
+
+            session.Execute($"tap {session.LineOf("[Solvatia Red 10]")}");
+            session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
+            session.WaitFor("Stock saved");
+
+            var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
+            Assert.Equal(new[] { 1, 2, 4 }, rows.Select(r => r.ProductId).OrderBy(id => id));
+            Assert.Equal(2, rows.Single(r => r.OutOfStock).ProductId);
+            Assert.Single(rows.Select(r => r.ActivityId).Distinct());
+        }
+
+        [Fact]
+        public async Task MultimediaPlaysVideosOpensWebContentAndGames()
+        {
+            using var session = await StartPromotion();
+            var apps = new InstalledApps();
+            Bootstrap.RegisterSingleton<IPackageManager>(resolver => apps);
+            session.Execute("tap 3");
+            session.WaitFor("[Brand film]");
+
+            session.Execute($"tap {session.LineOf("[Brand film]")}");
+            session.WaitFor("== VideoPlayerPage");
+            Assert.Equal("https://media.example.com/brand-film.mp4", session.CurrentPage.Descendants().OfType<VideoPlayer>().Single().Source);
+            session.Execute($"tap {session.LineOf("[Back]")}");
+            session.WaitFor("== MultimediaPage");
+
+            session.Execute($"tap {session.LineOf("[Pack in 3D]")}");
+            session.WaitFor("== WebPlayerPage");
+            Assert.Equal("https://ar.example.com/pack", ((UrlWebViewSource)session.CurrentPage.Descendants().OfType<WebView>().Single().Source).Url);
+            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.WaitFor("== MultimediaPage");
+
+            var game = session.LineOf("Pack Puzzle") - 1;
+            session.Execute($"tap {game}");
+            Assert.Equal("https://play.example.com/store/apps/details?id=com.dorviro.puzzle", Launcher.LastOpenedUri.ToString());
+            apps.Installed = true;
+            session.Execute($"tap {game}");
+            Assert.Equal("dorviro-puzzle://start", apps.Opened);
+        }
+
+        [Fact]
+        public async Task InformationTabShowsTheActivityAndClosesIt()
+        {
+            using var session = await StartPromotion();
+            session.Execute("tap 2");
+            session.WaitFor("Smoker?");
+            session.Execute($"type {session.LineOf("Name:")} Ana");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("Questionarie saved");
+            session.Execute("ok");
+
+            session.Execute("tap 5");
+            var screen = session.WaitFor("Kiosk Plaza");
+            Assert.Contains("Promotion", screen);
+            Assert.Contains("Ana Lopez (ana)", screen);
+
+            session.Execute($"tap {session.LineOf("[btnCloseActivity]")}");
+            session.WaitFor("Visit comment");
+            session.Execute($"pick {session.LineOf("[0:Daily 1:Weekly]")} 1");
+            session.Execute($"type {session.LineOf("Visit comment") + 1} Busy day");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("== MainPage");
+
+            var activity = session.Store.Rows("activity", null).Single();
+            Assert.Equal(new[] { "3", "Weekly", "Busy day" }, new[] { "activityTypeId", "valuesConsumerFrequencyAnswer", "genericQuestionAnswer" }.Select(p => activity[p]?.ToString()));
+            var answers = session.Store.Rows("survey", null).Single()["questionsAnswers"].AsArray();
+            Assert.Contains(answers, a => a["answerValue"]?.ToString() == "Ana");
+        }
+
+        /// <summary>
+        /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
+        /// </summary>
+        private static async Task<AppSession> StartPromotion()
+        {
+            var session = await AppSession.Start();
+            session.WaitFor("== LoginPage");
+            session.Execute($"type {session.LineOf("Username")} ana");
+            session.Execute($"type {session.LineOf("Password")} secret");
+            session.Execute($"tap {session.LineOf("[Login]")}");
+            session.WaitFor("Centro");
+            session.Execute($"pick {session.LineOf("Centro")} 0");
+            session.WaitFor("Kiosk Plaza");
+            session.Execute($"pick {session.LineOf("Kiosk Plaza")} 0");
+            var activityTypes = session.WaitFor("Promotion").Split('\n').First(l => l.Contains("Promotion"));
+            session.Execute($"pick {session.LineOf("Promotion")} {Regex.Match(activityTypes, @"(\d+):Promotion").Groups[1].Value}");
+            session.Execute($"tap {session.LineOf("[btnStartActivity]")}");
+            session.WaitFor("== Popup");
+            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.WaitFor("[btnAbortInteraction]");
+            return session;
+        }
+
+        private static Task<IList<QuestionAnswer>> Answers()
+        {
+            return DependencyResolver.Current.Get<IDatabaseService>().GetRepository<QuestionAnswer>().GetAllAsync(10000, 0);
+        }
+
+        /// <summary>
+        /// A device where the game's app may be installed; it records the app opened.
+        /// </summary>
+        private sealed class InstalledApps : IPackageManager
+        {
+            public bool Installed;
+            public string Opened;
+
+            public Task<bool> CheckAppInstalled(string uri)
+            {
+                return Task.FromResult(Installed);
+            }
+
+            public Task OpenApp(string uri)
+            {
+                Opened = uri;
+                return Task.CompletedTask;
+            }
+        }
+    }
+}
