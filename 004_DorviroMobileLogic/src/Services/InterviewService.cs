@@ -321,7 +321,7 @@ namespace Dorviro.Mobile.Logic.Services
             get
             {
                 if (UserIdentity != null)
-                    return $"{UserIdentity.Name} {UserIdentity.Name} ({UserIdentity.Username})";
+                    return $"{UserIdentity.Name} {UserIdentity.Surname} ({UserIdentity.Username})";
 
                 return "";
             }

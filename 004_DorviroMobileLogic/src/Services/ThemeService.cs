@@ -99,10 +99,18 @@ namespace Dorviro.Mobile.Logic.Services
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        var persistedPath = await _synchronizationService.DownloadImageResource(settings.BackgroundImage, "BackgroundImage");
-                        if (!string.IsNullOrEmpty(persistedPath))
+                        // Without the backend the copy downloaded before stays.
+                        try
                         {
-                            Preferences.Set("BackgroundImageSource", persistedPath);
+                            var persistedPath = await _synchronizationService.DownloadImageResource(settings.BackgroundImage, "BackgroundImage");
+                            if (!string.IsNullOrEmpty(persistedPath))
+                            {
+                                Preferences.Set("BackgroundImageSource", persistedPath);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Crashes.TrackError(ex);
                         }
                     });
                 }

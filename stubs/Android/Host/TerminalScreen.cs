@@ -353,10 +353,15 @@ namespace Dorviro.Host
 
                     return false;
                 case InputView input:
-                    Add($"{input.Placeholder}: {input.Text}_", type: text =>
+                    // Typing goes into the field and leaves it, as the user does when moving on; an error the
+                    // field shows (HasError, ErrorText) follows its text.
+                    var error = PropertyOf(type, "HasError")?.GetValue(input) is true ? " ! " + PropertyOf(type, "ErrorText")?.GetValue(input) : string.Empty;
+                    Add($"{input.Placeholder}: {input.Text}_{error}", type: text =>
                     {
+                        input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                         input.Text = text;
                         (input as Entry)?.SendCompleted();
+                        input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     });
                     return false;
                 case DatePicker datePicker:
@@ -386,6 +391,11 @@ namespace Dorviro.Host
                 var on = (bool)toggle.GetValue(element);
                 Add($"[{(on ? "x" : " ")}] {TextOf(element) ?? type.Name}", tap: () => toggle.SetValue(element, !on));
                 return true;
+            }
+            else if (PropertyOf(type, "Pins")?.GetValue(element) is IEnumerable pins)
+            {
+                // A map: its pins by label.
+                Add($"map: {string.Join(", ", pins.Cast<object>().Select(pin => PropertyOf(pin.GetType(), "Label")?.GetValue(pin)))}");
             }
             else if (PropertyOf(type, "DataSource")?.GetValue(element) is IEnumerable source && PropertyOf(type, "SelectedItem") is PropertyInfo selectedItem)
             {

@@ -26,6 +26,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
         private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
         private WebApplication _server;
+        private int _port;
 
         /// <summary>
         /// The app's data folder (DORVIRO_DATA_DIR).
@@ -51,7 +52,9 @@ namespace Dorviro.Mobile.Tests.Jobs
         public static async Task<AppSession> Start(string dataFileJson = null, string network = null)
         {
             var session = new AppSession();
-            await session.StartServer(dataFileJson ?? ExampleData);
+            File.WriteAllText(Path.Combine(session._folder, "data.json"), dataFileJson ?? ExampleData);
+            Directory.CreateSymbolicLink(Path.Combine(session._folder, "files"), Path.Combine(s_repository, "stubs", "Server", "files"));
+            await session.StartServer();
             session.StartApp(network);
             return session;
         }
@@ -62,7 +65,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void StartApp(string network = null)
         {
             Directory.CreateDirectory(DataFolder);
-            File.WriteAllText(Path.Combine(DataFolder, "settings.json"), $"{{ \"ServiceUrl\": \"{_server.Urls.First()}/\" }}");
+            File.WriteAllText(Path.Combine(DataFolder, "settings.json"), $"{{ \"ServiceUrl\": \"http://127.0.0.1:{_port}/\" }}");
             Environment.SetEnvironmentVariable("DORVIRO_DATA_DIR", DataFolder);
             Environment.SetEnvironmentVariable("DORVIRO_NETWORK", network);
 
@@ -138,6 +141,15 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
+        /// Waits until a screen line holds the text; returns its number.
+        /// </summary>
+        public int WaitForLine(string text, int seconds = 20)
+        {
+            WaitFor(text, seconds);
+            return LineOf(text);
+        }
+
+        /// <summary>
         /// The number of the first screen line holding the text.
         /// </summary>
         public int LineOf(string text)
@@ -155,21 +167,32 @@ namespace Dorviro.Mobile.Tests.Jobs
             Screen.Execute(commandLine);
         }
 
+        /// <summary>
+        /// Starts the backend stand-in on the session's port (a free one the first time) with the data file as it was
+        /// at the start: what the app sent before is gone.
+        /// </summary>
+        public async Task StartServer()
+        {
+            _server = Program.Build(Path.Combine(_folder, "data.json"), _port);
+            await _server.StartAsync();
+            _port = new Uri(_server.Urls.First()).Port;
+        }
+
+        /// <summary>
+        /// The backend fails: nothing answers on its port.
+        /// </summary>
+        public async Task StopServer()
+        {
+            await _server.StopAsync();
+            await _server.DisposeAsync();
+        }
+
         public void Dispose()
         {
-            _server.StopAsync().Wait();
+            _server.DisposeAsync().AsTask().Wait();
             Environment.SetEnvironmentVariable("DORVIRO_DATA_DIR", null);
             Environment.SetEnvironmentVariable("DORVIRO_NETWORK", null);
             Directory.Delete(_folder, true);
-        }
-
-        private async Task StartServer(string dataFileJson)
-        {
-            var dataFile = Path.Combine(_folder, "data.json");
-            File.WriteAllText(dataFile, dataFileJson);
-            Directory.CreateSymbolicLink(Path.Combine(_folder, "files"), Path.Combine(s_repository, "stubs", "Server", "files"));
-            _server = Program.Build(dataFile, 0);
-            await _server.StartAsync();
         }
 
         private static string FindRepository()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -142,7 +143,9 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                 .ToList();
 
             Device.BeginInvokeOnMainThread(()=> {
-                AmbassadorAccountsToShow = new ObservableCollection<AmbassadorAccountViewModel>(
+                // Each row is given the rows of this list, so selecting one deselects the others.
+                var rows = new List<AmbassadorAccountViewModel>();
+                rows.AddRange(
                 ambassadorRoute.Accounts.Select(a =>
                 {
                     var account = accounts.FirstOrDefault(o => o.Id == a.AccountId);
@@ -157,7 +160,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                     // still shown.
                     var municipality = municipalities.FirstOrDefault(o => o.Id == account.MunicipalityId);
 
-                    var ambassadorAccountViewModel = new AmbassadorAccountViewModel(AmbassadorAccountsToShow, MainViewModel.Location)
+                    var ambassadorAccountViewModel = new AmbassadorAccountViewModel(rows, MainViewModel.Location)
                     {
                         AccountId = a.AccountId,
                         Account = account,
@@ -174,6 +177,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                 })
                 .Where(o => o != null)
                     .OrderBy(o => o.Sequence));
+                AmbassadorAccountsToShow = new ObservableCollection<AmbassadorAccountViewModel>(rows);
 
                 // Set last, from the built list, so the empty state also covers routes whose
                 // accounts were all dropped.
