@@ -1,6 +1,7 @@
 // Host part of this stand-in device (no vendor type): the Xamarin.Forms platform services Forms.Init installs.
-// Work posted to the main thread runs at once, timers and the animation ticker run on System.Threading timers,
-// downloads go through HttpClient and the Forms download cache lives in a folder.
+// Work posted to the main thread during a user's command runs after it, other posted work at once; timers and
+// the animation ticker run on System.Threading timers, downloads go through HttpClient and the Forms download
+// cache lives in a folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,9 @@ namespace Dorviro.Host
         private static readonly HttpClient s_httpClient = new HttpClient();
         // A timer nothing refers to may be collected before it fires, so running timers are kept here.
         private static readonly HashSet<Timer> s_timers = new HashSet<Timer>();
+        // The work posted to the main thread during a user's command, on the thread carrying out the command.
+        [ThreadStatic]
+        private static Queue<Action> t_posted;
 
         public bool IsInvokeRequired => false;
 
@@ -28,9 +32,40 @@ namespace Dorviro.Host
 
         public string RuntimePlatform => Device.Android;
 
+        /// <summary>
+        /// As Android's main looper does, work posted during a user's command runs once the command is done; posted
+        /// at any other time it runs at once.
+        /// </summary>
         public void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (t_posted != null)
+            {
+                t_posted.Enqueue(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
+        /// <summary>
+        /// Carries out a user's command as one turn of the main thread, then the work it posted.
+        /// </summary>
+        internal static void RunTurn(Action command)
+        {
+            t_posted = new Queue<Action>();
+            try
+            {
+                command();
+                while (t_posted.Count > 0)
+                {
+                    t_posted.Dequeue()();
+                }
+            }
+            finally
+            {
+                t_posted = null;
+            }
         }
 
         public Ticker CreateTicker()

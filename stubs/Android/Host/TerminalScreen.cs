@@ -92,9 +92,16 @@ namespace Dorviro.Host
         }
 
         /// <summary>
-        /// Carries out one command on the lines last rendered; returns false for quit.
+        /// Carries out one command on the lines last rendered, as one turn of the main thread; returns false for quit.
         /// </summary>
         public bool Execute(string commandLine)
+        {
+            var carryOn = true;
+            PlatformServices.RunTurn(() => carryOn = Carry(commandLine));
+            return carryOn;
+        }
+
+        private bool Carry(string commandLine)
         {
             var words = commandLine.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             switch (words.FirstOrDefault())

@@ -106,25 +106,25 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
-        public async Task MainScreenShowsTodaysRouteAndTheCitysAccounts()
+        public async Task MainScreenShowsTodaysRouteThenACitysAccounts()
         {
             var today = DateTimeOffset.Now.Date.AddHours(12).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             using var session = await AppSession.Start(AppSession.ExampleData.Replace("2025-06-02T09:00:00Z", today));
             session.WaitFor("== LoginPage");
             Login(session, "ana", "secret");
 
-            session.Execute($"pick {session.WaitForLine("Activity type")} 1");
-            session.Execute($"pick {session.WaitForLine("City")} 0");
-            session.Execute($"pick {session.WaitForLine("Account [0:Kiosk Plaza]")} 0");
-            session.WaitFor("Address: Plaza 1_");
-
-            session.Execute($"pick {session.LineOf("Activity type")} 0");
+            session.Execute($"pick {session.WaitForLine("Activity type")} 0");
             session.WaitFor("map: Bar Norte, Kiosk Plaza");
             session.Execute($"tap {session.LineOf("Bar Norte, Calle Norte 5") - 3}");
-            session.WaitFor("Address: Calle Norte 5_");
             session.Execute($"tap {session.LineOf("Kiosk Plaza, Plaza 1") - 3}");
-            var screen = session.WaitFor("Address: Plaza 1_");
+            var screen = session.WaitFor("[x] Switch");
             Assert.Single(screen.Split('\n'), line => line.Contains("[x] Switch"));
+            Assert.Equal(session.LineOf("[x] Switch"), session.LineOf("Kiosk Plaza, Plaza 1") - 3);
+
+            session.Execute($"pick {session.LineOf("Activity type")} 1");
+            session.Execute($"pick {session.WaitForLine("City")} 1");
+            session.Execute($"pick {session.WaitForLine("Account [0:Bar Norte]")} 0");
+            session.WaitFor("Address: Calle Norte 5_");
         }
 
         [Fact]

@@ -380,13 +380,13 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                         if (AccountsToShow.All(a => a.Name != AccountSelected.Name))
                         {
                             AccountSelected = null;
-                            // The skip flag is cleared only here, after a selection has been
-                            // dropped, and this line is reached only when the flag was already
-                            // false.
-                            SkipSelectedAccountUpdate = false;
                         }
                     }
                 }
+
+                // The skip serves the one change of city a route row makes; later changes list
+                // the city's outlets again.
+                SkipSelectedAccountUpdate = false;
             });
         }
 
