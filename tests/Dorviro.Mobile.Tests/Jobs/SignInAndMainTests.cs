@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Data.Entities.Models;
+using Dorviro.Mobile.Logic.Application.Sync.Sync;
 using Dorviro.Mobile.Storage.Core.Services;
 using Xunit;
 
@@ -86,6 +87,14 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Equal("#15AD85", Xamarin.Forms.Application.Current.Resources["PrimaryColor"]);
             Assert.Equal("files/background.png", Xamarin.Essentials.Preferences.Get("BackgroundImage", null));
             Assert.True(File.Exists(Path.Combine(session.DataFolder, "BackgroundImage")));
+
+            // The info popup's sync shows its progress on the sync page.
+            SyncPage syncPage = null;
+            Xamarin.Forms.Application.Current.PageAppearing += (sender, page) => syncPage = page as SyncPage ?? syncPage;
+            session.Execute($"tap {session.LineOf("[Info.png]")}");
+            session.Execute($"tap {session.WaitForLine("[Synchronise]")}");
+            session.WaitFor("Activity type");
+            Assert.Equal(1, syncPage.Descendants().OfType<Xamarin.Forms.ProgressBar>().Single().Progress);
 
             // A changed row is sent again; a row edited in place keeps its lastUpdate, so it is no change.
             var settings = (JsonObject)session.Store.Rows("generalsettings", null)[0].DeepClone();
