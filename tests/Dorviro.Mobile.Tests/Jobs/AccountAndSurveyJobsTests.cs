@@ -25,20 +25,21 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[btnSave]")}");
             Assert.Contains("== AccountPage", session.Screen.Render());
 
-            session.Execute($"type {session.LineOf("txtAccountCode")} A900");
-            session.Execute($"type {session.LineOf("txtAccountName")} Kiosk Nuevo");
-            session.Execute($"type {session.LineOf("lblAccountAddress")} Calle Sol 3");
-            session.Execute($"pick {session.LineOf("txtMunicipalities")} 0");
+            session.Execute($"type {session.LineOf("Account code")} A900");
+            session.Execute($"type {session.LineOf("Account:")} Kiosk Nuevo");
+            session.Execute($"type {session.LineOf("Address")} Calle Sol 3");
+            session.Execute($"pick {session.LineOf("City")} 0");
             Assert.Equal(new[] { "Write a region" }, s_requiredMessages.Where(session.Screen.Render().Contains));
             session.Execute($"pick {session.LineOf("txtRegions")} 0");
             session.Execute($"pick {session.LineOf("txtClassifications")} 0");
             session.Execute($"tap {session.LineOf("[btnSave]")}");
 
             session.WaitFor("== MainPage");
+            session.Pick("Activity type", "Visit");
             var posted = session.Store.Rows("account", null).Single(a => (string)a["code"] == "A900");
             Assert.Equal(("Kiosk Nuevo", 1, 1, 1), ((string)posted["name"], (int)posted["municipalityId"], (int)posted["regionId"], (int?)posted["classificationId"]));
-            session.Execute($"pick {session.LineOf("txtMunicipalities")} 0");
-            session.WaitFor("txtAccountName [0:Kiosk Nuevo 1:Kiosk Plaza]");
+            session.Pick("City", "Centro");
+            session.WaitFor("Account [0:Kiosk Nuevo 1:Kiosk Plaza]");
         }
 
         [Fact]
@@ -47,18 +48,18 @@ namespace Dorviro.Mobile.Tests.Jobs
             using var session = await SignedIn();
             session.Execute($"tap {session.LineOf("[add.png]")}");
             session.WaitFor("== AccountPage");
-            session.Execute($"type {session.LineOf("txtAccountCode")} A001");
-            session.Execute($"type {session.LineOf("txtAccountName")} Kiosk Nuevo");
-            session.Execute($"type {session.LineOf("lblAccountAddress")} Calle Sol 3");
-            session.Execute($"pick {session.LineOf("txtMunicipalities")} 0");
+            session.Execute($"type {session.LineOf("Account code")} A001");
+            session.Execute($"type {session.LineOf("Account:")} Kiosk Nuevo");
+            session.Execute($"type {session.LineOf("Address")} Calle Sol 3");
+            session.Execute($"pick {session.LineOf("City")} 0");
             session.Execute($"pick {session.LineOf("txtRegions")} 0");
 
             session.Execute($"tap {session.LineOf("[btnSave]")}");
             session.WaitFor("The account code already exists");
             session.Execute("ok");
             session.WaitFor("== AccountPage");
-            session.Execute($"type {session.LineOf("txtAccountCode")} A900");
-            session.Execute($"type {session.LineOf("txtAccountName")} Kiosk Plaza");
+            session.Execute($"type {session.LineOf("Account code")} A900");
+            session.Execute($"type {session.LineOf("Account:")} Kiosk Plaza");
             session.Execute($"tap {session.LineOf("[btnSave]")}");
             session.WaitFor("The account code already exists");
 
@@ -73,8 +74,8 @@ namespace Dorviro.Mobile.Tests.Jobs
             await StoreVisit(start, new Survey { Id = -1, ProductQuantity = 1, CurrentProductId = 1 }, new Survey { Id = -2, ProductQuantity = 2, CurrentProductId = 1 });
 
             session.Execute($"tap {session.LineOf("[Info.png]")}");
-            session.WaitFor("[btnSurveyData]");
-            session.Execute($"tap {session.LineOf("[btnSurveyData]")}");
+            session.WaitFor("[Survey data]");
+            session.Execute($"tap {session.LineOf("[Survey data]")}");
             session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:HH:mm tt} | 2 - 3 - 0");
             session.Execute($"tap {session.LineOf("[lblSend]")}");
 
@@ -97,8 +98,8 @@ namespace Dorviro.Mobile.Tests.Jobs
                 new Survey { Id = -4, CurrentProductId = 2, RealDateTimeActivity = today.AddDays(-1) });
 
             session.Execute($"tap {session.LineOf("[Info.png]")}");
-            session.WaitFor("[btnSurveyDashboard]");
-            session.Execute($"tap {session.LineOf("[btnSurveyDashboard]")}");
+            session.WaitFor("[Dashboard]");
+            session.Execute($"tap {session.LineOf("[Dashboard]")}");
             var screen = session.WaitFor("== SurveyDashboardPage");
 
             Assert.Contains($"{today:d-MMM-yyyy}\n", screen);

@@ -84,7 +84,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[Pack in 3D]")}");
             session.WaitFor("== WebPlayerPage");
             Assert.Equal("https://ar.example.com/pack", ((UrlWebViewSource)session.CurrentPage.Descendants().OfType<WebView>().Single().Source).Url);
-            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.Execute($"tap {session.LineOf("[Back]")}");
             session.WaitFor("== MultimediaPage");
 
             var game = session.LineOf("Pack Puzzle") - 1;
@@ -134,15 +134,12 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"type {session.LineOf("Username")} ana");
             session.Execute($"type {session.LineOf("Password")} secret");
             session.Execute($"tap {session.LineOf("[Login]")}");
-            session.WaitFor("Centro");
-            session.Execute($"pick {session.LineOf("Centro")} 0");
-            session.WaitFor("Kiosk Plaza");
-            session.Execute($"pick {session.LineOf("Kiosk Plaza")} 0");
-            var activityTypes = session.WaitFor("Promotion").Split('\n').First(l => l.Contains("Promotion"));
-            session.Execute($"pick {session.LineOf("Promotion")} {Regex.Match(activityTypes, @"(\d+):Promotion").Groups[1].Value}");
-            session.Execute($"tap {session.LineOf("[btnStartActivity]")}");
+            session.Pick("Activity type", "Promotion");
+            session.Pick("City", "Centro");
+            session.Pick("Account", "Kiosk Plaza");
+            session.Execute($"tap {session.LineOf("[Start activity]")}");
             session.WaitFor("== Popup");
-            session.Execute($"tap {session.LineOf("[btnBack]")}");
+            session.Execute($"tap {session.LineOf("[Back]")}");
             session.WaitFor("[btnAbortInteraction]");
             return session;
         }
