@@ -232,7 +232,7 @@ namespace Dorviro.Host
                 {
                     foreach (var child in multiPage.Children)
                     {
-                        Add($"tab {child.Title}" + (child == multiPage.CurrentPage ? " *" : string.Empty),
+                        Add($"tab {(string.IsNullOrEmpty(child.Title) ? (child.IconImageSource as FileImageSource)?.File : child.Title)}" + (child == multiPage.CurrentPage ? " *" : string.Empty),
                             tap: () => multiPage.CurrentPage = child);
                     }
                 }
@@ -345,7 +345,7 @@ namespace Dorviro.Host
 
             switch (element)
             {
-                case Label label:
+                case Label label when !(taps?.Count > 0):
                     if (!inTappable && !string.IsNullOrWhiteSpace(TextOf(label)))
                     {
                         Add(TextOf(label));
