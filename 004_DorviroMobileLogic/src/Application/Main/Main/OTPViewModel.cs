@@ -571,7 +571,8 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             var otp = Value1 + Value2 + Value3 + Value4;
             var otp1 = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0);
             var otp2 = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0);
-            var otpacitvity = otp2.FirstOrDefault(c => c.ContactNo == currentPhoneNo && c.OTPStatus == 0);
+            // The code last sent to the number: one sent before a cancel stays pending.
+            var otpacitvity = otp2.LastOrDefault(c => c.ContactNo == currentPhoneNo && c.OTPStatus == 0);
             int timeDiffinsec = otpacitvity != null ? (int)(DateTime.Now - otpacitvity.OTPGenerateTime).TotalSeconds : 0;
             if (otpacitvity != null && int.Parse(otp) == otpacitvity.OTPCode && timeDiffinsec <= otpConfiguration.OtpValidityTime)
             {
