@@ -11,9 +11,9 @@ using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Core.ViewModels;
 using Dorviro.Mobile.Data.Entities.Models;
-using Dorviro.Mobile.Logic.Application.Shared.Models;
 using Dorviro.Mobile.Logic.Services;
 using Dorviro.Mobile.Storage.Core.Services;
+using Syncfusion.SfRotator.XForms;
 
 namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.ImageGallery
 {
@@ -25,7 +25,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.I
     {
         private readonly IFileSystem _fileSystem;
         private ITranslationService _t;
-        private ObservableCollection<ImageEntry> _imagesFiles;
+        private ObservableCollection<SfRotatorItem> _imagesFiles;
         private bool _isLegacyControlsVisible = true;
 
         public ProductImageGalleryViewModel(InterviewProductViewModel interviewProduct, IFileSystem fileSystem, ThemeService themeService, IDialogService dialogServcice, IDatabaseService databaseService, InterviewService interviewService)
@@ -53,7 +53,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.I
         protected InterviewProductViewModel InterviewProduct { get; set; }
 
         public ITranslationService T { get => _t; protected set { _t = value; OnPropertyChanged(nameof(T)); } }
-        public ObservableCollection<ImageEntry> ImagesFiles { get => _imagesFiles; set { _imagesFiles = value; OnPropertyChanged(nameof(ImagesFiles)); } }
+        public ObservableCollection<SfRotatorItem> ImagesFiles { get => _imagesFiles; set { _imagesFiles = value; OnPropertyChanged(nameof(ImagesFiles)); } }
         public bool IsLegacyControlsVisible { get => _isLegacyControlsVisible; set { _isLegacyControlsVisible = value; OnPropertyChanged(nameof(IsLegacyControlsVisible)); } }
 
         public ICommand BackCommand => InterviewProduct?.BackCommand;
@@ -62,15 +62,16 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.I
 
         /// <summary>
         /// Reloads on every visit. The gallery content's Url is a folder; its files are shown in
-        /// name order. With no sub-brand or no gallery content the list is emptied.
+        /// name order, one rotator item each (the page binds their Image). With no sub-brand or no
+        /// gallery content the list is emptied.
         /// </summary>
         public async Task OnNavigatedAsync(object parameter)
         {
             var contentId = Interview.DisplayedSubBrand?.ContentImageGalleryId;
             var content = contentId == null ? null : (await Database.GetRepository<Content>().GetAllAsync(10000, 0, o => o.Id == contentId.Value)).FirstOrDefault();
             ImagesFiles = content == null
-                ? new ObservableCollection<ImageEntry>()
-                : new ObservableCollection<ImageEntry>(_fileSystem.GetFilesInDirectory(content.Url).OrderBy(f => f).Select(f => new ImageEntry(f)));
+                ? new ObservableCollection<SfRotatorItem>()
+                : new ObservableCollection<SfRotatorItem>(_fileSystem.GetFilesInDirectory(content.Url).OrderBy(f => f).Select(f => new SfRotatorItem { Image = f }));
         }
     }
 }
