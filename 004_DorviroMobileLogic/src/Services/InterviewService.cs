@@ -1216,19 +1216,19 @@ namespace Dorviro.Mobile.Logic.Services
                 }
 
                 var act = await otpdataRespository.GetAllAsync(10000, 0, null);
-                // Unlike UploadOTPData, this sends all pending records whatever their date and
-                // matches the reply by Id.
+                // Unlike UploadOTPData, this sends all pending records whatever their date. The
+                // reply is read as UploadOTPData reads it, by refId.
                 var otpdata = act.Where(o => o.IsUploaded == false);
                 var otpDataCollection = new OTPDataCollection();
                 otpDataCollection.OtpDataDetail = otpdata.ToList();
                 if (otpdata != null)
                 {
-                    var result = await httpService.PostAsync<OTPDataCollection, ICollection<OTP>>("/api/v1/otpdata", otpDataCollection);
+                    var result = await httpService.PostAsync<OTPDataCollection, OTPDataSyncResult.Root>("/api/v1/otpdata", otpDataCollection);
                     if (result != null)
                     {
-                        foreach (var otpupload in result)
+                        foreach (var otpupload in result.result)
                         {
-                            var otp = otpdata.FirstOrDefault(x => x.Id == otpupload.Id);
+                            var otp = otpdata.FirstOrDefault(x => x.Id == otpupload.refId);
                             await otpdataRespository.RemoveAsync(otp);
                             otp.IsUploaded = true;
                             await otpdataRespository.SaveAsync(otp);
