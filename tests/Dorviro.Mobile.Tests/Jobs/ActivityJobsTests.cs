@@ -84,7 +84,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
             session.WaitFor("[btnResend]");
             session.Execute($"tap {session.LineOf("[btnResend]")}");
-            var resent = Code(session, 2);
+            Code(session, 2);
             session.Execute($"tap {session.LineOf("[btnCancel]")}");
             SendCode(session, 3);
             Assert.Equal(2, Database(session).Table<OTP>().Count(o => o.OTPStatus == 0));
@@ -95,11 +95,11 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("CheckBox")}");
             session.Execute($"tap {session.LineOf("[btnAccept]")}");
             session.WaitFor("Gender*");
-            Assert.True(Interview(session).CurrentSurvey.ConsentLetter);
+            Assert.True(Interview.CurrentSurvey.ConsentLetter);
             session.Execute($"tap {session.LineOf("[Consent letter]")}");
             session.Execute($"tap {session.LineOf("[btnReject]")}");
             session.WaitFor("lblConsumerPhoneNumber");
-            Assert.False(Interview(session).CurrentSurvey.ConsentLetter);
+            Assert.False(Interview.CurrentSurvey.ConsentLetter);
         }
 
         [Fact]
@@ -138,7 +138,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
             Assert.Contains("Solvatia Red 20", session.WaitFor("€ 5.20"));
             var interview = (InterviewBaseViewModel)session.CurrentPage.BindingContext;
-            Assert.Contains(":SfTabItem 4:", session.Screen.Render().Replace("Syncfusion.XForms.TabView.", ""));
+            Assert.Contains("4:Syncfusion.XForms.TabView.SfTabItem", session.Screen.Render());
             Assert.Equal("files/tobaccomix.png", interview.ProductTobaccoMixVM.ImageFilePath);
             Assert.Equal("files/brandstory.png", interview.ProductBrandStoryVM.ImageFilePath);
             Assert.Equal(new[] { "picture1.png", "picture2.png" }, interview.ProductImageGalleryVM.ImagesFiles.Select(i => Path.GetFileName(i.Image)));
@@ -266,7 +266,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             Next(session);
             session.WaitFor("€ 5.20");
             Next(session);
-            session.WaitFor("lblProductPucharsed");
+            session.WaitFor("[0:Solvatia Red 20*]");
         }
 
         /// <summary>
@@ -335,10 +335,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             return session.Screen.Render().Split('\n')[session.LineOf(label) + offset];
         }
 
-        static Logic.Services.InterviewService Interview(AppSession session)
-        {
-            return Mobile.Core.DependencyResolver.Current.Get<Logic.Services.InterviewService>();
-        }
+        static Logic.Services.InterviewService Interview => Mobile.Core.DependencyResolver.Current.Get<Logic.Services.InterviewService>();
 
         static SQLite.SQLiteConnection Database(AppSession session)
         {
