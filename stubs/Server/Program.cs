@@ -132,10 +132,11 @@ namespace Dorviro.Server
             });
             api.MapGet("otpdata", () => List(store.Rows("otp", null)));
 
-            // No SMS is sent: the message is recorded under "sentotp".
+            // No SMS is sent: the message is recorded under "sentotp" and written on the console.
             api.MapPost("otp-config/sendotp", (JsonObject body) =>
             {
                 store.Save("sentotp", body);
+                Console.WriteLine($"SMS to {body["phoneNo"]}: {body["message"]}");
                 return new { sent = true };
             });
             api.MapGet("otp-config/sendotp", () => List(store.Rows("sentotp", null)));
