@@ -5,7 +5,6 @@ using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Application;
 using Dorviro.Mobile.Core.Services;
 using Dorviro.Mobile.Core.Services.Common;
-using Dorviro.Mobile.Infrastructure.Application;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Logic.Application.Login;
 using Dorviro.Mobile.Logic.Application.Login.Login;
@@ -83,9 +82,9 @@ namespace Dorviro.Mobile.Logic
 
             if (failure != null)
             {
-                var module = (BaseModule)MainPage;
+                LoginModule module = null;
 
-                for (var i = 0; i < 100 && !(module.CurrentPage is LoginPage); i++)
+                for (var i = 0; i < 100 && !((module = MainPage as LoginModule)?.CurrentPage is LoginPage); i++)
                 {
                     await Task.Delay(50);
                 }

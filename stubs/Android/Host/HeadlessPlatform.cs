@@ -40,11 +40,23 @@ namespace Dorviro.Host
         }
 
         /// <summary>
-        /// Creates the activity as Android would when the app is launched.
+        /// Creates the activity on a new main thread, as Android does when the app is launched; an app started before
+        /// ends, with the work it had posted.
         /// </summary>
         public static void Start(Activity activity)
         {
-            activity.PerformCreate(null);
+            Stop();
+            PlatformServices.Looper = new MainLooper();
+            PlatformServices.Looper.Send(() => activity.PerformCreate(null));
+        }
+
+        /// <summary>
+        /// Ends the running app's main thread.
+        /// </summary>
+        public static void Stop()
+        {
+            PlatformServices.Looper?.Quit();
+            PlatformServices.Looper = null;
         }
 
         public static void AnswerAlert(bool accept)
@@ -81,6 +93,12 @@ namespace Dorviro.Host
 
         internal static void Init()
         {
+            // Forms started off the running app's main thread is a new start without the host.
+            if (PlatformServices.Looper?.IsCurrent == false)
+            {
+                Stop();
+            }
+
             if (s_initialized)
             {
                 return;

@@ -1,7 +1,7 @@
 // Host part of this stand-in device (no vendor type): the Xamarin.Forms platform services Forms.Init installs.
-// Work posted to the main thread during a user's command runs after it, other posted work at once; timers and
-// the animation ticker run on System.Threading timers, downloads go through HttpClient and the Forms download
-// cache lives in a folder.
+// While an app runs (HeadlessPlatform.Start), work for the main thread, timer callbacks and animation ticks run on
+// its main looper; without one, work posted during a user's command runs after it and other posted work at once.
+// Downloads go through HttpClient and the Forms download cache lives in a folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +26,12 @@ namespace Dorviro.Host
         [ThreadStatic]
         private static Queue<Action> t_posted;
 
-        public bool IsInvokeRequired => false;
+        /// <summary>
+        /// The main thread of the running app; null when Forms runs without one (tests of single parts).
+        /// </summary>
+        internal static MainLooper Looper;
+
+        public bool IsInvokeRequired => Looper != null && !Looper.IsCurrent;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
@@ -38,7 +43,12 @@ namespace Dorviro.Host
         /// </summary>
         public void BeginInvokeOnMainThread(Action action)
         {
-            if (t_posted != null)
+            var looper = Looper;
+            if (looper != null)
+            {
+                looper.Post(action);
+            }
+            else if (t_posted != null)
             {
                 t_posted.Enqueue(action);
             }
@@ -53,6 +63,14 @@ namespace Dorviro.Host
         /// </summary>
         internal static void RunTurn(Action command)
         {
+            var looper = Looper;
+            if (looper != null)
+            {
+                looper.Send(command);
+                looper.Send(() => { });
+                return;
+            }
+
             t_posted = new Queue<Action>();
             try
             {
@@ -149,7 +167,7 @@ namespace Dorviro.Host
             Timer timer = null;
             timer = new Timer(state =>
             {
-                if (callback())
+                if (OnMainThread(callback))
                 {
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 }
@@ -170,6 +188,29 @@ namespace Dorviro.Host
             }
 
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>
+        /// Runs the callback on the main looper when the app runs; false once the app has ended.
+        /// </summary>
+        private static bool OnMainThread(Func<bool> callback)
+        {
+            var looper = Looper;
+            if (looper == null)
+            {
+                return callback();
+            }
+
+            var result = false;
+            try
+            {
+                looper.Send(() => result = callback());
+            }
+            catch (InvalidOperationException) when (looper != Looper)
+            {
+            }
+
+            return result;
         }
 
         public void QuitApplication()
@@ -211,7 +252,11 @@ namespace Dorviro.Host
 
             private void Tick(object state)
             {
-                SendSignals(-1);
+                OnMainThread(() =>
+                {
+                    SendSignals(-1);
+                    return true;
+                });
 
                 lock (this)
                 {

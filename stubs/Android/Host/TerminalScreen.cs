@@ -78,7 +78,17 @@ namespace Dorviro.Host
             }
         }
 
+        /// <summary>
+        /// Reads the screen on the app's main thread, so the app does not change it meanwhile.
+        /// </summary>
         public string Render()
+        {
+            string screen = null;
+            PlatformServices.RunTurn(() => screen = RenderScreen());
+            return screen;
+        }
+
+        private string RenderScreen()
         {
             _lines = new List<Line>();
             var header = RenderLines();
@@ -239,7 +249,7 @@ namespace Dorviro.Host
                 {
                     foreach (var child in multiPage.Children)
                     {
-                        Add($"tab {child.Title}" + (child == multiPage.CurrentPage ? " *" : string.Empty),
+                        Add($"tab {(string.IsNullOrEmpty(child.Title) ? (child.IconImageSource as FileImageSource)?.File : child.Title)}" + (child == multiPage.CurrentPage ? " *" : string.Empty),
                             tap: () => multiPage.CurrentPage = child);
                     }
                 }
@@ -352,7 +362,7 @@ namespace Dorviro.Host
 
             switch (element)
             {
-                case Label label:
+                case Label label when !(taps?.Count > 0):
                     if (!inTappable && !string.IsNullOrWhiteSpace(TextOf(label)))
                     {
                         Add(TextOf(label));

@@ -23,7 +23,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task QuestionnaireAnswersAreCheckedAndSaved()
         {
             using var session = await StartPromotion();
-            session.Execute("tap 2");
+            session.Execute($"tap {session.WaitForLine("tab tasklistmultiple.png")}");
             session.WaitFor("Smoker?");
 
             session.Execute($"pick {session.LineOf("Smoker?")} 0");
@@ -53,7 +53,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task StockCountSavesTheOutOfStockProducts()
         {
             using var session = await StartPromotion();
-            session.Execute("tap 4");
+            session.Execute($"tap {session.WaitForLine("tab tasklistpen.png")}");
             session.WaitFor("[Solvatia Blue 20]");
 
             session.Execute($"tap {session.LineOf("[Solvatia Red 10]")}");
@@ -72,7 +72,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             using var session = await StartPromotion();
             var apps = new InstalledApps();
             Bootstrap.RegisterSingleton<IPackageManager>(resolver => apps);
-            session.Execute("tap 3");
+            session.Execute($"tap {session.WaitForLine("tab videogamesmartphoneportrait.png")}");
             session.WaitFor("[Brand film]");
 
             session.Execute($"tap {session.LineOf("[Brand film]")}");
@@ -99,14 +99,14 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task InformationTabShowsTheActivityAndClosesIt()
         {
             using var session = await StartPromotion();
-            session.Execute("tap 2");
+            session.Execute($"tap {session.WaitForLine("tab tasklistmultiple.png")}");
             session.WaitFor("Smoker?");
             session.Execute($"type {session.LineOf("Name:")} Ana");
             session.Execute($"tap {session.LineOf("[btnSave]")}");
             session.WaitFor("Questionarie saved");
             session.Execute("ok");
 
-            session.Execute("tap 5");
+            session.Execute($"tap {session.WaitForLine("tab Info.png")}");
             var screen = session.WaitFor("Kiosk Plaza");
             Assert.Contains("Promotion", screen);
             Assert.Contains("Ana Lopez (ana)", screen);

@@ -151,11 +151,11 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
-        /// Waits for the picker line holding the text, then picks its choice of that name.
+        /// Waits for the picker line holding the text and the choice shown as "i:choice", then picks that choice.
         /// </summary>
         public void Pick(string text, string choice)
         {
-            var pattern = @"(?m)^\s*(\d+) .*" + Regex.Escape(text) + @" \[.*?(\d+):" + Regex.Escape(choice) + @"\*?[ \]]";
+            var pattern = @"(?m)^\s*(\d+) (?=.*" + Regex.Escape(text) + @").*?\b(\d+):" + Regex.Escape(choice) + @"\*?[ \]]";
             var stopAt = DateTime.Now.AddSeconds(20);
             Match match;
             while (!(match = Regex.Match(Screen.Render(), pattern)).Success && DateTime.Now < stopAt)
@@ -176,11 +176,11 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
-        /// Carries out a terminal command (tap N, type N text, pick N i, back, ok, cancel) on the screen as shown now.
+        /// Carries out a terminal command (tap N, type N text, pick N i, back, ok, cancel) on the lines last shown (by
+        /// LineOf, WaitFor...), so a number refers to the line that was found even when the app has changed the screen since.
         /// </summary>
         public void Execute(string commandLine)
         {
-            Screen.Render();
             Screen.Execute(commandLine);
         }
 
@@ -206,6 +206,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
         public void Dispose()
         {
+            HeadlessPlatform.Stop();
             _server.DisposeAsync().AsTask().Wait();
             Environment.SetEnvironmentVariable("DORVIRO_DATA_DIR", null);
             Environment.SetEnvironmentVariable("DORVIRO_NETWORK", null);
