@@ -50,11 +50,15 @@ namespace Dorviro.Mobile.Tests.Droid
         public DroidTests()
         {
             Environment.SetEnvironmentVariable("DORVIRO_DATA_DIR", _folder);
+            // Offline, the start needs no backend: it shows the login page at once.
+            Environment.SetEnvironmentVariable("DORVIRO_NETWORK", "None");
         }
 
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("DORVIRO_DATA_DIR", null);
+            Environment.SetEnvironmentVariable("DORVIRO_NETWORK", null);
+            HeadlessPlatform.Stop();
             Directory.Delete(_folder, true);
         }
 
