@@ -6,5 +6,12 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
+        /// <summary>
+        /// A popup that does not handle the back button itself is closed by the device, not popped as a modal page.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
     }
 }
