@@ -33,6 +33,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"type {session.LineOf("What did you like?")} The taste");
             session.Execute($"pick {session.LineOf("slider:")} 4");
             session.Execute($"tap {session.LineOf("Kiosk") + 1}");
+            session.Execute($"tap {session.LineOf("Bar") + 1}");
             session.CurrentPage.Descendants().OfType<SignaturePadView>().Single().AddStroke(new[] { new Point(1, 1), new Point(20, 5) });
 
             session.Execute($"tap {session.LineOf("[btnSave]")}");
@@ -44,8 +45,9 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[btnSave]")}");
             session.WaitFor("Questionarie saved");
             var answers = (await Answers()).ToDictionary(a => a.QuestionId.Value, a => a.AnswerValue);
-            Assert.Equal(new[] { "Yes", "Ana", "ana@example.com", "Yes", "The taste", "4", "Kiosk" },
-                new[] { 1, 2, 3, 5, 6, 8, 11 }.Select(id => answers[id]));
+            Assert.Equal(new[] { "Yes", "Ana", "ana@example.com", "Yes", "The taste", "4" },
+                new[] { 1, 2, 3, 5, 6, 8 }.Select(id => answers[id]));
+            Assert.Equal(new[] { "Bar", "Kiosk" }, answers[11].Split(',').OrderBy(a => a));
             Assert.NotEmpty(answers[12]);
         }
 

@@ -54,11 +54,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
 
         }
         /// <summary>
-        /// IsMultipleAnswers is still false here, so these rows always get single-choice handlers.
+        /// IsMultipleAnswers is set before the rows are built, so each switch gets the handler of
+        /// its mode.
         /// </summary>
-        public MultipleChiceControl(IEnumerable<string> options)
+        public MultipleChiceControl(IEnumerable<string> options, bool isMultipleAnswers)
         {
             InitializeComponent();
+            IsMultipleAnswers = isMultipleAnswers;
             BuildOptions(options);
         }
 

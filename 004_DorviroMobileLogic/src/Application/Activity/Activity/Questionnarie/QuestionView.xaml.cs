@@ -439,7 +439,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                     case "Multiple answers":
 
                         // Options are trimmed before display. A null ListDropDown throws here.
-                        var checks = new MultipleChiceControl(question.ListDropDown.Select(o => o.Trim()));
+                        var checks = new MultipleChiceControl(question.ListDropDown.Select(o => o.Trim()), true);
 
                         checks.SetBinding(MultipleChiceControl.SelectedProperty, "AnswerValue", BindingMode.TwoWay);
 
