@@ -162,6 +162,8 @@ namespace Dorviro.Mobile.Tests.Jobs
 
             var survey = session.Store.Rows("survey", null).Single();
             Assert.Equal(("Cap", "Lighter", 2), ((string)survey["incentive1Name"], (string)survey["incentive2Name"], (int)survey["incentiveQuantity"]));
+            var answers = survey["questionsAnswers"].AsArray().ToDictionary(a => (int)a["pageQuestionId"], a => (string)a["answerValue"]);
+            Assert.Equal(("Ana", "171234567"), (answers[5], answers[7]));
             session.WaitFor("lblConsumerPhoneNumber");
             session.Execute($"tap {session.LineOf("[btnCloseActivity]")}");
             session.WaitFor("[btnSave]");

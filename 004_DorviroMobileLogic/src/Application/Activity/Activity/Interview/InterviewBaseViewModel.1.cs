@@ -530,18 +530,26 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
         }
 
         /// <summary>
-        /// Stores the incentives and the alternative brand, then closes (saves and uploads) the
-        /// survey.
+        /// Stores the incentives, the alternative brand and the answered page questions, then
+        /// closes (saves and uploads) the survey.
         /// </summary>
         public override async Task OnFinishAsync()
         {
             _interviewService.LogSurveyAction($"Page{CurrentPageId}");
             await EvaluateIncentives();
 
-            if (_interviewService.CurrentSurvey != null)
+            var survey = _interviewService.CurrentSurvey;
+            if (survey != null)
             {
-                _interviewService.CurrentSurvey.AlternativeBrandId = AlternativeBrandSelected?.Id;
-                _interviewService.CurrentSurvey.AlternativeBrandName = AlternativeBrandSelected?.Name;
+                survey.AlternativeBrandId = AlternativeBrandSelected?.Id;
+                survey.AlternativeBrandName = AlternativeBrandSelected?.Name;
+
+                // Answer ids are temporary, negative and below every stored or listed answer's, as
+                // the questionnaire makes them.
+                var answers = survey.QuestionsAnswers ?? new List<QuestionAnswer>();
+                var answerId = (await _databaseService.GetRepository<QuestionAnswer>().GetAllAsync(10000, 0)).Concat(answers).Select(a => a.Id).DefaultIfEmpty(0).Min();
+                survey.QuestionsAnswers = answers.Concat(DQQuestions.Values.SelectMany(q => q).Where(dq => !string.IsNullOrEmpty(dq.AnswerValue))
+                    .Select(dq => new QuestionAnswer { Id = --answerId, PageQuestionId = dq.CurrentPageQuestion.Id, AnswerValue = dq.AnswerValue, SurveyId = survey.Id })).ToList();
             }
 
             await _interviewService.CloseSurvey();
