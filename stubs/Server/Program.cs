@@ -1,5 +1,5 @@
-// Stand-in for the app's REST backend (which can't be had): the routes of /work/server-contract.md,
-// answered from a Store loaded from the data file named at start. Binds 127.0.0.1 only.
+// Stand-in for the app's REST backend: the routes the app calls (mapped below), answered from a Store
+// loaded from the data file named at start. Binds 127.0.0.1 only.
 // Run: dotnet run --project stubs/Server -- --port 5080 --data stubs/Server/example-data.json
 using System;
 using System.Collections.Generic;
