@@ -14,7 +14,7 @@ using Xunit;
 namespace Dorviro.Mobile.Tests.Jobs
 {
     /// <summary>
-    /// Issue 10: an activity from the main screen to the upload, on the example data's Tasting activity type.
+    /// An activity from the main screen to the upload, on the example data's Tasting activity type.
     /// </summary>
     public class ActivityJobsTests
     {

@@ -28,8 +28,8 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Information
         private string _appVersion;
 
         /// <summary>
-        /// The services are only kept here; the OTP popup builds one with null services that is
-        /// never shown.
+        /// Keeps the interview and device services; the login, dialog and database services go unused.
+        /// The OTP popup builds one with null services that is never shown.
         /// </summary>
         public InformationViewModel(InterviewService interviewService, LoginService loginService, IDialogService dialogService, IDeviceService deviceService, IDatabaseService databaseService)
         {
