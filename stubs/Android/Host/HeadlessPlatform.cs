@@ -1,7 +1,7 @@
 // Host part of this stand-in device (no vendor type): the headless Xamarin.Forms platform. Forms.Init gives Forms
 // its platform services and registers the exported renderers; LoadApplication shows the application, creates the
 // registered renderer of each element that enters the visual tree, tells pages when they appear and disappear,
-// and keeps the alerts and action sheets the pages raise until the host answers them.
+// and keeps the alerts the pages raise until the host answers them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,7 @@ namespace Dorviro.Host
         private static bool s_initialized;
 
         /// <summary>
-        /// The oldest alert (AlertArguments) or action sheet (ActionSheetArguments) not yet answered, or null.
+        /// The oldest alert (AlertArguments) not yet answered, or null.
         /// </summary>
         public static object PendingAlert
         {
@@ -62,11 +62,6 @@ namespace Dorviro.Host
         public static void AnswerAlert(bool accept)
         {
             ((AlertArguments)TakeAlert()).SetResult(accept);
-        }
-
-        public static void AnswerActionSheet(string button)
-        {
-            ((ActionSheetArguments)TakeAlert()).SetResult(button);
         }
 
         /// <summary>
@@ -111,7 +106,6 @@ namespace Dorviro.Host
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
 
             MessagingCenter.Subscribe<Page, AlertArguments>(s_subscriber, "Xamarin.SendAlert", (page, args) => AddAlert(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_subscriber, "Xamarin.ShowActionSheet", (page, args) => AddAlert(args));
         }
 
         internal static void LoadApplication(Application application)

@@ -1,7 +1,7 @@
 // Host part of this stand-in device (no vendor type): the terminal screen. It prints what the device would show -
-// a pending alert or action sheet, else the top popup, else the current page - as numbered lines, and carries out
-// the user's commands on them: tap N, type N text, pick N i, back, ok, cancel, quit (an empty line shows the
-// screen again; it also shows again by itself when what the app shows has changed).
+// a pending alert, else the top popup, else the current page - as numbered lines, and carries out the user's
+// commands on them: tap N, type N text, pick N i, back, ok, cancel, quit (an empty line shows the screen again;
+// it also shows again by itself when what the app shows has changed).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -129,9 +129,6 @@ namespace Dorviro.Host
                 case "cancel" when HeadlessPlatform.PendingAlert is AlertArguments:
                     HeadlessPlatform.AnswerAlert(false);
                     break;
-                case "cancel" when HeadlessPlatform.PendingAlert is ActionSheetArguments actionSheet:
-                    HeadlessPlatform.AnswerActionSheet(actionSheet.Cancel);
-                    break;
                 case "tap" when words.Length == 2:
                     (LineAt(words[1]).Tap ?? throw new InvalidOperationException("Nothing to tap there"))();
                     break;
@@ -224,14 +221,6 @@ namespace Dorviro.Host
                     }
 
                     return "Alert: " + alert.Title;
-                case ActionSheetArguments actionSheet:
-                    foreach (var button in new[] { actionSheet.Destruction }.Concat(actionSheet.Buttons).Where(b => b != null))
-                    {
-                        Add($"[{button}]", tap: () => HeadlessPlatform.AnswerActionSheet(button));
-                    }
-
-                    Add("cancel: " + actionSheet.Cancel);
-                    return "Choose: " + actionSheet.Title;
             }
 
             var popups = _popups?.Invoke();
@@ -291,8 +280,7 @@ namespace Dorviro.Host
                     var index = i;
                     var cell = cells[i];
                     var view = (cell as ViewCell)?.View;
-                    Add("- " + (cell is TextCell textCell ? $"{textCell.Text} {textCell.Detail}" : TextOf(view)),
-                        tap: () => listView.NotifyRowTapped(index, cell));
+                    Add("- " + TextOf(view), tap: () => listView.NotifyRowTapped(index, cell));
                     if (view != null)
                     {
                         Walk(view, true);
@@ -306,10 +294,7 @@ namespace Dorviro.Host
                 {
                     if (!views.TryGetValue(item, out var view))
                     {
-                        var template = itemsView.ItemTemplate is DataTemplateSelector selector
-                            ? selector.SelectTemplate(item, itemsView)
-                            : itemsView.ItemTemplate;
-                        view = template?.CreateContent() as View;
+                        view = itemsView.ItemTemplate?.CreateContent() as View;
                         if (view != null)
                         {
                             view.BindingContext = item;
@@ -320,11 +305,7 @@ namespace Dorviro.Host
                     }
 
                     Action select = null;
-                    if (itemsView is SelectableItemsView selectable)
-                    {
-                        select = () => selectable.SelectedItem = item;
-                    }
-                    else if (itemsView is CarouselView carousel)
+                    if (itemsView is CarouselView carousel)
                     {
                         select = () => carousel.CurrentItem = item;
                     }

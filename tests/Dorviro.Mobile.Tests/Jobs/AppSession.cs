@@ -11,7 +11,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace Dorviro.Mobile.Tests.Jobs
 {
@@ -73,14 +72,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             // What an earlier session left open is gone with its device.
             while (HeadlessPlatform.PendingAlert != null)
             {
-                if (HeadlessPlatform.PendingAlert is AlertArguments)
-                {
-                    HeadlessPlatform.AnswerAlert(false);
-                }
-                else
-                {
-                    HeadlessPlatform.AnswerActionSheet(null);
-                }
+                HeadlessPlatform.AnswerAlert(false);
             }
 
             PopupNavigation.Instance.PopAllAsync().Wait();
