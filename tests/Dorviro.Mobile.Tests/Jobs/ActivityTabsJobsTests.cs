@@ -1,9 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
-using Dorviro.Mobile.Core.Services.Platform;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Infrastructure.CustomControls;
 using Dorviro.Mobile.Storage.Core.Services;
@@ -70,8 +70,6 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task MultimediaPlaysVideosOpensWebContentAndGames()
         {
             using var session = await StartPromotion();
-            var apps = new InstalledApps();
-            Bootstrap.RegisterSingleton<IPackageManager>(resolver => apps);
             session.Execute($"tap {session.WaitForLine("tab videogamesmartphoneportrait.png")}");
             session.WaitFor("[Brand film]");
 
@@ -90,9 +88,16 @@ namespace Dorviro.Mobile.Tests.Jobs
             var game = session.LineOf("Pack Puzzle") - 1;
             session.Execute($"tap {game}");
             Assert.Equal("https://play.example.com/store/apps/details?id=com.dorviro.puzzle", Launcher.LastOpenedUri.ToString());
-            apps.Installed = true;
-            session.Execute($"tap {game}");
-            Assert.Equal("dorviro-puzzle://start", apps.Opened);
+            Environment.SetEnvironmentVariable("DORVIRO_INSTALLED_APPS", "com.dorviro.puzzle=dorviro-puzzle");
+            try
+            {
+                session.Execute($"tap {game}");
+                Assert.Equal("com.dorviro.puzzle", Android.Content.Context.LastStartedActivity?.PackageName);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DORVIRO_INSTALLED_APPS", null);
+            }
         }
 
         [Fact]
@@ -147,26 +152,6 @@ namespace Dorviro.Mobile.Tests.Jobs
         private static Task<IList<QuestionAnswer>> Answers()
         {
             return DependencyResolver.Current.Get<IDatabaseService>().GetRepository<QuestionAnswer>().GetAllAsync(10000, 0);
-        }
-
-        /// <summary>
-        /// A device where the game's app may be installed; it records the app opened.
-        /// </summary>
-        private sealed class InstalledApps : IPackageManager
-        {
-            public bool Installed;
-            public string Opened;
-
-            public Task<bool> CheckAppInstalled(string uri)
-            {
-                return Task.FromResult(Installed);
-            }
-
-            public Task OpenApp(string uri)
-            {
-                Opened = uri;
-                return Task.CompletedTask;
-            }
         }
     }
 }
