@@ -39,9 +39,10 @@ namespace Dorviro.Mobile.Logic.Services
         public Action<bool> OnNewSurvey { get; set; }
 
         /// <summary>
-        /// Local id counters. Each is seeded once from the stored row count, negated, then
-        /// pre-decremented, so ids made on the device are negative and cannot be mistaken for
-        /// positive server ids. For example, 3 stored rows seed -3 and the first new id is -4.
+        /// Local id counters, seeded once and then pre-decremented, so ids made on the device are
+        /// negative and cannot be mistaken for positive server ids. The activity and stock counters
+        /// start at the lowest stored id (or 0), the survey counter at the stored row count,
+        /// negated: for example, 3 stored surveys seed -3 and the first new id is -4.
         /// </summary>
         private int _activityIdGenerator = 0;
         private int _surveyIdGenerator = 0;
@@ -104,11 +105,12 @@ namespace Dorviro.Mobile.Logic.Services
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         DefaultCurrentActivityTypeProduct = await GetDefaultCurrentActivityTypeProduct();
+                        DefaultCurrentActivityTypeSubBrand = null;
                         if (DefaultCurrentActivityTypeProduct != null)
                         {
                             // The sub-brand is looked up only when the activity type names a
-                            // product that exists locally. Otherwise the previous default
-                            // sub-brand is left as it was.
+                            // product that exists locally. Otherwise there is no default
+                            // sub-brand.
                             var subBrand = await _databaseService.GetRepository<SubBrand>().GetAllAsync(10000, 0, c => c.Id == DefaultCurrentActivityTypeProduct.SubBrandId);
                             if (subBrand != null && subBrand.Any())
                                 DefaultCurrentActivityTypeSubBrand = subBrand.FirstOrDefault();
@@ -622,7 +624,7 @@ namespace Dorviro.Mobile.Logic.Services
             if (_activityIdGenerator == 0)
             {
                 var list = await activityRepository.GetAllAsync(10000, 0, null);
-                _activityIdGenerator = list.Count() * -1;
+                _activityIdGenerator = list.Select(a => a.Id).Append(0).Min();
             }
 
             CurrentActivity = new Activity
@@ -657,11 +659,10 @@ namespace Dorviro.Mobile.Logic.Services
                     var productAnalysisRepository = _databaseService.GetRepository<Product>();
                     var stockAnalysis = await productAnalysisRepository.GetAllAsync(10000, 0, null);
 
-                    // The stock id counter is seeded from the product count, not from the stored
-                    // stock rows.
+                    // The stock id counter starts below every stored stock row's id.
                     if (_stocksIdGenerator == 0)
                     {
-                        _stocksIdGenerator = stockAnalysis.Count() * -1;
+                        _stocksIdGenerator = (await stockAnalysisRepository.GetAllAsync(10000, 0, null)).Select(o => o.Id).Append(0).Min();
                     }
 
                     var solvatiaStockAnalysis = stockAnalysis.Where(o => o.IsSOLVATIAProduct);
@@ -1121,7 +1122,7 @@ namespace Dorviro.Mobile.Logic.Services
                             }
                         }
 
-                        // Only out-of-stock rows are sent. In-stock rows stay stored.
+                        // Only out-of-stock rows are sent.
                         var stock = await stockRepository.GetAllAsync(10000, 0, o => o.ActivityId == activity.Id && o.OutOfStock);
                         activity.StockAnalysis = stock.ToList();
 
@@ -1182,12 +1183,9 @@ namespace Dorviro.Mobile.Logic.Services
                                 }
                             }
 
-                            if (activity.StockAnalysis != null && activity.StockAnalysis.Any())
+                            foreach (var analysis in await stockRepository.GetAllAsync(10000, 0, o => o.ActivityId == activity.Id))
                             {
-                                foreach (var analysis in activity.StockAnalysis)
-                                {
-                                    await stockRepository.RemoveAsync(analysis);
-                                }
+                                await stockRepository.RemoveAsync(analysis);
                             }
                         }
                         catch (Exception ex)

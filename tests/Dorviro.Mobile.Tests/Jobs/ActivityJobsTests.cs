@@ -145,6 +145,32 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
+        public void VisitAfterTastingShowsNoTastingProductTabs()
+        {
+            using var session = SignIn();
+            StartTasting(session);
+            session.WaitFor("lblConsumerPhoneNumber");
+            session.Execute($"tap {session.LineOf("[btnCloseActivity]")}");
+            session.Pick("phSelectAValue", "Weekly");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+
+            session.Pick("Activity type", "Visit");
+            session.Pick("City", "Centro");
+            session.Pick("Account", "Kiosk Plaza");
+            session.Execute($"tap {session.LineOf("[Start activity]")}");
+            session.WaitFor("lblConsumerPhoneNumber");
+            session.Execute($"tap {session.LineOf("[Back]")}");
+            session.Pick("[0:msgMan", "msgMan");
+            session.Pick("SfSegmentItem", "Syncfusion.XForms.Buttons.SfSegmentItem");
+            session.Pick("[0:msgYes", "msgYes");
+            session.Pick("phSelectSubBrand", "Rival");
+            session.Pick("phSelectCurrentProduct", "Rival King 20");
+            Next(session);
+
+            Assert.DoesNotContain("1:Syncfusion.XForms.TabView.SfTabItem", session.WaitFor("0:Syncfusion.XForms.TabView.SfTabItem"));
+        }
+
+        [Fact]
         public void ConclusionGivesTheRulesIncentivesAndClosingBeforeTheStartIsRefused()
         {
             using var session = SignIn();

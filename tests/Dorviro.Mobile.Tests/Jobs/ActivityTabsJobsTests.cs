@@ -52,20 +52,31 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
-        public async Task StockCountSavesTheOutOfStockProducts()
+        public async Task StockCountSavesAndUploadsEachActivitysOutOfStockProducts()
         {
             using var session = await StartPromotion();
-            session.Execute($"tap {session.WaitForLine("tab tasklistpen.png")}");
-            session.WaitFor("[Solvatia Blue 20]");
-
-            session.Execute($"tap {session.LineOf("[Solvatia Red 10]")}");
-            session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
-            session.WaitFor("Stock saved");
-
+            CountStock(session, "Solvatia Red 10");
             var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
             Assert.Equal(new[] { 1, 2, 4 }, rows.Select(r => r.ProductId).OrderBy(id => id));
             Assert.Equal(2, rows.Single(r => r.OutOfStock).ProductId);
-            Assert.Single(rows.Select(r => r.ActivityId).Distinct());
+            CloseActivity(session);
+
+            // The device then loses the network, so the next activities stay stored until the last one closes online.
+            Environment.SetEnvironmentVariable("DORVIRO_NETWORK", "None");
+            StartPromotionFromMainPage(session);
+            CountStock(session, "Solvatia Red 10");
+            CloseActivity(session);
+            session.StartApp("None");
+            await StartPromotion(session, offline: true);
+            CountStock(session, "Solvatia Red 10");
+            CloseActivity(session);
+            session.StartApp();
+            await StartPromotion(session);
+            CountStock(session, "Solvatia Blue 20");
+            CloseActivity(session);
+
+            Assert.Equal(new[] { 2, 2, 2, 4 }, session.Store.Rows("activity", null).Select(a => (int)a["stockAnalysis"].AsArray().Single()["productId"]).OrderBy(id => id));
+            Assert.Empty(await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync());
         }
 
         [Fact]
@@ -132,15 +143,28 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
-        /// Signs in as ana, starts a Promotion activity at Kiosk Plaza and closes the phone popup the interview opens.
+        /// Signs in as ana (past the notice of a device started offline), starts a Promotion activity at Kiosk Plaza and
+        /// closes the phone popup the interview opens; on a new session unless one is given.
         /// </summary>
-        private static async Task<AppSession> StartPromotion()
+        private static async Task<AppSession> StartPromotion(AppSession session = null, bool offline = false)
         {
-            var session = await AppSession.Start();
+            session ??= await AppSession.Start();
             session.WaitFor("== LoginPage");
             session.Execute($"type {session.LineOf("Username")} ana");
             session.Execute($"type {session.LineOf("Password")} secret");
             session.Execute($"tap {session.LineOf("[Login]")}");
+            if (offline)
+            {
+                session.WaitFor("== Alert");
+                session.Execute("ok");
+            }
+
+            StartPromotionFromMainPage(session);
+            return session;
+        }
+
+        private static void StartPromotionFromMainPage(AppSession session)
+        {
             session.Pick("Activity type", "Promotion");
             session.Pick("City", "Centro");
             session.Pick("Account", "Kiosk Plaza");
@@ -148,7 +172,32 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.WaitFor("== Popup");
             session.Execute($"tap {session.LineOf("[Back]")}");
             session.WaitFor("[btnAbortInteraction]");
-            return session;
+        }
+
+        /// <summary>
+        /// Marks the product out of stock on the stock tab and confirms the count.
+        /// </summary>
+        private static void CountStock(AppSession session, string product)
+        {
+            session.Execute($"tap {session.WaitForLine("tab tasklistpen.png")}");
+            session.WaitFor("[Solvatia Blue 20]");
+            session.Execute($"tap {session.LineOf($"[{product}]")}");
+            session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
+            session.WaitFor("Stock saved");
+            session.Execute("ok");
+        }
+
+        /// <summary>
+        /// Closes the activity from the information tab as a weekly visit, back to the main page.
+        /// </summary>
+        private static void CloseActivity(AppSession session)
+        {
+            session.Execute($"tap {session.WaitForLine("tab Info.png")}");
+            session.Execute($"tap {session.WaitForLine("[btnCloseActivity]")}");
+            session.WaitFor("Visit comment");
+            session.Execute($"pick {session.LineOf("[0:Daily 1:Weekly]")} 1");
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("== MainPage");
         }
 
         private static Task<IList<QuestionAnswer>> Answers()

@@ -63,9 +63,6 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Stock
             try
             {
                 var repository = this.Database.GetRepository<StockAnalysis>();
-                // Every stock row is removed, not just this activity's, so only the rows in Brands
-                // survive the save.
-                await repository.RemoveAllAsync();
                 // Saves the same StockAnalysis objects the toggles mutate, so the current
                 // OutOfStock flags are what get written.
                 await repository.SaveAsync(this.Brands.SelectMany(o => o.ProductsByBrand).Select(o => o.Stock));
