@@ -39,10 +39,9 @@ namespace Dorviro.Mobile.Logic.Services
         public Action<bool> OnNewSurvey { get; set; }
 
         /// <summary>
-        /// Local id counters, seeded once and then pre-decremented, so ids made on the device are
-        /// negative and cannot be mistaken for positive server ids. The activity and stock counters
-        /// start at the lowest stored id (or 0), the survey counter at the stored row count,
-        /// negated: for example, 3 stored surveys seed -3 and the first new id is -4.
+        /// Local id counters. Each is seeded once from the lowest stored id (or 0), then
+        /// pre-decremented, so ids made on the device are negative, cannot be mistaken for positive
+        /// server ids and are not handed out again while a row holds them.
         /// </summary>
         private int _activityIdGenerator = 0;
         private int _surveyIdGenerator = 0;
@@ -715,7 +714,7 @@ namespace Dorviro.Mobile.Logic.Services
             if (_surveyIdGenerator == 0)
             {
                 var list = await _databaseService.GetRepository<Survey>().GetAllAsync(10000, 0, null);
-                _surveyIdGenerator = list.Count() * -1;
+                _surveyIdGenerator = list.Select(a => a.Id).Append(0).Min();
             }
 
             string accountCode = Account == null ? "" : Account.Code;

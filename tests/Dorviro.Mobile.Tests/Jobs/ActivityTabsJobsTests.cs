@@ -77,6 +77,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
             Assert.Equal(new[] { 2, 2, 2, 4 }, session.Store.Rows("activity", null).Select(a => (int)a["stockAnalysis"].AsArray().Single()["productId"]).OrderBy(id => id));
             Assert.Empty(await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync());
+            Assert.Equal(4, session.Store.Rows("survey", null).Count + session.Store.Rows("activity", null).Sum(a => a["surveys"]?.AsArray().Count ?? 0));
         }
 
         [Fact]
