@@ -1121,9 +1121,10 @@ namespace Dorviro.Mobile.Logic.Services
                             }
                         }
 
-                        // Only out-of-stock rows are sent.
-                        var stock = await stockRepository.GetAllAsync(10000, 0, o => o.ActivityId == activity.Id && o.OutOfStock);
-                        activity.StockAnalysis = stock.ToList();
+                        // Only out-of-stock rows are sent; all of the activity's rows are removed
+                        // once the post succeeds.
+                        var stock = await stockRepository.GetAllAsync(10000, 0, o => o.ActivityId == activity.Id);
+                        activity.StockAnalysis = stock.Where(o => o.OutOfStock).ToList();
 
                         // An activity still carrying the end sentinel gets an end time of its
                         // latest survey plus 5 minutes, or now when it has no surveys.
@@ -1182,7 +1183,7 @@ namespace Dorviro.Mobile.Logic.Services
                                 }
                             }
 
-                            foreach (var analysis in await stockRepository.GetAllAsync(10000, 0, o => o.ActivityId == activity.Id))
+                            foreach (var analysis in stock)
                             {
                                 await stockRepository.RemoveAsync(analysis);
                             }
