@@ -142,9 +142,7 @@ namespace Dorviro.Mobile.Tests.Jobs
                 " { \"id\": 2, \"lastUpdate\": \"2026-01-01T00:00:00Z\", \"delete\": false, \"code\": \"R10\", \"name\": \"Red 10\" }]");
             var session = await AppSession.Start(data.ToJsonString());
             session.WaitFor("== LoginPage");
-            session.Execute($"type {session.LineOf("Username")} ana");
-            session.Execute($"type {session.LineOf("Password")} secret");
-            session.Execute($"tap {session.LineOf("[Login]")}");
+            session.Login("ana", "secret");
             session.WaitFor("== MainPage");
             return session;
         }

@@ -222,9 +222,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             var session = AppSession.Start(data ?? s_data).Result;
             session.WaitFor("== LoginPage");
-            session.Execute($"type {session.LineOf("Username")} ana");
-            session.Execute($"type {session.LineOf("Password")} secret");
-            session.Execute($"tap {session.LineOf("[Login]")}");
+            session.Login("ana", "secret");
             session.WaitFor("Activity type [");
             return session;
         }

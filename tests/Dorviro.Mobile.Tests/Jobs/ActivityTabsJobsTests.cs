@@ -151,9 +151,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             session ??= await AppSession.Start();
             session.WaitFor("== LoginPage");
-            session.Execute($"type {session.LineOf("Username")} ana");
-            session.Execute($"type {session.LineOf("Password")} secret");
-            session.Execute($"tap {session.LineOf("[Login]")}");
+            session.Login("ana", "secret");
             if (offline)
             {
                 session.WaitFor("== Alert");

@@ -168,6 +168,16 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
+        /// Types the username and password on the login page and taps Login.
+        /// </summary>
+        public void Login(string username, string password)
+        {
+            Execute($"type {WaitForLine("Username")} {username}");
+            Execute($"type {LineOf("Password")} {password}");
+            Execute($"tap {LineOf("[Login]")}");
+        }
+
+        /// <summary>
         /// Carries out a terminal command (tap N, type N text, pick N i, back, ok, cancel) on the lines last shown (by
         /// LineOf, WaitFor...), so a number refers to the line that was found even when the app has changed the screen since.
         /// </summary>

@@ -28,14 +28,14 @@ namespace Dorviro.Mobile.Tests.Jobs
             var screen = session.WaitFor("Password: _ ! Enter your password");
             Assert.Contains("Username: _ ! Enter your username", screen);
 
-            Login(session, "ana", "wrong");
+            session.Login("ana", "wrong");
             session.WaitFor("Wrong username or password");
 
-            Login(session, "luis", "secret");
+            session.Login("luis", "secret");
             session.WaitFor("This user is inactive");
             session.Execute("ok");
 
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             session.WaitFor("Activity type");
         }
 
@@ -44,16 +44,16 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = await AppSession.Start();
             session.WaitFor("== LoginPage");
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             session.WaitFor("Activity type");
 
             session.StartApp("None");
             session.WaitFor("== LoginPage");
-            Login(session, "ana", "wrong");
+            session.Login("ana", "wrong");
             session.WaitFor("You are offline. Cannot verify credentials");
             session.Execute("ok");
 
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             Assert.DoesNotContain("Cannot verify", session.WaitFor("== Alert"));
             session.Execute("ok");
             session.WaitFor("Activity type");
@@ -82,7 +82,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = await AppSession.Start();
             session.WaitFor("== LoginPage");
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             session.WaitFor("Activity type");
             Assert.Equal("#15AD85", Xamarin.Forms.Application.Current.Resources["PrimaryColor"]);
             Assert.Equal("files/background.png", Xamarin.Essentials.Preferences.Get("BackgroundImage", null));
@@ -108,7 +108,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
             session.StartApp();
             session.WaitFor("TOBACCO HARMS");
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             session.Pick("Activity type", "Visit");
             session.WaitFor("City [0:Centro 1:Norte Nuevo]");
             Assert.Equal("#AA3300", Xamarin.Forms.Application.Current.Resources["PrimaryColor"]);
@@ -120,7 +120,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             var today = DateTimeOffset.Now.Date.AddHours(12).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             using var session = await AppSession.Start(AppSession.ExampleData.Replace("2025-06-02T09:00:00Z", today));
             session.WaitFor("== LoginPage");
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
 
             session.Pick("Activity type", "Route visit");
             session.WaitFor("map: Bar Norte, Kiosk Plaza");
@@ -141,7 +141,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = await AppSession.Start();
             session.WaitFor("== LoginPage");
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             session.Execute($"tap {session.WaitForLine("[Info.png]")}");
             var popup = session.WaitFor("== Popup");
             Assert.Contains("Ana Lopez (ana)", popup);
@@ -149,7 +149,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[Log off]")}");
             session.WaitFor("== LoginPage");
 
-            Login(session, "ana", "secret");
+            session.Login("ana", "secret");
             await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<Survey>().SaveAsync(new Survey { Id = 1 });
             session.Execute($"tap {session.WaitForLine("[Info.png]")}");
             session.Execute($"tap {session.WaitForLine("[Log off]")}");
@@ -162,13 +162,6 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.WaitFor("Some data is not sent yet. Log off anyway?");
             session.Execute("ok");
             session.WaitFor("== LoginPage");
-        }
-
-        private static void Login(AppSession session, string username, string password)
-        {
-            session.Execute($"type {session.WaitForLine("Username")} {username}");
-            session.Execute($"type {session.LineOf("Password")} {password}");
-            session.Execute($"tap {session.LineOf("[Login]")}");
         }
     }
 }
