@@ -31,15 +31,15 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                 {
                     switch (e.PropertyName)
                     {
-                        case nameof(viewModel.QuestionTextConfigurableF10):
+                        case nameof(viewModel.QuestionTextConfigurableF11):
                             // A null or empty question leaves the label hidden and the hint off,
                             // as the XAML sets them.
-                            if (string.IsNullOrEmpty(viewModel.QuestionTextConfigurableF10)) break;
+                            if (string.IsNullOrEmpty(viewModel.QuestionTextConfigurableF11)) break;
 
                             // Questions longer than 20 characters show in the caption label, and
                             // shorter ones become the input hint. A 21-character question shows as
                             // a label, and a 20-character one as a placeholder.
-                            if(viewModel.QuestionTextConfigurableF10.Length > 20)
+                            if(viewModel.QuestionTextConfigurableF11.Length > 20)
                             {
                                 questionLbl.IsVisible = questionLbliOS.IsVisible = true;
                             }
@@ -48,27 +48,27 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                                 // Both the text and numeric entries get the hint, because the
                                 // phone flag decides which of them is visible.
                                 entry.ShowHint = true;
-                                entry.Placeholder = viewModel.QuestionTextConfigurableF10;
+                                entry.Placeholder = viewModel.QuestionTextConfigurableF11;
 
                                 entryNumeric.ShowHint = true;
-                                entryNumeric.Placeholder = viewModel.QuestionTextConfigurableF10;
+                                entryNumeric.Placeholder = viewModel.QuestionTextConfigurableF11;
 
                                 entryiOS.ShowHint = true;
-                                entryiOS.Placeholder = viewModel.QuestionTextConfigurableF10;
+                                entryiOS.Placeholder = viewModel.QuestionTextConfigurableF11;
 
                                 entryNumericiOS.ShowHint = true;
-                                entryNumericiOS.Placeholder = viewModel.QuestionTextConfigurableF10;
+                                entryNumericiOS.Placeholder = viewModel.QuestionTextConfigurableF11;
                             }
                             
                             break;
 
-                        case nameof(viewModel.IsMandatoryConfigurableF10):
+                        case nameof(viewModel.IsMandatoryConfigurableF11):
                             // A mandatory question marks the country-code picker with a trailing
                             // asterisk.
-                            if (viewModel.IsMandatoryConfigurableF10)
+                            if (viewModel.IsMandatoryConfigurableF11)
                             {
-                                entryCountryCode.Placeholder += "*";
-                                entryCountryCodeiOS.Placeholder += "*";
+                                entryCountryCode.Placeholder = entryCountryCode.Placeholder.TrimEnd('*') + "*";
+                                entryCountryCodeiOS.Placeholder = entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
                             }
                                 
                             break;

@@ -73,6 +73,18 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
+        public void InterviewShowsTheEleventhConfigurableFieldsOwnQuestion()
+        {
+            const string f6 = "{ \"id\": 4, \"lastUpdate\": \"2026-01-01T00:00:00Z\", \"delete\": false, \"pageConfigurationId\": 1, \"pageValueId\": 1, \"questionName\": \"ConfigurableF6FieldView\", \"questionOrder\": 4 },";
+            var data = s_data.Replace("\"selectedConfigurableField6\": true,", "\"selectedConfigurableField11\": true, \"configurableField11\": \"Second phone\", \"isConfigurableField11PhoneNumber\": true, \"mandatoryConfigurableField11\": true, \"selectedConfigurableField6\": true,")
+                .Replace(f6, f6 + f6.Replace("\"id\": 4", "\"id\": 99").Replace("F6FieldView\", \"questionOrder\": 4", "F11FieldView\", \"questionOrder\": 5"));
+            using var session = SignIn(data);
+            StartTasting(session);
+            ConfirmOtp(session);
+            Assert.Contains("Country code* [0:+880]", session.WaitFor("Second phone: _"));
+        }
+
+        [Fact]
         public void OtpIsSentRefusedWhenWrongResentAndConsentLetterAcceptedOrRejected()
         {
             using var session = SignIn();
