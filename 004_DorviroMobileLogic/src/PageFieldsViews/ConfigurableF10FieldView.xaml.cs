@@ -66,10 +66,10 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                         case nameof(viewModel.IsMandatoryConfigurableF10):
                             if (viewModel.IsMandatoryConfigurableF10)
                             {
-                                // Only the country-code picker gets the asterisk, and each
-                                // notification with true appends another one.
-                                entryCountryCode.Placeholder = entryCountryCode.Placeholder + "*";
-                                entryCountryCodeiOS.Placeholder = entryCountryCodeiOS.Placeholder + "*";
+                                // Only the country-code picker gets the asterisk, once however often
+                                // true is notified.
+                                entryCountryCode.Placeholder = entryCountryCode.Placeholder.TrimEnd('*') + "*";
+                                entryCountryCodeiOS.Placeholder = entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
                             }
                             break;
                     }

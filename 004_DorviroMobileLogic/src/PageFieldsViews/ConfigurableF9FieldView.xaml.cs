@@ -70,10 +70,10 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                         case nameof(viewModel.IsMandatoryConfigurableF9):
                             if (viewModel.IsMandatoryConfigurableF9)
                             {
-                                // The star is added to the current text and never removed, so
+                                // The star is added once to the current text and never removed, so
                                 // "Country code" becomes "Country code*".
-                                this.entryCountryCode.Placeholder += "*";
-                                this.entryCountryCodeiOS.Placeholder += "*";
+                                this.entryCountryCode.Placeholder = this.entryCountryCode.Placeholder.TrimEnd('*') + "*";
+                                this.entryCountryCodeiOS.Placeholder = this.entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
                             }
                             break;
 

@@ -45,9 +45,9 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
             if (BindingContext is InterviewBaseViewModel viewModel)
             {
                 viewModel.PropertyChanged += ViewModel_PropertyChanged;
-                // The height is captured before any collapse. If the view is already collapsed
-                // when the context changes, -1 is captured and restoring later keeps it unset.
-                initialHeightRequested = HeightRequest;
+                // The height is captured once, before any collapse, so a later context change
+                // while collapsed keeps the height to restore.
+                if (initialHeightRequested == -1) initialHeightRequested = HeightRequest;
                 if (viewModel.KeyVisual == null)
                 {
                     // With no key image the height request drops to -1, letting the view shrink to

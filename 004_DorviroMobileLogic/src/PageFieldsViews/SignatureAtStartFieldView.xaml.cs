@@ -30,7 +30,7 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews {
         }
 
         void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e) {
-            InterviewBaseViewModel viewModel = BindingContext as InterviewBaseViewModel;
+            InterviewBaseViewModel viewModel = sender as InterviewBaseViewModel;
             // Only a change of AgeGroup to Invalid wipes the drawing; other properties and other
             // age groups leave the pad as it is.
             if (e.PropertyName == "AgeGroup" && viewModel.AgeGroup == AgeGroup.Invalid) {

@@ -50,9 +50,9 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                     case "IsMandatoryGlobalPhoneNumber":
                         if (vm.IsMandatoryGlobalPhoneNumber)
                         {
-                            // Builds on the current placeholder, so every true notification adds
-                            // one more asterisk after "Country code".
-                            entryPhoneCode.Placeholder = entryPhoneCode.Placeholder + "*";
+                            // Builds on the current placeholder: one asterisk after "Country code",
+                            // however often true is notified.
+                            entryPhoneCode.Placeholder = entryPhoneCode.Placeholder.TrimEnd('*') + "*";
                         }
 
                         break;
