@@ -50,9 +50,9 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
                     var color = Color.FromHex(App.Configuration.AccentColor);
                     SetResourceValue(Constants.PrimaryColor, App.Configuration.AccentColor);
                     // WithLuminosity(1) gives white whatever the hue. The gradient runs from the
-                    // accent at saturation 30 to the accent 0.5 lighter.
+                    // accent at saturation 0.3 to the accent 0.5 lighter.
                     SetResourceValue(Constants.InversePrimaryColor, color.WithLuminosity(1).ToHex());
-                    SetResourceValue(Constants.GradientStartColor, color.WithSaturation(30).ToHex());
+                    SetResourceValue(Constants.GradientStartColor, color.WithSaturation(0.3).ToHex());
                     SetResourceValue(Constants.GradientEndColor, color.AddLuminosity(0.5).ToHex());
                 }
                 if (!string.IsNullOrEmpty(App.Configuration.BackgroundColor))
@@ -119,7 +119,7 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
                     var color = Color.FromHex(activityType.AccentColor);
                     SetResourceValue(Constants.PrimaryColor, activityType.AccentColor);
                     SetResourceValue(Constants.InversePrimaryColor, color.WithLuminosity(1).ToHex());
-                    SetResourceValue(Constants.GradientStartColor, color.WithSaturation(30).ToHex());
+                    SetResourceValue(Constants.GradientStartColor, color.WithSaturation(0.3).ToHex());
                     SetResourceValue(Constants.GradientEndColor, color.AddLuminosity(0.5).ToHex());
                 }
                 if (!string.IsNullOrEmpty(activityType.BackgroundColor))

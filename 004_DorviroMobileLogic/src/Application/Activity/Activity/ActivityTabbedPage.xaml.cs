@@ -51,6 +51,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity
 
         protected override void OnBindingContextChanged()
         {
+            base.OnBindingContextChanged();
             SetTabs();
         }
 

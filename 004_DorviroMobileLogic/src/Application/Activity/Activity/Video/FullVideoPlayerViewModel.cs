@@ -204,11 +204,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Video
             // the same name is not copied again.
             if (!File.Exists(targetVideoFile))
             {
-                // If the bundled file cannot be opened, the exception escapes before the target
-                // file is created, so no empty copy is left behind.
+                // The copy is written beside the target and moved in place only when complete, so
+                // a failed or interrupted copy leaves no truncated target behind.
+                string partialVideoFile = targetVideoFile + ".part";
                 using (var inputStream = await FileSystem.OpenAppPackageFileAsync(filename))
-                using (var outputStream = File.Create(targetVideoFile))
+                using (var outputStream = File.Create(partialVideoFile))
                     await inputStream.CopyToAsync(outputStream);
+                File.Move(partialVideoFile, targetVideoFile);
             }
         }
 
