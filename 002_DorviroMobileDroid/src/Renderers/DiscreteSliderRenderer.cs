@@ -35,12 +35,12 @@ namespace Dorviro.Mobile.Droid.Renderers
                 // Control is created once; later element changes reuse the same SeekBar.
                 if (Control == null)
                 {
-                    // Max is the range width, e.g. Minimum 1 and Maximum 5 gives Max 4, yet
-                    // Progress takes Element.Value without the offset.
+                    // Max is the range width, e.g. Minimum 1 and Maximum 5 gives Max 4, and
+                    // Progress is Element.Value less the Minimum.
                     Slider = new SeekBar(Context)
                     {
                         Max = Element.Maximum - Element.Minimum,
-                        Progress = Element.Value
+                        Progress = Element.Value - Element.Minimum
                     };
                     Slider.ProgressChanged += SliderOnProgressChanged;
 
@@ -61,7 +61,7 @@ namespace Dorviro.Mobile.Droid.Renderers
                 // The handler is detached while setting Progress so a model update does not echo
                 // back into Element.Value.
                 Slider.ProgressChanged -= SliderOnProgressChanged;
-                Slider.Progress = Element.Value;
+                Slider.Progress = Element.Value - Element.Minimum;
                 Slider.ProgressChanged += SliderOnProgressChanged;
             }
         }
