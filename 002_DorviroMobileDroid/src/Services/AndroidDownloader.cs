@@ -53,7 +53,13 @@ namespace Dorviro.Mobile.Droid.Services
 
             var result = await DownloadContentAsync(url);
 
-            // result is the null from a failed download passed straight to the write.
+            // A failed download writes nothing and is reported through OnFileDownloaded.
+            if (result == null)
+            {
+                OnFileDownloaded?.Invoke(this, new DownloadEventArgs(filename, false));
+                return;
+            }
+
             File.WriteAllBytes(filename, result);
         }
 
@@ -68,10 +74,9 @@ namespace Dorviro.Mobile.Droid.Services
                 using (var client = new WebClient())
                 {
                     client.DownloadFileCompleted += Completed;
-                    // The file name rides in the client's query string so Completed can recover it
-                    // from the sender.
-                    client.QueryString.Add("fileName", filename);
-                    client.DownloadFileAsync(new Uri(url), filename);
+                    // The file name rides as the download's user state so Completed can recover it,
+                    // without changing the requested URL.
+                    client.DownloadFileAsync(new Uri(url), filename, filename);
                 }
             }
             catch
@@ -82,7 +87,7 @@ namespace Dorviro.Mobile.Droid.Services
 
         private void Completed(object sender, AsyncCompletedEventArgs e)
         {
-            var fileName = ((WebClient) sender).QueryString["fileName"];
+            var fileName = (string) e.UserState;
 
             if (e.Error != null)
             {
