@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Android;
 using Android.Content;
@@ -28,6 +29,8 @@ namespace Dorviro.Mobile.Droid.Services
 
         private static ConcurrentDictionary<int, TaskCompletionSource<bool>> _delegates =
             new ConcurrentDictionary<int, TaskCompletionSource<bool>>();
+
+        private static int _requestCode = 1234;
 
         /// <summary>
         /// Below Android 6.0 permissions are granted at install time, so the result is true without
@@ -92,10 +95,11 @@ namespace Dorviro.Mobile.Droid.Services
 
                 if (permsNames.Count > 0)
                 {
-                    // Every request uses the fixed code 1234, so only one pending task is tracked
-                    // at a time; a later call replaces nothing and keeps the first stored task.
-                    _context.RequestPermissions(permsNames.ToArray(), 1234);
-                    _delegates.AddOrUpdate(1234, taskCompletiton, (key, value) => { return value; });
+                    // Each request gets its own code, so a request made while an earlier one is
+                    // pending keeps its own task.
+                    var requestCode = Interlocked.Increment(ref _requestCode);
+                    _delegates[requestCode] = taskCompletiton;
+                    _context.RequestPermissions(permsNames.ToArray(), requestCode);
                 }
                 else
                 {
@@ -112,14 +116,14 @@ namespace Dorviro.Mobile.Droid.Services
         /// Must be called from the activity's permission callback with the same request code,
         /// otherwise the awaiting task never completes.
         /// </summary>
-        public static void OnRequestPermissionsResult(int requestCode)
+        public static void OnRequestPermissionsResult(int requestCode, Android.Content.PM.Permission[] grantResults)
         {
             TaskCompletionSource<bool> taskCompletion;
             if (_delegates.TryRemove(requestCode, out taskCompletion))
             {
-                // Completes with true whatever the user chose; callers need to recheck the
-                // permission to know the outcome.
-                taskCompletion.SetResult(true);
+                // Completes with true only when the user granted every requested permission; an
+                // interrupted request answers with no results.
+                taskCompletion.SetResult(grantResults.Length > 0 && grantResults.All(r => r == Android.Content.PM.Permission.Granted));
             }
         }
     }

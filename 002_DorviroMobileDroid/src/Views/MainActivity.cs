@@ -39,7 +39,7 @@ namespace Dorviro.Mobile.Droid.Views
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
         {
-            PermissionService.OnRequestPermissionsResult(requestCode);
+            PermissionService.OnRequestPermissionsResult(requestCode, grantResults);
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
