@@ -36,6 +36,11 @@ namespace Dorviro.Mobile.Droid.Renderers
 				SetNativeControl(new ImageView(Context));
 			}
 
+			if (e.NewElement != null && Control != null)
+			{
+				Control.SetScaleType(ToScaleType(e.NewElement.Aspect));
+			}
+
 			if (e.NewElement != null && Control != null && e.NewElement.Source != null)
 			{
 				LoadImage(e.NewElement);
