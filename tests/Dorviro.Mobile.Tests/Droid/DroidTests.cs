@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Android.OS;
 using Dorviro.Host;
@@ -11,6 +14,7 @@ using Dorviro.Mobile.Droid.Services;
 using Dorviro.Mobile.Droid.Views;
 using Dorviro.Mobile.Infrastructure.CustomControls;
 using Dorviro.Mobile.Logic.Application.Login.Login;
+using Dorviro.Mobile.Remote.Core.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -31,6 +35,17 @@ namespace Dorviro.Mobile.Tests.Droid
             {
                 Requests.Add(permissions);
                 base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            }
+        }
+
+        /// <summary>
+        /// Answers every permission request as if the user had tapped Deny.
+        /// </summary>
+        class DenyingActivity : MainActivity
+        {
+            public override void OnRequestPermissionsResult(int requestCode, string[] permissions, AndroidPermission[] grantResults)
+            {
+                base.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => AndroidPermission.Denied).ToArray());
             }
         }
 
@@ -92,6 +107,20 @@ namespace Dorviro.Mobile.Tests.Droid
         }
 
         [Fact]
+        public async Task PermissionRequestsMadeTogetherBothCompleteWithTheUsersAnswer()
+        {
+            Forms.Init(new RecordingActivity(), null);
+            var permissionService = new PermissionService();
+
+            var camera = permissionService.RequestPermissionsAsync(new[] { Permission.Camera });
+            var location = permissionService.RequestPermissionsAsync(new[] { Permission.Location });
+            Assert.Equal(new[] { true, true }, await Task.WhenAll(camera, location).WaitAsync(TimeSpan.FromSeconds(5)));
+
+            Forms.Init(new DenyingActivity(), null);
+            Assert.False(await new PermissionService().RequestPermissionsAsync(new[] { Permission.Camera }));
+        }
+
+        [Fact]
         public void SliderRendererSetsValueFromProgress()
         {
             var slider = new DiscreteSlider { Minimum = 1, Maximum = 5 };
@@ -102,6 +131,52 @@ namespace Dorviro.Mobile.Tests.Droid
 
             Assert.Equal(4, seekBar.Max);
             Assert.Equal(3, slider.Value);
+        }
+
+        [Fact]
+        public void SliderRendererSetsProgressFromValueLessMinimum()
+        {
+            var slider = new DiscreteSlider { Minimum = 1, Maximum = 5, Value = 3 };
+            HeadlessPlatform.Start(new PageActivity { Page = new ContentPage { Content = slider } });
+
+            var seekBar = ((DiscreteSliderRenderer)HeadlessPlatform.GetRenderer(slider)).Control;
+            Assert.Equal(2, seekBar.Progress);
+
+            slider.Value = 4;
+            Assert.Equal(3, seekBar.Progress);
+            Assert.Equal(4, slider.Value);
+        }
+
+        [Fact]
+        public async Task FailedDownloadIsReportedAndBackgroundDownloadAsksForTheGivenUrl()
+        {
+            var downloader = new AndroidDownloader();
+            var reported = new TaskCompletionSource<DownloadEventArgs>();
+            downloader.OnFileDownloaded += (sender, e) => reported.TrySetResult(e);
+            var file = Path.Combine(_folder, "files", "a.png");
+
+            // Nothing listens on port 1, so the download fails.
+            await downloader.DownloadFileAsync("http://127.0.0.1:1/a.png", file);
+            Assert.False((await reported.Task).FileSaved);
+            Assert.False(File.Exists(file));
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            reported = new TaskCompletionSource<DownloadEventArgs>();
+            downloader.DownloadFile($"http://127.0.0.1:{port}/a.png", file);
+            using (var client = await listener.AcceptTcpClientAsync())
+            {
+                var stream = client.GetStream();
+                var requestLine = new StreamReader(stream).ReadLine();
+                stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok"));
+                Assert.Equal("GET /a.png HTTP/1.1", requestLine);
+            }
+            listener.Stop();
+
+            var done = await reported.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(file, done.FilePath);
+            Assert.True(done.FileSaved);
         }
 
         static Page CurrentPage()
