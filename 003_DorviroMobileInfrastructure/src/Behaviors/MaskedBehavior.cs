@@ -8,7 +8,7 @@ namespace Dorviro.Mobile.Infrastructure.Behaviors
     /// </summary>
     public class MaskedBehavior : Behavior<Entry>
     {
-        Regex mask;
+        Regex mask = new Regex("");
 
         string _mask = "";
 
