@@ -96,8 +96,8 @@ namespace Dorviro.Mobile.Infrastructure.Application
                     }
 
                     // Page switch and stack update run on the main thread; the stack is changed
-                    // only inside this callback.
-                    Device.BeginInvokeOnMainThread(async () =>
+                    // only inside this callback, which is awaited so it runs under the lock.
+                    await Device.InvokeOnMainThreadAsync(async () =>
                     {
                         Xamarin.Forms.Application.Current.MainPage = page;
 
