@@ -15,13 +15,12 @@ namespace Dorviro.Mobile.Infrastructure.Effects
         }
 
         /// <summary>
-        /// IsVisible turns true only after the fade, so a hidden element runs the animation unseen
-        /// and then appears at full opacity.
+        /// IsVisible turns true before the fade, so a hidden element is seen fading in.
         /// </summary>
         public static async Task FadeIn(this VisualElement element, uint duration = 400, Easing easing = null)
         {
-            await element.FadeTo(1, duration, easing);
             element.IsVisible = true;
+            await element.FadeTo(1, duration, easing);
         }
     }
 }

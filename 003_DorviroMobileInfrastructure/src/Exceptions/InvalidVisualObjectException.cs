@@ -20,6 +20,8 @@ namespace Dorviro.Mobile.Infrastructure.Exceptions
         /// <param name="name">Name of the member that generates the error</param>
         public InvalidVisualObjectException(Type inflatedtype, [CallerMemberName] string name = null) : base(string.Format("Invalid template inflated in {0}. Datatemplates must inflate to Xamarin.Forms.View(and subclasses) or a Xamarin.Forms.ViewCell(or subclasses).\nActual Type received: [{1}]", name, inflatedtype.Name))
         {
+            InflatedType = inflatedtype;
+            MemberName = name;
         }
 
         /// <summary>

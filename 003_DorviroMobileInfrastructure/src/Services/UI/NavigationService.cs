@@ -82,8 +82,8 @@ namespace Dorviro.Mobile.Infrastructure.Services.UI
 
         public async Task GoBackModalAsync()
         {
-            // Does nothing when no modal page is open.
-            if (_navigationPage.Navigation.ModalStack.Count > 0)
+            // Does nothing when no modal page is open or the module is not a navigation page.
+            if (_navigationPage?.Navigation.ModalStack.Count > 0)
             {
                 await _navigationPage.Navigation.PopModalAsync();
                 GC.Collect();

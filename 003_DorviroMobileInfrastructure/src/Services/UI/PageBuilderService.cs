@@ -58,7 +58,7 @@ namespace Dorviro.Mobile.Infrastructure.Services.UI
         {
             try
             {
-                var parameterlessCtor = pageType.GetTypeInfo().DeclaredConstructors.FirstOrDefault(c => !c.GetParameters().Any());
+                var parameterlessCtor = pageType.GetTypeInfo().DeclaredConstructors.FirstOrDefault(c => !c.IsStatic && !c.GetParameters().Any());
 
                 if (parameterlessCtor == null)
                     throw new InvalidOperationException("No suitable constructor found for page '" + pageType.FullName + "'");
