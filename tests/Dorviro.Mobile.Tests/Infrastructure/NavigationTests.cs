@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Dorviro.Host;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Application;
 using Dorviro.Mobile.Core.Attributes;
@@ -11,8 +13,10 @@ using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Infrastructure;
 using Dorviro.Mobile.Infrastructure.Application;
 using Dorviro.Mobile.Infrastructure.Attributes;
+using Dorviro.Mobile.Infrastructure.Behaviors;
 using Dorviro.Mobile.Infrastructure.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Application = Xamarin.Forms.Application;
 
@@ -101,6 +105,15 @@ namespace Dorviro.Mobile.Tests.Infrastructure
         [NavigationFilter(typeof(RedirectToB))]
         class Redirected : Module { }
 
+        class AppActivity : FormsAppCompatActivity
+        {
+            protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+            {
+                Forms.Init(this, savedInstanceState);
+                LoadApplication(new Application());
+            }
+        }
+
         readonly IApplicationLoader _loader;
 
         public NavigationTests()
@@ -148,6 +161,37 @@ namespace Dorviro.Mobile.Tests.Infrastructure
             // Nothing is left under the new module to go back to.
             await _loader.GoBackAsync();
             Assert.IsType<ModuleB>(Application.Current.MainPage);
+        }
+
+        [Fact]
+        public async Task ANavigationFromAnotherThreadIsDoneWhenItReturns()
+        {
+            HeadlessPlatform.Start(new AppActivity());
+            try
+            {
+                // The main thread is busy for a moment when the navigations are asked for.
+                Device.BeginInvokeOnMainThread(() => Thread.Sleep(300));
+                await _loader.NavigateToModuleAsync<ModuleA>();
+                Assert.IsType<ModuleA>(Application.Current.MainPage);
+
+                await _loader.NavigateToModuleAsync<ModuleB>(null, NavigationMode.Forward);
+                await _loader.GoBackAsync();
+                Assert.IsType<ModuleA>(Application.Current.MainPage);
+            }
+            finally
+            {
+                HeadlessPlatform.Stop();
+            }
+        }
+
+        [Fact]
+        public void AMaskedEntryWithoutMaskKeepsAnyText()
+        {
+            var entry = new Entry { Behaviors = { new MaskedBehavior() } };
+
+            entry.Text = "abc";
+
+            Assert.Equal("abc", entry.Text);
         }
 
         [Fact]
