@@ -51,10 +51,10 @@ namespace Dorviro.Mobile.Storage.Repositories
 
         public async Task<IList<TEntity>> GetAllAsync(int take = 10000, int skip = 0, Expression<Func<TEntity, bool>> where = null)
         {
-            // Returns all matching rows with their children loaded recursively; take and skip are
-            // not applied here.
+            // Returns the matching rows with their children loaded recursively, skipping skip rows
+            // and keeping at most take.
             var result =  await _dbAsync.GetAllWithChildrenAsync(where, true);
-            return result;
+            return result.Skip(skip).Take(take).ToList();
         }
 
         public async Task<TEntity> GetAsync<TKey>(TKey id)
@@ -80,7 +80,10 @@ namespace Dorviro.Mobile.Storage.Repositories
 
         public async Task RemoveAsync<TKey>(IEnumerable<TKey> list)
         {
-            await _dbAsync.DeleteAllAsync(list, true);
+            foreach (var id in list)
+            {
+                await _dbAsync.DeleteAsync<TEntity>(id);
+            }
         }
 
         public async Task SaveAsync(TEntity item)

@@ -87,6 +87,23 @@ namespace Dorviro.Mobile.Tests.Storage
         }
 
         [Fact]
+        public async Task ReadsTakeAPageAndRemovalTakesPrimaryKeys()
+        {
+            var repository = (SqliteRepository<Currency>)_database.GetRepository<Currency>();
+            await repository.SaveAsync(new[]
+            {
+                new Currency { Id = 1, Code = "USD" },
+                new Currency { Id = 2, Code = "EUR" },
+                new Currency { Id = 3, Code = "CAD" }
+            });
+
+            Assert.Equal(new[] { 2 }, (await repository.GetAllAsync(1, 1)).Select(c => c.Id));
+
+            await repository.RemoveAsync(new[] { 1, 3 }.AsEnumerable());
+            Assert.Equal(new[] { 2 }, (await repository.GetAllAsync()).Select(c => c.Id));
+        }
+
+        [Fact]
         public async Task RemovingAParentDeletesItsChildren()
         {
             var surveys = (SqliteRepository<Survey>)_database.GetRepository<Survey>();
