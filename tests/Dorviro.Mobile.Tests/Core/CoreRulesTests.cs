@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core.ViewModels;
+using Dorviro.Mobile.Logic.Application.Helpers;
 using Xunit;
 
 namespace Dorviro.Mobile.Tests.Core
@@ -86,6 +87,25 @@ namespace Dorviro.Mobile.Tests.Core
             person.Name = "Eva";
 
             Assert.Equal(2, calls.Count);
+        }
+    
+        [Fact]
+        public void EvaluatorEvaluatesTheCallersExpressionWithTheCallersValues()
+        {
+            var values = new Dictionary<string, object> { { "Multiple", "multiple3" }, { "Age", 30 } };
+
+            Assert.False(EvaluatorHelper.EvalExpression("(Age <= 18)", values));
+            Assert.True(EvaluatorHelper.EvalExpression("(Age <= 18 OR Age >= 25)", values));
+            Assert.False(EvaluatorHelper.EvalExpression("(Multiple IN ('multiple1', 'multiple2'))", values));
+        }
+
+        [Fact]
+        public void EvaluatorNegatesNotInConditions()
+        {
+            var values = new Dictionary<string, object> { { "Multiple", "multiple2" }, { "Age", 30 } };
+
+            Assert.False(EvaluatorHelper.EvalExpression("(Multiple NOT IN ('multiple1', 'multiple2'))", values));
+            Assert.True(EvaluatorHelper.EvalExpression("(Multiple NOT IN ('multiple3')) AND Age >= 25", values));
         }
     }
 }

@@ -13,10 +13,6 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
         public static bool EvalExpression(string expression, Dictionary<string, object> values)
         {
             bool resolve = false;
-            expression = "(Multiple answers - null IN ('multiple1', 'multiple2') AND Yes/No - null = 'test' AND (Age Verification Field - is under age <= 18 OR Age Verification Field - is under age >= 25))";
-            expression = @"(Multiple NOT IN ('multiple1', 'multiple2') AND Yes/No = 'test' AND (Age <= 18 OR Age >= 25))";
-            expression = @"(Multiple IN ('multiple1', 'multiple2'))";
-            values = _values;
             try
             {
                 ExpressionEvaluator eval = new SimpleExpressionEvaluator();
@@ -50,10 +46,13 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
 
                     foreach (var item in complexConditions)
                     {
-                        string res = eval2.Evaluate<string>(item);
+                        // A NOT IN condition is evaluated as IN and its result negated, as the
+                        // complex evaluator knows no NOT.
+                        bool notIn = item.Contains(" " + ExpressionDetector.NOT + ExpressionDetector.ANY);
+                        string res = eval2.Evaluate<string>(notIn ? item.Replace(" " + ExpressionDetector.NOT + ExpressionDetector.ANY, ExpressionDetector.ANY) : item);
                         // Replace changes every identical occurrence of the condition text, so
                         // repeated copies are evaluated once.
-                        expressionModified = expressionModified.Replace(item, res.ToLower());
+                        expressionModified = expressionModified.Replace(item, notIn ? (!bool.Parse(res)).ToString().ToLower() : res.ToLower());
                     }
 
                 }
@@ -71,18 +70,5 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
             }
             return resolve;
         }
-
-        private static Dictionary<string, object> _values = new Dictionary<string, object>
-            {
-                { "Age Verification Field - is under age", 18 },
-                { "Brand Current Product 1 Field - null", "test" },
-                { "Criteria Slider Field - null", "test" },
-                { "Proposed Product Field", "test" },
-                { "Drop down - null", "Drop1" },
-                { "Multiple answers - Multiple answers ", "option1" },
-                { "Multiple answers - null", "multiple2" },
-                { "Yes/No - null", "test" },
-                { "Multiple", "multiple2" },
-            };
     }
 }

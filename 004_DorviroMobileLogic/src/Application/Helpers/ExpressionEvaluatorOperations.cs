@@ -180,7 +180,7 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
         /// For each match of op, returns the text from just after the nearest "(" before it up to
         /// and including the nearest ")" after it. Example: "(Multiple IN ('multiple1',
         /// 'multiple2'))" gives "Multiple IN ('multiple1', 'multiple2')". op is used as a regular
-        /// expression pattern.
+        /// expression pattern and matched as a whole word only.
         /// </summary>
         public static List<string> ExtractComplexConditions(string expression, string op)
         {
@@ -188,7 +188,7 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
             int start = 0;
             int previous = 0;
             int count = 0;
-            MatchCollection mc = Regex.Matches(expression, op);
+            MatchCollection mc = Regex.Matches(expression, @"\b" + op + @"\b");
             for (int i = 0; i < mc.Count; i++)
             {
                 start = mc[i].Index;
