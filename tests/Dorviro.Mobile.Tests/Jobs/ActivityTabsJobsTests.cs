@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Infrastructure.CustomControls;
+using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview;
+using Dorviro.Mobile.Logic.PageFieldsViews;
 using Dorviro.Mobile.Storage.Core.Services;
 using SignaturePad.Forms;
 using Xamarin.Essentials;
@@ -49,6 +51,26 @@ namespace Dorviro.Mobile.Tests.Jobs
                 new[] { 1, 2, 3, 5, 6, 8 }.Select(id => answers[id]));
             Assert.Equal(new[] { "Bar", "Kiosk" }, answers[11].Split(',').OrderBy(a => a));
             Assert.NotEmpty(answers[12]);
+        }
+
+        [Fact]
+        public async Task MultipleChoiceShowsTheLatestOptionsAndAChoiceSwitchedOffIsCleared()
+        {
+            using var session = await AppSession.Start();
+            session.WaitFor("== LoginPage");
+            await Device.InvokeOnMainThreadAsync(() =>
+            {
+                var question = new DQViewModel(new PageQuestion { QuestionName = "MultipleChoiceFieldView", Options = "Daily, Weekly" });
+                var view = new MultipleChoiceFieldView { BindingContext = question };
+                question.CurrentPageQuestion = new PageQuestion { QuestionName = "MultipleChoiceFieldView", Options = "Yes, No" };
+
+                var switches = view.Descendants().OfType<Switch>().ToList();
+                Assert.Equal(2, switches.Count);
+                switches[0].IsToggled = true;
+                Assert.Equal("Yes", question.AnswerValue);
+                switches[0].IsToggled = false;
+                Assert.True(string.IsNullOrEmpty(question.AnswerValue));
+            });
         }
 
         [Fact]

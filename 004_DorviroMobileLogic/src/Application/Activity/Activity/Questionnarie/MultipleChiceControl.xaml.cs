@@ -69,9 +69,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
             if (propertyName == "Options")
             {
                 // Only a List<string> builds rows; any other sequence type bound to Options is
-                // ignored. Each build appends rows without removing earlier ones.
+                // ignored. Each build replaces the earlier rows and their choices.
                 if (Options is List<string> options)
                 {
+                    Container.Children.Clear();
+                    myHashSet.Clear();
                     BuildOptions(options);
                 }
             }
@@ -136,10 +138,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                     {
                         var selectedItem = ((Label)child).Text;
 
-                        // Switching the chosen option off leaves Selected as it was.
+                        // Switching the chosen option off clears Selected.
                         if (((Switch)sender).IsToggled)
                         {
                             Selected = selectedItem;
+                        }
+                        else if (Selected == selectedItem)
+                        {
+                            Selected = null;
                         }
 
                         // Switching other rows off raises their Toggled events, but with IsToggled
