@@ -103,6 +103,22 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
+        public async Task StockCountGivesAProductAddedDuringTheActivityANewRow()
+        {
+            using var session = await StartPromotion();
+            var products = DependencyResolver.Current.Get<IDatabaseService>().GetRepository<Product>();
+            var product = await products.GetAsync<int>(2);
+            product.Id = 90;
+            product.Name = "Solvatia Red 90";
+            await products.SaveAsync(product);
+
+            CountStock(session, "Solvatia Red 90");
+            var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
+            Assert.Equal(new[] { 1, 2, 4, 90 }, rows.Select(r => r.ProductId).OrderBy(id => id));
+            Assert.Equal(90, rows.Single(r => r.OutOfStock).ProductId);
+        }
+
+        [Fact]
         public async Task MultimediaPlaysVideosOpensWebContentAndGames()
         {
             using var session = await StartPromotion();

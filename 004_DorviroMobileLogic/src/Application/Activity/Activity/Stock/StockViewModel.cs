@@ -30,8 +30,8 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Stock
         protected IDatabaseService Database { get; set; }
 
         /// <summary>
-        /// Shared across instances and only decremented, so rows created here get ids -1, -2, ...
-        /// that stay unique for the app's lifetime.
+        /// Shared across instances and only decremented; before seeding it is moved below every
+        /// stored stock row's id, so new rows never take the id of a stored one.
         /// </summary>
         private static int IdGenerator;
 
@@ -127,11 +127,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Stock
                 var stockAnalysisList = await stockAnalysisRepository.GetAllAsync(10000, 0, c => c.ActivityId == activityId);
                 var stockAnalysis = stockAnalysisList.ToList();
 
-                // Stock rows are only seeded when this activity has none. A product added later
-                // gets no row, and its Stock stays null.
-                if (stockAnalysis == null || (stockAnalysis != null && !stockAnalysis.Any()))
+                // Stock rows are seeded for each product this activity has no row for yet, also
+                // for a product added after the first seeding.
+                var productsWithoutStock = productsOfSolvatia.Where(p => !stockAnalysis.Any(c => c.ProductId == p.Id)).ToList();
+                if (productsWithoutStock.Any())
                 {
-                    foreach (var product in productsOfSolvatia)
+                    IdGenerator = Math.Min(IdGenerator, (await stockAnalysisRepository.GetAllAsync(10000, 0, null)).Select(o => o.Id).Append(0).Min());
+                    foreach (var product in productsWithoutStock)
                     {
                         var newStock = new StockAnalysis
                         {
