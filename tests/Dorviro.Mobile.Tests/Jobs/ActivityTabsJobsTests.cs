@@ -27,6 +27,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             using var session = await StartPromotion();
             session.Execute($"tap {session.WaitForLine("tab tasklistmultiple.png")}");
             session.WaitFor("Smoker?");
+            Assert.True(session.LineOf("Smoker?") < session.LineOf("slider:"), "the first screen's questions come first");
 
             session.Execute($"pick {session.LineOf("Smoker?")} 0");
             session.Execute($"type {session.LineOf("Name:")} Ana");

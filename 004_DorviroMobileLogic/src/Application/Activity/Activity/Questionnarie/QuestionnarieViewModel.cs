@@ -299,10 +299,8 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                         {
                             Sections = new ObservableCollection<QuestionnarieSectionViewModel>();
 
-                            // Sections are added from the highest screen number down. For example,
-                            // with screens up to 3 the order is 3, 2, 1, so Section1 holds screen
-                            // 3.
-                            for (int i = screendCount; i > 0; i--)
+                            // Sections are added from screen 1 up, so Section1 holds screen 1.
+                            for (int i = 1; i <= screendCount; i++)
                             {
                                 Sections.Add(new QuestionnarieSectionViewModel()
                                 {
@@ -487,12 +485,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                 }).ToList();
 
                 //Now we delete the answers that might exist previously
-                if (_interviewService.CurrentSurvey.QuestionsAnswers != null && _interviewService.CurrentSurvey.QuestionsAnswers.Any())
+                var surveyAnswersInDb = answersInDb.Where(o => o.SurveyId == this._interviewService.CurrentSurvey.Id).ToList();
+                if (surveyAnswersInDb.Any())
                 {
-                    // The survey's earlier answers are removed from the database before the list
-                    // is replaced, so the survey does not keep two sets of answers for the same
-                    // questions.
-                    foreach (var questionAnswer in _interviewService.CurrentSurvey.QuestionsAnswers)
+                    // The survey's stored answers are removed from the database before the list
+                    // is replaced, also those the in-memory list no longer holds, so the survey
+                    // does not keep two sets of answers for the same questions.
+                    foreach (var questionAnswer in surveyAnswersInDb)
                     {
                         await questionsAnswersRepository.RemoveAsync(questionAnswer);
                     };
@@ -528,12 +527,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
         /// </summary>
         public void OnSaveAsync()
         {
-            // Answers are built from the Questions dictionary, not from Sections, and only kept in
-            // memory on the current survey. Nothing is written to the database here.
+            // Answers, with those of the follow-up questions, are built from the Questions
+            // dictionary, not from Sections, and only kept in memory on the current survey.
+            // Nothing is written to the database here.
             var questionAnswers = new List<QuestionAnswer>();
             foreach (var q in Questions.Values)
             {
-                questionAnswers.AddRange(q.Select(c => new QuestionAnswer
+                questionAnswers.AddRange(q.SelectMany(c => new[] { c, c.ResponseQuestion1, c.ResponseQuestion2 }).Where(c => c != null).Select(c => new QuestionAnswer
                 {
                     Id = --answerId,
                     QuestionId = c.Id,
