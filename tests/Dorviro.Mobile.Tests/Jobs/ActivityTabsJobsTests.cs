@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Dorviro.Mobile.Core;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Infrastructure.CustomControls;
+using Dorviro.Mobile.Logic.Application.Activity.Activity.Interview;
+using Dorviro.Mobile.Logic.PageFieldsViews;
 using Dorviro.Mobile.Storage.Core.Services;
 using SignaturePad.Forms;
 using Xamarin.Essentials;
@@ -25,6 +27,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             using var session = await StartPromotion();
             session.Execute($"tap {session.WaitForLine("tab tasklistmultiple.png")}");
             session.WaitFor("Smoker?");
+            Assert.True(session.LineOf("Smoker?") < session.LineOf("slider:"), "the first screen's questions come first");
 
             session.Execute($"pick {session.LineOf("Smoker?")} 0");
             session.Execute($"type {session.LineOf("Name:")} Ana");
@@ -49,6 +52,26 @@ namespace Dorviro.Mobile.Tests.Jobs
                 new[] { 1, 2, 3, 5, 6, 8 }.Select(id => answers[id]));
             Assert.Equal(new[] { "Bar", "Kiosk" }, answers[11].Split(',').OrderBy(a => a));
             Assert.NotEmpty(answers[12]);
+        }
+
+        [Fact]
+        public async Task MultipleChoiceShowsTheLatestOptionsAndAChoiceSwitchedOffIsCleared()
+        {
+            using var session = await AppSession.Start();
+            session.WaitFor("== LoginPage");
+            await Device.InvokeOnMainThreadAsync(() =>
+            {
+                var question = new DQViewModel(new PageQuestion { QuestionName = "MultipleChoiceFieldView", Options = "Daily, Weekly" });
+                var view = new MultipleChoiceFieldView { BindingContext = question };
+                question.CurrentPageQuestion = new PageQuestion { QuestionName = "MultipleChoiceFieldView", Options = "Yes, No" };
+
+                var switches = view.Descendants().OfType<Switch>().ToList();
+                Assert.Equal(2, switches.Count);
+                switches[0].IsToggled = true;
+                Assert.Equal("Yes", question.AnswerValue);
+                switches[0].IsToggled = false;
+                Assert.True(string.IsNullOrEmpty(question.AnswerValue));
+            });
         }
 
         [Fact]
@@ -78,6 +101,22 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Equal(new[] { 2, 2, 2, 4 }, session.Store.Rows("activity", null).Select(a => (int)a["stockAnalysis"].AsArray().Single()["productId"]).OrderBy(id => id));
             Assert.Empty(await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync());
             Assert.Equal(4, session.Store.Rows("survey", null).Count + session.Store.Rows("activity", null).Sum(a => a["surveys"]?.AsArray().Count ?? 0));
+        }
+
+        [Fact]
+        public async Task StockCountGivesAProductAddedDuringTheActivityANewRow()
+        {
+            using var session = await StartPromotion();
+            var products = DependencyResolver.Current.Get<IDatabaseService>().GetRepository<Product>();
+            var product = await products.GetAsync<int>(2);
+            product.Id = 90;
+            product.Name = "Solvatia Red 90";
+            await products.SaveAsync(product);
+
+            CountStock(session, "Solvatia Red 90");
+            var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
+            Assert.Equal(new[] { 1, 2, 4, 90 }, rows.Select(r => r.ProductId).OrderBy(id => id));
+            Assert.Equal(90, rows.Single(r => r.OutOfStock).ProductId);
         }
 
         [Fact]
