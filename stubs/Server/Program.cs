@@ -93,7 +93,7 @@ namespace Dorviro.Server
             {
                 var header = context.HttpContext.Request.Headers.Authorization.ToString();
                 var token = header.StartsWith("Bearer ") ? header.Substring(7) : null;
-                if (store.UserOf(token) == null)
+                if (store.UserOf(token) == null || store.RefuseCall())
                 {
                     return Results.Text("Unknown token", statusCode: 401);
                 }

@@ -69,6 +69,28 @@ namespace Dorviro.Server
             }
         }
 
+        /// <summary>
+        /// How many of the next calls to the protected routes are refused whatever their token, as a
+        /// backend refuses an access token it no longer takes; a refresh still renews the token.
+        /// </summary>
+        public int RefusedCalls { get; set; }
+
+        /// <summary>
+        /// True when this call is one of the RefusedCalls (and counts it).
+        /// </summary>
+        public bool RefuseCall()
+        {
+            lock (_lock)
+            {
+                if (RefusedCalls <= 0)
+                {
+                    return false;
+                }
+                RefusedCalls--;
+                return true;
+            }
+        }
+
         #endregion
 
         #region ### ROWS ###

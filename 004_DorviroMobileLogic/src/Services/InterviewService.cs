@@ -430,7 +430,7 @@ namespace Dorviro.Mobile.Logic.Services
         /// local value. Surveys queued on the activity are then re-pointed to the server id and
         /// saved as uploaded.
         /// </summary>
-        private async Task UploadActivity()
+        private async Task UploadActivity(bool retried = false)
         {
             try
             {
@@ -465,17 +465,16 @@ namespace Dorviro.Mobile.Logic.Services
             catch (Exception ex)
             {
                 Debugger.Break();
+                // A failed upload leaves the activity marked as not uploaded, so the next
+                // CloseSurvey or SendActivities sends it again.
+                CurrentActivity.IsUploaded = false;
                 // A 401 is recognised by the exception message prefix. After a token refresh the
-                // upload is retried, and each retry that also fails with 401 refreshes and retries
-                // again.
-                if (ex is HttpRequestException && ex.Message.StartsWith("401") && HasConnection())
+                // upload is retried once; a retry that succeeds marks the activity uploaded.
+                if (!retried && ex is HttpRequestException && ex.Message.StartsWith("401") && HasConnection())
                 {
                     await _authenticationService.RefreshTokenAsync();
-                    await UploadActivity().ConfigureAwait(false);
+                    await UploadActivity(true).ConfigureAwait(false);
                 }
-                // Whatever the outcome of a retry, this call leaves the activity marked as not
-                // uploaded. CloseSurvey then attempts the upload again on the next close.
-                CurrentActivity.IsUploaded = false;
             }
         }
 
@@ -484,7 +483,7 @@ namespace Dorviro.Mobile.Logic.Services
         /// carry the server activity id. If the activity is not uploaded, nothing is sent and
         /// IsUploaded stays false.
         /// </summary>
-        private async Task UploadSurvey()
+        private async Task UploadSurvey(bool retried = false)
         {
             try
             {
@@ -522,10 +521,10 @@ namespace Dorviro.Mobile.Logic.Services
 
                 if (ex is HttpRequestException)
                 {
-                    if (ex.Message.StartsWith("401") && HasConnection())
+                    if (!retried && ex.Message.StartsWith("401") && HasConnection())
                     {
                         await _authenticationService.RefreshTokenAsync();
-                        await UploadSurvey();
+                        await UploadSurvey(true);
                     }
                 }
                 else
@@ -543,7 +542,7 @@ namespace Dorviro.Mobile.Logic.Services
         /// Records from earlier days are left for SendActivities, which sends every record not yet
         /// uploaded.
         /// </summary>
-        private async Task UploadOTPData()
+        private async Task UploadOTPData(bool retried = false)
         {
             try
             {
@@ -588,10 +587,10 @@ namespace Dorviro.Mobile.Logic.Services
 
                 if (ex is HttpRequestException)
                 {
-                    if (ex.Message.StartsWith("401") && HasConnection())
+                    if (!retried && ex.Message.StartsWith("401") && HasConnection())
                     {
                         await _authenticationService.RefreshTokenAsync();
-                        await UploadOTPData();
+                        await UploadOTPData(true);
                     }
                 }
                 else

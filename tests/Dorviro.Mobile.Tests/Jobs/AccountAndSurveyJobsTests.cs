@@ -108,6 +108,44 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Contains("- Red 10 | 1\n", screen);
         }
 
+        [Fact]
+        public async Task ClosedActivityIsUploadedOnceAfterARefreshAndKeptWhileTheTokenIsRefused()
+        {
+            using var session = await SignedIn();
+            StartTasting(session);
+            CloseActivity(session, 1);
+            Assert.Single(session.Store.Rows("activity", null));
+            Assert.Single(session.Store.Rows("survey", null));
+
+            StartTasting(session);
+            CloseActivity(session, int.MaxValue);
+            session.Store.RefusedCalls = 0;
+            Assert.Single(session.Store.Rows("activity", null));
+            Assert.False((await Database.GetRepository<Activity>().GetAllAsync()).Single().IsUploaded);
+        }
+
+        private static void StartTasting(AppSession session)
+        {
+            session.Pick("Activity type", "Tasting");
+            session.Pick("City", "Centro");
+            session.Pick("Account", "Kiosk Plaza");
+            session.Execute($"tap {session.LineOf("[Start activity]")}");
+        }
+
+        /// <summary>
+        /// Closes the activity from the interview's Info tab, the backend refusing that many calls from the save on.
+        /// </summary>
+        private static void CloseActivity(AppSession session, int refusedCalls)
+        {
+            session.Execute($"tap {session.WaitForLine("[Back]")}");
+            session.Execute($"tap {session.WaitForLine("tab Info.png")}");
+            session.Execute($"tap {session.WaitForLine("[btnCloseActivity]")}");
+            session.Pick("phSelectAValue", "Weekly");
+            session.Store.RefusedCalls = refusedCalls;
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("[Start activity]");
+        }
+
         private static IDatabaseService Database => DependencyResolver.Current.Get<IDatabaseService>();
 
         /// <summary>
