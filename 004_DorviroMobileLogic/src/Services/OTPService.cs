@@ -42,7 +42,7 @@ namespace Dorviro.Mobile.Logic.Services
             _authenticationService = authenticationService;
         }
 
-        public async Task<OTP> SendOTP(OTP CurrentActivity)
+        public async Task<OTP> SendOTP(OTP CurrentActivity, bool retried = false)
         {
             try
             {
@@ -74,13 +74,17 @@ namespace Dorviro.Mobile.Logic.Services
             catch (Exception e)
             {
                 Debugger.Break();
-                if (e is HttpRequestException && e.Message.StartsWith("401"))
+                // A refused token is renewed and the code sent once more; any other failure
+                // reaches the caller, so a code that did not go out is not taken as sent.
+                if (!retried && e is HttpRequestException && e.Message.StartsWith("401"))
                 {
                     if (HasConnection())
                     {
                         await _authenticationService.RefreshTokenAsync();
+                        return await SendOTP(CurrentActivity, true);
                     }
                 }
+                throw;
             }
 
             return CurrentActivity;

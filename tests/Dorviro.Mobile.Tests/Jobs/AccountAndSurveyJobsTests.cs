@@ -109,6 +109,28 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         [Fact]
+        public async Task OtpRefusedOnceIsSentAfterARefreshAndRefusedAgainAsksForTheNumberAgain()
+        {
+            using var session = await SignedIn();
+            StartTasting(session);
+            session.Store.RefusedCalls = 2;
+            ConfirmPhone(session);
+            session.WaitFor("OTP could not be sent!");
+            session.Execute("ok");
+            Assert.EndsWith(": _", session.Screen.Render().Split('\n')[session.WaitForLine("lblConsumerPhoneNumber") + 2]);
+            Assert.Empty(session.Store.Rows("sentotp", null));
+
+            session.Store.RefusedCalls = 1;
+            ConfirmPhone(session);
+            for (var i = 0; i < 100 && session.Store.Rows("sentotp", null).Count == 0; i++)
+            {
+                await Task.Delay(100);
+            }
+
+            Assert.Equal("8801712345678", (string)session.Store.Rows("sentotp", null).Single()["phoneNo"]);
+        }
+
+        [Fact]
         public async Task ClosedActivityIsUploadedOnceAfterARefreshAndKeptWhileTheTokenIsRefused()
         {
             using var session = await SignedIn();
@@ -130,6 +152,12 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Pick("City", "Centro");
             session.Pick("Account", "Kiosk Plaza");
             session.Execute($"tap {session.LineOf("[Start activity]")}");
+        }
+
+        private static void ConfirmPhone(AppSession session)
+        {
+            session.Execute($"type {session.WaitForLine("lblConsumerPhoneNumber") + 2} 1712345678");
+            session.Execute($"tap {session.LineOf("[btnConfirm]")}");
         }
 
         /// <summary>

@@ -549,9 +549,16 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             }
             catch (Exception ex)
             {
+                // The code did not go out: the popup asks for the number again, without the prefix.
+                GlobalPhoneNumber = "";
+                await OnCancelInterviewCommand();
                 if (ex.Message.StartsWith("500"))
                 {
                     await _dialogService.ShowMessage(T["LOGIN_INACTIVE_USER"], T["lblError"], null, null);
+                }
+                else
+                {
+                    await _dialogService.ShowMessage("OTP could not be sent! Please try again!", "OTP Error", "Ok", null, null, null);
                 }
             }
 
