@@ -170,6 +170,10 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             try
             {
                 IsBusy = true;
+                // App.Configuration is read again here because it may have been null when the
+                // constructor ran.
+                if (_generalSettings == null)
+                    _generalSettings = App.Configuration;
                 // The planned-route flag is captured once here. Later configuration changes do not
                 // reach the handler below.
                 var plannedRoutes = _generalSettings.PlannedRouteFlag;
