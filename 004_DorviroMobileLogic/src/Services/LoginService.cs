@@ -129,11 +129,10 @@ namespace Dorviro.Mobile.Logic.Services
             return false;
         }
 
-        public Task LogOffAsync()
+        public async Task LogOffAsync()
         {
-            _configurationService.SetConfiguration<object>("UserIdentity", null);
-            _applicationLoader.NavigateToModuleAsync<LoginModule>();
-            return Task.FromResult(0);
+            await _configurationService.SetConfiguration<object>("UserIdentity", null);
+            await _applicationLoader.NavigateToModuleAsync<LoginModule>();
         }
 
         public string CalculateMD5Hash(string password)

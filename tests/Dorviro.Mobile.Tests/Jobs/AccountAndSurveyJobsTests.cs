@@ -76,7 +76,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[Info.png]")}");
             session.WaitFor("[Survey data]");
             session.Execute($"tap {session.LineOf("[Survey data]")}");
-            session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:HH:mm tt} | 2 - 3 - 0");
+            session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:hh:mm tt} | 2 - 3 - 0");
             session.Execute($"tap {session.LineOf("[lblSend]")}");
 
             session.WaitFor("== MainPage");

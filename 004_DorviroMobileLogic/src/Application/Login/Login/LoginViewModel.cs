@@ -55,7 +55,7 @@ namespace Dorviro.Mobile.Logic.Application.Login.Login
         public string Password
         {
             get => _password;
-            set { _password = value?.Trim(); OnPropertyChanged(); }
+            set { _password = value; OnPropertyChanged(); }
         }
 
         /// <summary>
@@ -82,8 +82,8 @@ namespace Dorviro.Mobile.Logic.Application.Login.Login
             // built-in "Access denied" text kept.
             if (accessDeniedKey != "LOGIN_INCORRECT") AccessDeniedMsg = accessDeniedKey;
             
-            // The setters trim, so a whitespace-only password arrives here empty and ends the
-            // attempt before any validation message.
+            // The username setter trims, so a whitespace-only username arrives here empty and ends
+            // the attempt before any validation message; the password is kept as typed.
             if (string.IsNullOrWhiteSpace(Username) || string.IsNullOrEmpty(Password)) return;
             
             await ValidateAsync();

@@ -111,7 +111,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
             // code are searched instead.
             if (Account.Latitude == 0 || Account.Longitude == 0)
             {
-                location = "http://maps.google.com/maps?q=" + Account.Address + "," + Account.PostalCode;
+                location = "http://maps.google.com/maps?q=" + Uri.EscapeDataString(Account.Address ?? string.Empty) + "," + Uri.EscapeDataString(Account.PostalCode ?? string.Empty);
             }
             else
             {

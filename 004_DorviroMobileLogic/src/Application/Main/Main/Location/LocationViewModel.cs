@@ -262,7 +262,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
             // address and postal code instead; a real point on the equator or prime meridian also
             // takes this path.
             if (AccountSelected.Latitude == 0 || AccountSelected.Longitude == 0)
-                uri = $"http://maps.google.com/maps?q={AccountSelected.Address},{AccountSelected.PostalCode}";
+                uri = $"http://maps.google.com/maps?q={Uri.EscapeDataString(AccountSelected.Address ?? string.Empty)},{Uri.EscapeDataString(AccountSelected.PostalCode ?? string.Empty)}";
             else
                 uri = string.Format(CultureInfo.InvariantCulture, "http://maps.google.com/maps?q=loc:{0},{1}({2})",
                     AccountSelected.Latitude.ToString(new CultureInfo("en-US")),

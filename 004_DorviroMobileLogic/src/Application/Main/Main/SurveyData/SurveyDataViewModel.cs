@@ -158,7 +158,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyData
                             SurveyDataActivityModel surveyDataActivityModel = new SurveyDataActivityModel
                             {
                                 ActivityLocationInformation = !String.IsNullOrEmpty(firstColumn.ToString()) ? firstColumn.ToString() : T["NoDescription"],
-                                StartTime = act.StartTimeActivity.LocalDateTime.ToString("HH:mm tt"),
+                                StartTime = act.StartTimeActivity.LocalDateTime.ToString("hh:mm tt"),
                                 Total = $"{surveysByActivity.Count()} - {surveysByActivity.Sum(c=>c.ProductQuantity)} - {surveysByActivity.Sum(c => c.IncentiveQuantity)}",
                             };
                             surveyDataRecords.Add(surveyDataActivityModel);
