@@ -76,7 +76,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Execute($"tap {session.LineOf("[Info.png]")}");
             session.WaitFor("[Survey data]");
             session.Execute($"tap {session.LineOf("[Survey data]")}");
-            session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:HH:mm tt} | 2 - 3 - 0");
+            session.WaitFor($"Visit - Centro - Kiosk Plaza - {start:dd/MM/yyyy} | {start:hh:mm tt} | 2 - 3 - 0");
             session.Execute($"tap {session.LineOf("[lblSend]")}");
 
             session.WaitFor("== MainPage");
@@ -106,6 +106,72 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Matches("Completed\n +[0-9]+ 3\n", screen);
             Assert.Contains("- Red 20 | 2\n", screen);
             Assert.Contains("- Red 10 | 1\n", screen);
+        }
+
+        [Fact]
+        public async Task OtpRefusedOnceIsSentAfterARefreshAndRefusedAgainAsksForTheNumberAgain()
+        {
+            using var session = await SignedIn();
+            StartTasting(session);
+            session.Store.RefusedCalls = 2;
+            ConfirmPhone(session);
+            session.WaitFor("OTP could not be sent!");
+            session.Execute("ok");
+            Assert.EndsWith(": _", session.Screen.Render().Split('\n')[session.WaitForLine("lblConsumerPhoneNumber") + 2]);
+            Assert.Empty(session.Store.Rows("sentotp", null));
+
+            session.Store.RefusedCalls = 1;
+            ConfirmPhone(session);
+            for (var i = 0; i < 100 && session.Store.Rows("sentotp", null).Count == 0; i++)
+            {
+                await Task.Delay(100);
+            }
+
+            Assert.Equal("8801712345678", (string)session.Store.Rows("sentotp", null).Single()["phoneNo"]);
+        }
+
+        [Fact]
+        public async Task ClosedActivityIsUploadedOnceAfterARefreshAndKeptWhileTheTokenIsRefused()
+        {
+            using var session = await SignedIn();
+            StartTasting(session);
+            CloseActivity(session, 1);
+            Assert.Single(session.Store.Rows("activity", null));
+            Assert.Single(session.Store.Rows("survey", null));
+
+            StartTasting(session);
+            CloseActivity(session, int.MaxValue);
+            session.Store.RefusedCalls = 0;
+            Assert.Single(session.Store.Rows("activity", null));
+            Assert.False((await Database.GetRepository<Activity>().GetAllAsync()).Single().IsUploaded);
+        }
+
+        private static void StartTasting(AppSession session)
+        {
+            session.Pick("Activity type", "Tasting");
+            session.Pick("City", "Centro");
+            session.Pick("Account", "Kiosk Plaza");
+            session.Execute($"tap {session.LineOf("[Start activity]")}");
+        }
+
+        private static void ConfirmPhone(AppSession session)
+        {
+            session.Execute($"type {session.WaitForLine("lblConsumerPhoneNumber") + 2} 1712345678");
+            session.Execute($"tap {session.LineOf("[btnConfirm]")}");
+        }
+
+        /// <summary>
+        /// Closes the activity from the interview's Info tab, the backend refusing that many calls from the save on.
+        /// </summary>
+        private static void CloseActivity(AppSession session, int refusedCalls)
+        {
+            session.Execute($"tap {session.WaitForLine("[Back]")}");
+            session.Execute($"tap {session.WaitForLine("tab Info.png")}");
+            session.Execute($"tap {session.WaitForLine("[btnCloseActivity]")}");
+            session.Pick("phSelectAValue", "Weekly");
+            session.Store.RefusedCalls = refusedCalls;
+            session.Execute($"tap {session.LineOf("[btnSave]")}");
+            session.WaitFor("[Start activity]");
         }
 
         private static IDatabaseService Database => DependencyResolver.Current.Get<IDatabaseService>();
