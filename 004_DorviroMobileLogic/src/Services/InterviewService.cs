@@ -657,11 +657,9 @@ namespace Dorviro.Mobile.Logic.Services
                     var productAnalysisRepository = _databaseService.GetRepository<Product>();
                     var stockAnalysis = await productAnalysisRepository.GetAllAsync(10000, 0, null);
 
-                    // The stock id counter starts below every stored stock row's id.
-                    if (_stocksIdGenerator == 0)
-                    {
-                        _stocksIdGenerator = (await stockAnalysisRepository.GetAllAsync(10000, 0, null)).Select(o => o.Id).Append(0).Min();
-                    }
+                    // The stock id counter moves below every stored stock row's id, also those the
+                    // stock count added since.
+                    _stocksIdGenerator = Math.Min(_stocksIdGenerator, (await stockAnalysisRepository.GetAllAsync(10000, 0, null)).Select(o => o.Id).Append(0).Min());
 
                     var solvatiaStockAnalysis = stockAnalysis.Where(o => o.IsSOLVATIAProduct);
                     foreach (var item in solvatiaStockAnalysis)

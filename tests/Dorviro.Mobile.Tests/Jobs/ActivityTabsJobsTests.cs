@@ -117,6 +117,14 @@ namespace Dorviro.Mobile.Tests.Jobs
             var rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
             Assert.Equal(new[] { 1, 2, 4, 90 }, rows.Select(r => r.ProductId).OrderBy(id => id));
             Assert.Equal(90, rows.Single(r => r.OutOfStock).ProductId);
+
+            // The next activity's rows take other ids: the added row stays.
+            Environment.SetEnvironmentVariable("DORVIRO_NETWORK", "None");
+            CloseActivity(session);
+            StartPromotionFromMainPage(session);
+            rows = await DependencyResolver.Current.Get<IDatabaseService>().GetRepository<StockAnalysis>().GetAllAsync();
+            Assert.Equal(8, rows.Select(r => r.Id).Distinct().Count());
+            Assert.Equal(90, rows.Single(r => r.OutOfStock).ProductId);
         }
 
         [Fact]
