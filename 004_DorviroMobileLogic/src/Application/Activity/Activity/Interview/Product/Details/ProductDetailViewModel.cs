@@ -40,6 +40,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
         public ITranslationService T { get { return _t; } protected set { _t = value; OnPropertyChanged(nameof(T)); } }
         private IEnumerable<Dorviro.Mobile.Data.Entities.Models.StockAnalysis> _stockAnalisys;
         private bool _initialized;
+        private Task _initialization = Task.FromResult(0);
         private bool _productListInitialized;
         private bool _create3DModel;
         public bool Create3DModel { get => _create3DModel; set { _create3DModel = value; OnPropertyChanged(nameof(Create3DModel)); } }
@@ -107,8 +108,8 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
         }
         /// <summary>
         /// This constructor starts Initialize without awaiting it, so the currency, the stock data
-        /// and the change handler load in the background. The other constructor never calls
-        /// Initialize.
+        /// and the change handler load in the background; InitializeProductToShow waits for it.
+        /// The other constructor never calls Initialize.
         /// </summary>
         public ProductDetailViewModel(Services.ThemeService themeService, IDialogService dialogServcice, IDatabaseService databaseService, Services.InterviewService interviewService)
         {
@@ -119,7 +120,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             DatabaseService = databaseService;
             _interviewService = interviewService;
             IsLegacyControlsVisible = false;
-            Initialize();
+            _initialization = Initialize();
         }
 
         /// <summary>
@@ -225,9 +226,12 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
         public async Task InitializeProductToShow()
         {
+            // The change handler and the stock data must be there before a product is set.
+            await _initialization;
+
             // This is a reference comparison: if the same proposed product object is already
             // displayed, nothing reloads.
-            if (InternalProductToShow == _interviewService.ProposedProduct)
+            if (InternalProductToShow != null && InternalProductToShow == _interviewService.ProposedProduct)
                 return;
 
             // The proposal is recomputed when there is none or when it is still the activity
@@ -242,7 +246,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             // instead.
             if (InternalProductToShow == null || InternalProductToShow.Id == 0)
             {
-                InternalProductToShow = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == _interviewService.CurrentActivityType.ProductId.Value && !c.Inactive)).FirstOrDefault();
+                InternalProductToShow = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == _interviewService.CurrentActivityType.ProductId && !c.Inactive)).FirstOrDefault();
             }
         }
 
@@ -302,8 +306,9 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             // no selection, -1 is used as the product id.
             var switchBoardMatrix = (await DatabaseService.GetRepository<Data.Entities.Models.SwitchBoardMatrix>().GetAllAsync()).Where(c => (c.ActivityTypeId == _interviewService.CurrentActivityType.Id) && c.CurrentProductId == (_interviewService.SelectedProduct?.Id ?? -1));
             // This branch is taken when no matrix row matches and the proposal is the activity
-            // type's default product. Only that product's sub-brand is offered.
-            if (switchBoardMatrix != null && switchBoardMatrix.Count() == 0 && _interviewService.CurrentActivityType.ProductId != null && _interviewService.ProposedProduct.Id == _interviewService.CurrentActivityType.ProductId.Value)
+            // type's default product. Only that product's sub-brand is offered. Without a
+            // proposal, the product shown (the activity type's own) stands for it here and below.
+            if (switchBoardMatrix != null && switchBoardMatrix.Count() == 0 && _interviewService.CurrentActivityType.ProductId != null && (_interviewService.ProposedProduct ?? InternalProductToShow).Id == _interviewService.CurrentActivityType.ProductId.Value)
             {
                 var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).FirstOrDefault(c => c.Id == _interviewService.CurrentActivityType.ProductId.Value && !c.Inactive);
                 if (productToGetTheSubbrand != null)
@@ -331,7 +336,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             }
             else
             {
-                productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).Where(c => c.SubBrandId == _interviewService.ProposedProduct.SubBrandId && c.IsSOLVATIAProduct && c.Id != InternalProductToShow.Id && !c.Inactive);
+                productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).Where(c => c.SubBrandId == (_interviewService.ProposedProduct ?? InternalProductToShow).SubBrandId && c.IsSOLVATIAProduct && c.Id != InternalProductToShow.Id && !c.Inactive);
                 productsSubBrandProposed = productsSubBrandProposed.OrderBy(c => c.Id);
 
                 AllproductsSubBrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync());
@@ -522,7 +527,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             // of it.
             if (filteredProducts.Count >= 2 && _interviewService.SelectedProduct != null)
             {
-                if (_interviewService.SelectedProduct.Id != _interviewService.ProposedProduct.Id)
+                if (_interviewService.SelectedProduct.Id != (_interviewService.ProposedProduct ?? InternalProductToShow).Id)
                 {
                     filteredProducts = filteredProducts.Where(o => o.Id != _interviewService.SelectedProduct.Id).ToList();
                 }
