@@ -19,7 +19,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
         private Custom3dControl custom3dControl;
         private int onAppearingCount = 0;
         private StackLayout _loadingLayout;
-        private bool mSubscribed;
+        private ProductDetailViewModel _subscribedViewModel;
 
         public ProductDetailPage()
         {
@@ -52,15 +52,16 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             if (Device.RuntimePlatform != Device.Android)
             {
                 var viewModel = BindingContext as ProductDetailViewModel;
-                if (viewModel == null)
-                    return;
 
-                // The handler is attached once per page instance, so setting the binding context
-                // again does not add a duplicate handler.
-                if (!mSubscribed)
+                // The handler moves from the view model set before to the new one, so setting the
+                // same binding context again does not add a duplicate handler.
+                if (_subscribedViewModel != viewModel)
                 {
-                    viewModel.PropertyChanged += ViewModel_PropertyChanged;
-                    mSubscribed = true;
+                    if (_subscribedViewModel != null)
+                        _subscribedViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                    if (viewModel != null)
+                        viewModel.PropertyChanged += ViewModel_PropertyChanged;
+                    _subscribedViewModel = viewModel;
                 }
             }
         }
@@ -113,7 +114,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
         private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            var vm = BindingContext as ProductDetailViewModel;
+            var vm = sender as ProductDetailViewModel;
             // The 3D view is built only when Show3d turns true, 3D is enabled and a model URL is
             // present.
             if (e.PropertyName == nameof(ProductDetailViewModel.Show3d)
