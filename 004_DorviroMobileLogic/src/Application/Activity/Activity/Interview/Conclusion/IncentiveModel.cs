@@ -69,7 +69,22 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusio
             }
         }
 
-        public bool ForceQty { get; set; }
+        private bool _forceQty;
+
+        /// <summary>
+        /// Set after construction (object initializer), so the colour and EnableForceQty the
+        /// constructor gives are set again here for the row's own value.
+        /// </summary>
+        public bool ForceQty
+        {
+            get { return _forceQty; }
+            set
+            {
+                _forceQty = value;
+                EnableTextColor = value ? Theme.DisabledTextColor : Theme.AccentColor;
+                EnableForceQty = !value;
+            }
+        }
 
         private string _incentiveYes;
 
