@@ -751,15 +751,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             return result;
         }
 
-        private Task NextCommandExecute(object param)
+        private async Task NextCommandExecute(object param)
         {
             try
             {
                 IsBusy = true;
-                // The work is queued to the main thread and not awaited. The finally block
-                // therefore resets IsBusy before validation or navigation runs, so IsBusy does not
-                // guard a double tap.
-                Device.BeginInvokeOnMainThread(async () =>
+                // The work is queued to the main thread and awaited, so IsBusy stays set (and the
+                // buttons disabled) until validation and navigation are done.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     if (param is InterviewBasePage)
                     {
@@ -828,8 +827,6 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             {
                 IsBusy = false;
             }
-
-            return Task.FromResult(0);
         }
 
         private async Task CloseInterview(ThemableViewModel currentbinding)
