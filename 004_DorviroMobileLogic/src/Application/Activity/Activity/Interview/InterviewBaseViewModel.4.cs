@@ -36,9 +36,10 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 
             // Aggregate keeps the left pair on ties, so the first-added criterion (Taste) becomes
             // nextCriteria when several share the top score; the tie case is handled below through
-            // highCriteria.
+            // highCriteria. Without a survey there are no criteria: an empty pair leaves
+            // highCriteria empty, so the stock-based fallback below proposes the product.
             var criteriaDict2 =
-                    criteriaDict.Aggregate((l, r) => l.Value > r.Value ? l : r);
+                    criteriaDict.DefaultIfEmpty().Aggregate((l, r) => l.Value > r.Value ? l : r);
 
             var nextCriteria = criteriaDict2.Key;
             // Defaults to the appearance rating, so a tie reports the appearance value in
