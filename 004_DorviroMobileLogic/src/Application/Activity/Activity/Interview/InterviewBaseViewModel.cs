@@ -41,8 +41,10 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 
                 _questionTypes = await _databaseService.GetRepository<QuestionTypes>().GetAllAsync();
 
-                // Every new survey clears the screen.
-                _interviewService.OnNewSurvey += (p) => { ClearUi(); };
+                // Every new survey clears the screen. The handler is taken off first, so a call
+                // that runs again after a failure does not add it twice.
+                _interviewService.OnNewSurvey -= ClearUiOnNewSurvey;
+                _interviewService.OnNewSurvey += ClearUiOnNewSurvey;
 
                 ActiveTextColor = Theme.DisabledTextColor;
 
@@ -421,11 +423,12 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                     // The proposed product is compared with the one already held by the service,
                     // and the sub-brand is reloaded only when the product changed.
                     // ProposedSubBrand is the first sub-brand with the product's SubBrandId, or
-                    // null when none matches.
+                    // null when none matches or the selection is cleared.
                     if (_interviewService.ProposedProduct != ProposedProductSelected)
                     {
                         _interviewService.ProposedProduct = _proposedProductSelected;
-                        var subbrands = await _databaseService.GetRepository<SubBrand>().GetAllAsync(filter: c => c.Id == _proposedProductSelected.SubBrandId);
+                        var subBrandId = _proposedProductSelected?.SubBrandId;
+                        var subbrands = await _databaseService.GetRepository<SubBrand>().GetAllAsync(filter: c => c.Id == subBrandId);
                         _interviewService.ProposedSubBrand = subbrands.FirstOrDefault();
                     }
 
@@ -639,6 +642,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             {
                 IsBusy = false;
             }
+        }
+
+        private void ClearUiOnNewSurvey(bool surveySaved)
+        {
+            ClearUi();
         }
 
         private void EvaluateConditions(String controlname)
