@@ -146,9 +146,8 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.C
 
                 if (this._cigaretteAnimationFiles != null)
                 {
-                    // MaximumIndex equals the frame count, so the index can reach one past the
-                    // last frame; this check leaves the current path unchanged there. With 5
-                    // frames, index 5 keeps showing frame 4.
+                    // MaximumIndex is the last frame's index (1 for a single frame, which the
+                    // slider's range needs); this check leaves the current path unchanged past it.
                     if (_imageIndex < this._cigaretteAnimationFiles.Count)
                     {
                         this.AnimationImagePath = this._cigaretteAnimationFiles[this._imageIndex].Path;
@@ -227,9 +226,9 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.C
                             return;
                         }
 
-                        // The slider range follows the frame count. It is set before ImageIndex so
+                        // The slider range ends at the last frame. It is set before ImageIndex so
                         // that the clamp uses the new maximum.
-                        this.MaximumIndex = this._cigaretteAnimationFiles.Count;
+                        this.MaximumIndex = Math.Max(this._cigaretteAnimationFiles.Count - 1, 1);
                         this.ImageIndex = 0;
                         // This is set only after frames are found, so a missing product, missing
                         // content or empty folder lets a later navigation try again.
