@@ -47,8 +47,13 @@ namespace Dorviro.Mobile.Tests.Jobs
             StartTasting(session);
             ConfirmOtp(session);
 
-            Next(session);
+            // A second tap while the first one is still at work is not taken: one check, one message.
+            var next = session.LineOf("[btnNextStep]");
+            session.Execute($"tap {next}");
+            session.Execute($"tap {next}");
             Alert(session, "Please select gender");
+            Thread.Sleep(500);
+            Assert.Contains("Gender*", session.Screen.Render());
             Profile(session);
             Next(session);
             Next(session);
@@ -144,6 +149,33 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.StartsWith("frame", Path.GetFileName(interview.ProductCigaretteAnimationVM.AnimationImagePath));
         }
 
+        /// <summary>
+        /// With the matrix's products and the activity type's own out of stock nothing is proposed, and the
+        /// product page shows the activity type's product.
+        /// </summary>
+        [Fact]
+        public void ProductPageShowsTheActivityTypesProductWhenNoProposalIsInStock()
+        {
+            using var session = SignIn(s_data.Replace("\"showStockTab\": false, \"showContentTab\": false, \"showAlterntiveBrand\": true",
+                "\"showStockTab\": true, \"showContentTab\": false, \"showAlterntiveBrand\": true"));
+            StartTasting(session);
+            session.WaitFor("lblConsumerPhoneNumber");
+            session.Execute($"tap {session.LineOf("[Back]")}");
+            session.Execute($"tap {session.WaitForLine("tab tasklistpen.png")}");
+            session.WaitFor("[Solvatia Red 10]");
+            session.Execute($"tap {session.LineOf("[Solvatia Red 20]")}");
+            session.Execute($"tap {session.LineOf("[Solvatia Red 10]")}");
+            session.Execute($"tap {session.LineOf("[lblConfirmStock]")}");
+            Alert(session, "Stock saved");
+            session.Execute($"tap {session.WaitForLine("tab ecologyglobemessage.png")}");
+
+            Profile(session);
+            Next(session);
+            Questions(session);
+            Next(session);
+            Assert.Contains("Solvatia Red 20", session.WaitFor("€ 5.20"));
+        }
+
         [Fact]
         public void VisitAfterTastingShowsNoTastingProductTabs()
         {
@@ -183,6 +215,8 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.DoesNotContain("Cap", screen);
             Type(session, "lblProductQuantity", "2", 0);
             session.WaitFor("Cap");
+            var incentives = ((InterviewBaseViewModel)session.CurrentPage.BindingContext).IncentiveData;
+            Assert.Equal(new[] { ("Cap", false), ("Lighter", true) }, incentives.Select(i => (i.IncentiveName, i.EnableForceQty)));
             Next(session);
             Alert(session, "Current interview is completed.");
 
