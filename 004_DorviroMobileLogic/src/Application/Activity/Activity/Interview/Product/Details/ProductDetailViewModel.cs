@@ -236,9 +236,15 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
             // The proposal is recomputed when there is none or when it is still the activity
             // type's default product, using all products, the valid switchboard matrix and the
-            // loaded stock analysis.
+            // loaded stock analysis. Setting the service's proposal calls back here (through the
+            // interview's ProductToShow), so it is set only when it changes: finding none again
+            // does not call back again and again.
             if (_interviewService.ProposedProduct == null || _interviewService.ProposedProduct == _interviewService.DefaultCurrentActivityTypeProduct)
-                _interviewService.ProposedProduct = _interviewService.GetFinalProposedProduct((await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()), await _interviewService.GetValidSwitchBoardMatrix(), _stockAnalisys);
+            {
+                var proposedProduct = _interviewService.GetFinalProposedProduct((await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()), await _interviewService.GetValidSwitchBoardMatrix(), _stockAnalisys);
+                if (proposedProduct != _interviewService.ProposedProduct)
+                    _interviewService.ProposedProduct = proposedProduct;
+            }
 
             InternalProductToShow = _interviewService.ProposedProduct;
 
