@@ -370,6 +370,12 @@ namespace Dorviro.Mobile.Tests.Jobs
         static void Next(AppSession session)
         {
             var page = session.Screen.Render().Split('\n')[0];
+            // As a user does, Next is tapped once it is enabled again after the last check's message.
+            for (var i = 0; i < 100 && session.CurrentPage.Descendants().OfType<Xamarin.Forms.Button>().Any(b => b.Text == "btnNextStep" && !b.IsEnabled); i++)
+            {
+                Thread.Sleep(100);
+            }
+
             session.Execute($"tap {session.LineOf("[btnNextStep]")}");
             for (var i = 0; i < 100 && session.Screen.Render().StartsWith(page); i++)
             {
