@@ -112,7 +112,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task OtpRefusedOnceIsSentAfterARefreshAndRefusedAgainAsksForTheNumberAgain()
         {
             using var session = await SignedIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             session.Store.RefusedCalls = 2;
             ConfirmPhone(session);
             session.WaitFor("OTP could not be sent!");
@@ -134,24 +134,16 @@ namespace Dorviro.Mobile.Tests.Jobs
         public async Task ClosedActivityIsUploadedOnceAfterARefreshAndKeptWhileTheTokenIsRefused()
         {
             using var session = await SignedIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             CloseActivity(session, 1);
             Assert.Single(session.Store.Rows("activity", null));
             Assert.Single(session.Store.Rows("survey", null));
 
-            StartTasting(session);
+            session.StartActivity("Tasting");
             CloseActivity(session, int.MaxValue);
             session.Store.RefusedCalls = 0;
             Assert.Single(session.Store.Rows("activity", null));
             Assert.False((await Database.GetRepository<Activity>().GetAllAsync()).Single().IsUploaded);
-        }
-
-        private static void StartTasting(AppSession session)
-        {
-            session.Pick("Activity type", "Tasting");
-            session.Pick("City", "Centro");
-            session.Pick("Account", "Kiosk Plaza");
-            session.Execute($"tap {session.LineOf("[Start activity]")}");
         }
 
         private static void ConfirmPhone(AppSession session)

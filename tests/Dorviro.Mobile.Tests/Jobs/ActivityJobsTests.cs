@@ -30,7 +30,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             Assert.Contains(DateTime.Today.ToString("d", CultureInfo.CurrentCulture), Line(session, "Date", 1));
 
             Type(session, "Start time", "09:30");
-            StartTasting(session);
+            session.StartActivity("Tasting");
 
             session.WaitFor("lblConsumerPhoneNumber");
             session.Execute($"tap {session.LineOf("[Back]")}");
@@ -44,7 +44,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void InterviewChecksMandatoryAndFormatsAndGoesBackAndOn()
         {
             using var session = SignIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             ConfirmOtp(session);
 
             // A second tap while the first one is still at work is not taken: one check, one message.
@@ -84,7 +84,7 @@ namespace Dorviro.Mobile.Tests.Jobs
             var data = s_data.Replace("\"selectedConfigurableField6\": true,", "\"selectedConfigurableField11\": true, \"configurableField11\": \"Second phone\", \"isConfigurableField11PhoneNumber\": true, \"mandatoryConfigurableField11\": true, \"selectedConfigurableField6\": true,")
                 .Replace(f6, f6 + f6.Replace("\"id\": 4", "\"id\": 99").Replace("F6FieldView\", \"questionOrder\": 4", "F11FieldView\", \"questionOrder\": 5"));
             using var session = SignIn(data);
-            StartTasting(session);
+            session.StartActivity("Tasting");
             ConfirmOtp(session);
             Assert.Contains("Country code* [0:+880]", session.WaitFor("Second phone: _"));
         }
@@ -93,7 +93,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void OtpIsSentRefusedWhenWrongResentAndConsentLetterAcceptedOrRejected()
         {
             using var session = SignIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             SendCode(session, 1);
             EnterCode(session, "0000");
             Alert(session, "OTP did not match!");
@@ -123,7 +123,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             var data = s_data.Replace("\"otpValidityTime\": 120", "\"otpValidityTime\": 2").Replace("\"otpLimit\": 2", "\"otpLimit\": 1");
             using var session = SignIn(data);
-            StartTasting(session);
+            session.StartActivity("Tasting");
             SendCode(session, 1);
             Thread.Sleep(3000);
             EnterCode(session, Code(session, 1));
@@ -144,7 +144,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void ProductPageShowsTheProposedProductTabs()
         {
             using var session = SignIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             ConfirmOtp(session);
             Profile(session);
             Next(session);
@@ -170,7 +170,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = SignIn(s_data.Replace("\"showStockTab\": false, \"showContentTab\": false, \"showAlterntiveBrand\": true",
                 "\"showStockTab\": true, \"showContentTab\": false, \"showAlterntiveBrand\": true"));
-            StartTasting(session);
+            session.StartActivity("Tasting");
             session.WaitFor("lblConsumerPhoneNumber");
             session.Execute($"tap {session.LineOf("[Back]")}");
             session.Execute($"tap {session.WaitForLine("tab tasklistpen.png")}");
@@ -192,16 +192,13 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void VisitAfterTastingShowsNoTastingProductTabs()
         {
             using var session = SignIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             session.WaitFor("lblConsumerPhoneNumber");
             session.Execute($"tap {session.LineOf("[btnCloseActivity]")}");
             session.Pick("phSelectAValue", "Weekly");
             session.Execute($"tap {session.LineOf("[btnSave]")}");
 
-            session.Pick("Activity type", "Visit");
-            session.Pick("City", "Centro");
-            session.Pick("Account", "Kiosk Plaza");
-            session.Execute($"tap {session.LineOf("[Start activity]")}");
+            session.StartActivity("Visit");
             session.WaitFor("lblConsumerPhoneNumber");
             session.Execute($"tap {session.LineOf("[Back]")}");
             session.Pick("[0:msgMan", "msgMan");
@@ -219,7 +216,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         {
             using var session = SignIn();
             Type(session, "Start time", "23:59:59");
-            StartTasting(session);
+            session.StartActivity("Tasting");
             ToConclusion(session);
 
             session.Pick("[0:msgYes", "msgYes");
@@ -247,7 +244,7 @@ namespace Dorviro.Mobile.Tests.Jobs
         public void ClosedActivityIsUploadedWithItsOtpData()
         {
             using var session = SignIn();
-            StartTasting(session);
+            session.StartActivity("Tasting");
             ConfirmOtp(session);
             session.Execute($"tap {session.LineOf("[btnAbortInteraction]")}");
             session.WaitFor("lblConsumerPhoneNumber");
@@ -271,14 +268,6 @@ namespace Dorviro.Mobile.Tests.Jobs
             session.Login("ana", "secret");
             session.WaitFor("Activity type [");
             return session;
-        }
-
-        static void StartTasting(AppSession session)
-        {
-            session.Pick("Activity type", "Tasting");
-            session.Pick("City", "Centro");
-            session.Pick("Account", "Kiosk Plaza");
-            session.Execute($"tap {session.LineOf("[Start activity]")}");
         }
 
         /// <summary>

@@ -211,10 +211,7 @@ namespace Dorviro.Mobile.Tests.Jobs
 
         private static void StartPromotionFromMainPage(AppSession session)
         {
-            session.Pick("Activity type", "Promotion");
-            session.Pick("City", "Centro");
-            session.Pick("Account", "Kiosk Plaza");
-            session.Execute($"tap {session.LineOf("[Start activity]")}");
+            session.StartActivity("Promotion");
             session.WaitFor("== Popup");
             session.Execute($"tap {session.LineOf("[Back]")}");
             session.WaitFor("[btnAbortInteraction]");

@@ -168,6 +168,17 @@ namespace Dorviro.Mobile.Tests.Jobs
         }
 
         /// <summary>
+        /// Starts an activity of the type at the example data's Kiosk Plaza account in Centro, from the main page.
+        /// </summary>
+        public void StartActivity(string activityType)
+        {
+            Pick("Activity type", activityType);
+            Pick("City", "Centro");
+            Pick("Account", "Kiosk Plaza");
+            Execute($"tap {LineOf("[Start activity]")}");
+        }
+
+        /// <summary>
         /// Types the username and password on the login page and taps Login.
         /// </summary>
         public void Login(string username, string password)
