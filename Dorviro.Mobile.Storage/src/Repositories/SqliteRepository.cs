@@ -59,8 +59,7 @@ namespace Dorviro.Mobile.Storage.Repositories
 
         public async Task<TEntity> GetAsync<TKey>(TKey id)
         {
-            var result = await _dbAsync.FindWithChildrenAsync<TEntity>(id, true);
-            return result;
+            return await _dbAsync.FindWithChildrenAsync<TEntity>(id, true);
         }
 
         public async Task RemoveAllAsync()
