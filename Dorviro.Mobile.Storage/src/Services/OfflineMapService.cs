@@ -43,12 +43,12 @@ namespace Dorviro.Mobile.Storage.Services
                         // there are 8 rows, so row 0 becomes 7 and row 7 becomes 0.
                         row = (1 << level) - row - 1;
                     }
-                    var cache = _tileSource.GetTile(new BruTile.TileInfo { Index = new BruTile.TileIndex(col, row, level) });
-                    if (cache == null)
+                    var tile = _tileSource.GetTile(new BruTile.TileInfo { Index = new BruTile.TileIndex(col, row, level) });
+                    if (tile == null)
                     {
                         return null;
                     }
-                    return Tuple.Create(width, height, cache);
+                    return Tuple.Create(width, height, tile);
                 }
                 return null;
             }
