@@ -11,7 +11,7 @@ namespace Dorviro.Mobile.Remote.Core.Services
     {
         Task DownloadFileAsync(string url, string filename);
 
-        void DownloadFile(string url, string folder);
+        void DownloadFile(string url, string filename);
 
         event EventHandler<DownloadEventArgs> OnFileDownloaded;
     }
