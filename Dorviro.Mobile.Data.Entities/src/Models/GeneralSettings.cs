@@ -86,7 +86,7 @@ namespace Dorviro.Mobile.Data.Entities.Models
         {
             string msg = string.Empty;
 
-            if (DateFormat != 0 && DateFormat != 1 && DateFormat != 2)
+            if (DateFormat != Core.Models.DateFormat.US && DateFormat != Core.Models.DateFormat.UK && DateFormat != Core.Models.DateFormat.SO)
                 msg += "Invalid Date Format";
                 
             return msg;
