@@ -23,11 +23,11 @@ namespace Dorviro.Mobile.Droid.Renderers
 
                 // A stroked rectangle draws a light grey outline in place of the platform
                 // underline.
-                var gd = new ShapeDrawable(new RectShape());
-                gd.Paint.Color = Color.FromHex("#c0c0c0").ToAndroid();
-                gd.Paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
+                var outline = new ShapeDrawable(new RectShape());
+                outline.Paint.Color = Color.FromHex("#c0c0c0").ToAndroid();
+                outline.Paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
 
-                Control.SetBackground(gd);
+                Control.SetBackground(outline);
             }
         }
     }

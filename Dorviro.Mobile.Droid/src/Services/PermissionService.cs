@@ -82,12 +82,12 @@ namespace Dorviro.Mobile.Droid.Services
             {
                 // Iterates over a copy so granted entries can be removed from the list while
                 // looping.
-                foreach (var d in permsNames.ToList())
+                foreach (var permissionName in permsNames.ToList())
                 {
-                    var status = _context.CheckSelfPermission(d);
+                    var status = _context.CheckSelfPermission(permissionName);
                     if (status == Android.Content.PM.Permission.Granted)
                     {
-                        permsNames.Remove(d);
+                        permsNames.Remove(permissionName);
                     }
                 }
 
