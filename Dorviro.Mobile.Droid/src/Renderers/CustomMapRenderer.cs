@@ -35,8 +35,6 @@ namespace Dorviro.Mobile.Droid.Renderers
 		{
 			base.OnElementChanged(e);
 
-            var oldCustomMapView = e.OldElement;
-
             if (e.NewElement != null)
             {
                 var customMapView = (CustomMap)e.NewElement;
@@ -64,9 +62,9 @@ namespace Dorviro.Mobile.Droid.Renderers
 				// ARGB value: red at alpha 0x66, about 40% opaque.
 				polylineOptions.InvokeColor(0x66FF0000);
 
-				foreach (var position in routeCoordinates)
+				foreach (var pin in routeCoordinates)
 				{
-					polylineOptions.Add(new LatLng(position.Position.Latitude, position.Position.Longitude));
+					polylineOptions.Add(new LatLng(pin.Position.Latitude, pin.Position.Longitude));
 				}
 
 				_polyline = NativeMap.AddPolyline(polylineOptions);
@@ -157,11 +155,11 @@ namespace Dorviro.Mobile.Droid.Renderers
                 if (_offlineMapService == null)
                     return null;
                 
-                var b = _offlineMapService.GetTile(x, y, zoom, true);
-                if (b == null)
+                var tileData = _offlineMapService.GetTile(x, y, zoom, true);
+                if (tileData == null)
                     return null;
                 // The tuple holds width, height and image bytes, in that order.
-                return new Tile(b.Item1, b.Item2, b.Item3);
+                return new Tile(tileData.Item1, tileData.Item2, tileData.Item3);
             }
         }
 	}

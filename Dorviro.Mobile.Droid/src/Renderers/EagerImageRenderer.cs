@@ -76,8 +76,7 @@ namespace Dorviro.Mobile.Droid.Renderers
 			// Blocking on Result means the bitmap is already set when LoadImage returns.
 			_bitmap = Task.Run(async () =>
 			{
-				var bitmap = await handler.LoadImageAsync(Element.Source, Context);
-				return bitmap;
+				return await handler.LoadImageAsync(Element.Source, Context);
 			}).Result;
 
 			Control.SetImageBitmap(_bitmap);
