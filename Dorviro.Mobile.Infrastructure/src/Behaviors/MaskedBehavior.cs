@@ -8,7 +8,7 @@ namespace Dorviro.Mobile.Infrastructure.Behaviors
     /// </summary>
     public class MaskedBehavior : Behavior<Entry>
     {
-        Regex mask = new Regex("");
+        Regex maskRegex = new Regex("");
 
         string _mask = "";
 
@@ -25,7 +25,7 @@ namespace Dorviro.Mobile.Infrastructure.Behaviors
                     return;
 
                 _mask = value;
-                mask = new Regex(_mask);
+                maskRegex = new Regex(_mask);
             }
         }
 
@@ -51,7 +51,7 @@ namespace Dorviro.Mobile.Infrastructure.Behaviors
             if (string.IsNullOrWhiteSpace(text))
                 return;
 
-            if (!mask.IsMatch(text))
+            if (!maskRegex.IsMatch(text))
             {
                 // The assignment re-raises TextChanged, so text keeps losing its last character
                 // until it matches or is blank.

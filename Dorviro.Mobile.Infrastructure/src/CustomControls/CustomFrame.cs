@@ -24,7 +24,7 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
         /// Read once in the constructor, so changing the preference affects only frames built
         /// afterwards.
         /// </summary>
-        bool background;
+        bool translucent;
 
         public View myContent;
         public View MyContent
@@ -78,9 +78,9 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
             // Default spacing applies to every frame, whether translucent or plain.
             Margin = new Thickness(15, 10, 15, 5);
 
-            background = Preferences.Get(Constants.FrameTranslucid, false);
+            translucent = Preferences.Get(Constants.FrameTranslucid, false);
 
-            if (background)
+            if (translucent)
             {
                 frame = new MaterialFrame();
                 frame.MaterialTheme = MaterialFrame.Theme.AcrylicBlur;
@@ -104,7 +104,7 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
         {
             // With the translucent preference on, the content is wrapped in the material frame;
             // otherwise it is the direct child.
-            if (background)
+            if (translucent)
             {
                 this.Content = frame;
                 frame.Content = myContent;
