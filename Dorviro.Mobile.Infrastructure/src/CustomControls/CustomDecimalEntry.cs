@@ -14,7 +14,7 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
         /// The value property.
         /// </summary>
         public static readonly BindableProperty ValueProperty =
-            BindableProperty.Create("Value", typeof(double), typeof(CustomDecimalEntry), (object)null, BindingMode.TwoWay, null,
+            BindableProperty.Create("Value", typeof(double), typeof(CustomDecimalEntry), null, BindingMode.TwoWay, null,
                                     (obj, old, newV) =>
                                     {
                                         // The cast yields null when the bindable object is not a
@@ -58,7 +58,7 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
         /// The decimal digits property.
         /// </summary>
         public static readonly BindableProperty DecimalDigitsProperty =
-            BindableProperty.Create("DecimalDigits", typeof(int), typeof(CustomDecimalEntry), (object)null, BindingMode.TwoWay, null,
+            BindableProperty.Create("DecimalDigits", typeof(int), typeof(CustomDecimalEntry), null, BindingMode.TwoWay, null,
                                     (obj, old, newV) =>
                                     {
                                         CustomDecimalEntry control = obj as CustomDecimalEntry;

@@ -86,7 +86,7 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
                 frame.MaterialTheme = MaterialFrame.Theme.AcrylicBlur;
 
                 // Android gets square corners and other platforms get a radius of 20.
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                     frame.CornerRadius = 0;
                 else
                     frame.CornerRadius = 20;

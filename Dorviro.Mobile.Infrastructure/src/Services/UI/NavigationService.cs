@@ -258,10 +258,8 @@ namespace Dorviro.Mobile.Infrastructure.Services.UI
                     return;
                 }
 
-                var pageType = type;
-
                 //## Build the corresponding page
-                page = await _pageService.BuildAsync<Page>(pageType, args);
+                page = await _pageService.BuildAsync<Page>(type, args);
 
                 // CarruselPageNavigation para entidad/tabs
                 if (type.IsSubclassOf(typeof(TabbedPage)))
@@ -276,7 +274,7 @@ namespace Dorviro.Mobile.Infrastructure.Services.UI
                 }//END CarruselPageNavigation 
 
                 if (page == null)
-                    throw new Exception($"Unable to build page '{pageType.FullName}'"); 
+                    throw new Exception($"Unable to build page '{type.FullName}'"); 
 
                 switch (mode)
                 {
