@@ -550,10 +550,10 @@ namespace Dorviro.Mobile.Logic.Services
                 {
                     var otpdataRespository = _databaseService.GetRepository<OTP>();
                     var otpdata = await otpdataRespository.GetAllAsync(10000, 0, o => o.IsUploaded == false);
-                    var otpdata2 = otpdata.Where(x => x.OTPGenerateTime.Date == DateTime.Today.Date);
+                    var todaysOtpData = otpdata.Where(x => x.OTPGenerateTime.Date == DateTime.Today.Date);
                     var otpDataCollection = new OTPDataCollection();
-                    otpDataCollection.OtpDataDetail = otpdata2.ToList();
-                    if (otpdata2 != null)
+                    otpDataCollection.OtpDataDetail = todaysOtpData.ToList();
+                    if (todaysOtpData != null)
                     {
                         var result = await _httpService.PostAsync<OTPDataCollection, OTPDataSyncResult.Root>("/api/v1/otpdata", otpDataCollection);
                         if (result != null)
@@ -563,7 +563,7 @@ namespace Dorviro.Mobile.Logic.Services
                             // pending.
                             foreach (var otpupload in result.result)
                             {
-                                var otp = otpdata2.FirstOrDefault(x => x.Id == otpupload.refId);
+                                var otp = todaysOtpData.FirstOrDefault(x => x.Id == otpupload.refId);
 
                                 if (otp != null)
                                 {
@@ -646,23 +646,23 @@ namespace Dorviro.Mobile.Logic.Services
             try
             {
                 var stockAnalysisRepository = _databaseService.GetRepository<StockAnalysis>();
-                var stockAnalysis2 = await stockAnalysisRepository.GetAllAsync(10000, 0, o => o.ActivityId == CurrentActivity.Id);
+                var existingStock = await stockAnalysisRepository.GetAllAsync(10000, 0, o => o.ActivityId == CurrentActivity.Id);
                 // One stock row is created for each product flagged IsSOLVATIAProduct, starting as
                 // in stock. The check skips this step if rows already exist for this local
                 // activity id.
-                if (!stockAnalysis2.Any())
+                if (!existingStock.Any())
                 {
                     List<StockAnalysis> stock = new List<StockAnalysis>();
 
-                    var productAnalysisRepository = _databaseService.GetRepository<Product>();
-                    var stockAnalysis = await productAnalysisRepository.GetAllAsync(10000, 0, null);
+                    var productRepository = _databaseService.GetRepository<Product>();
+                    var products = await productRepository.GetAllAsync(10000, 0, null);
 
                     // The stock id counter moves below every stored stock row's id, also those the
                     // stock count added since.
                     _stocksIdGenerator = Math.Min(_stocksIdGenerator, (await stockAnalysisRepository.GetAllAsync(10000, 0, null)).Select(o => o.Id).Append(0).Min());
 
-                    var solvatiaStockAnalysis = stockAnalysis.Where(o => o.IsSOLVATIAProduct);
-                    foreach (var item in solvatiaStockAnalysis)
+                    var solvatiaProducts = products.Where(o => o.IsSOLVATIAProduct);
+                    foreach (var item in solvatiaProducts)
                     {
                         var analysis = new StockAnalysis
                         {
@@ -729,7 +729,7 @@ namespace Dorviro.Mobile.Logic.Services
                 Start_Longitude = Longitude,
             };
 
-            CurrentSurvey.ConfigurableField1Answer = (DateTimeOffset)minDateTime;
+            CurrentSurvey.ConfigurableField1Answer = minDateTime;
 
             IsNewSurvey = true;
             // Each new survey starts from the activity type's default product and clears the
@@ -1092,10 +1092,10 @@ namespace Dorviro.Mobile.Logic.Services
                         // account with the same name, when one exists.
                         if (activity.AccountId <= 0)
                         {
-                            var auxUser = accounts.FirstOrDefault(c => c.Id == activity.AccountId);
-                            if (auxUser != null && !string.IsNullOrEmpty(auxUser.Name))
+                            var localAccount = accounts.FirstOrDefault(c => c.Id == activity.AccountId);
+                            if (localAccount != null && !string.IsNullOrEmpty(localAccount.Name))
                             {
-                                var existingAccount = accounts.FirstOrDefault(c => c.Id > 0 && c.Name.Equals(auxUser.Name));
+                                var existingAccount = accounts.FirstOrDefault(c => c.Id > 0 && c.Name.Equals(localAccount.Name));
                                 if (existingAccount != null)
                                 {
                                     activity.AccountId = existingAccount.Id;
@@ -1210,10 +1210,10 @@ namespace Dorviro.Mobile.Logic.Services
                     }
                 }
 
-                var act = await otpdataRespository.GetAllAsync(10000, 0, null);
+                var storedOtpData = await otpdataRespository.GetAllAsync(10000, 0, null);
                 // Unlike UploadOTPData, this sends all pending records whatever their date. The
                 // reply is read as UploadOTPData reads it, by refId.
-                var otpdata = act.Where(o => o.IsUploaded == false);
+                var otpdata = storedOtpData.Where(o => o.IsUploaded == false);
                 var otpDataCollection = new OTPDataCollection();
                 otpDataCollection.OtpDataDetail = otpdata.ToList();
                 if (otpdata != null)
