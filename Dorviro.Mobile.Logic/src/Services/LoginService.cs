@@ -142,9 +142,7 @@ namespace Dorviro.Mobile.Logic.Services
 
         public bool HasConnection()
         {
-            var current = Connectivity.NetworkAccess;
-
-            return current == NetworkAccess.Internet;
+            return Connectivity.NetworkAccess == NetworkAccess.Internet;
         }
     }
 }

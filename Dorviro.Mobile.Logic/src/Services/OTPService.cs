@@ -42,31 +42,30 @@ namespace Dorviro.Mobile.Logic.Services
             _authenticationService = authenticationService;
         }
 
-        public async Task<OTP> SendOTP(OTP CurrentActivity, bool retried = false)
+        public async Task<OTP> SendOTP(OTP otp, bool retried = false)
         {
             try
             {
                 if (HasConnection())
                 {
-                    if (CurrentActivity != null)
+                    if (otp != null)
                     {
-                        var activityRepository = _databaseService.GetRepository<OTP>();
-                        if (!CurrentActivity.Id.HasValue)
+                        var otpRepository = _databaseService.GetRepository<OTP>();
+                        if (!otp.Id.HasValue)
                         {
-                            await activityRepository.SaveAsync(CurrentActivity);
+                            await otpRepository.SaveAsync(otp);
                         }
                         else
                         {
-                            var localActivity = (await activityRepository.GetAllAsync()).FirstOrDefault(c => c.Id == CurrentActivity.Id);
-                            await activityRepository.RemoveAsync(CurrentActivity);
-                            await activityRepository.SaveAsync(CurrentActivity);
+                            await otpRepository.RemoveAsync(otp);
+                            await otpRepository.SaveAsync(otp);
                         }
 
                         SendOTP otpRequest = new SendOTP();
-                        otpRequest.UserId = CurrentActivity.UserId;
-                        otpRequest.PhoneNo = CurrentActivity.ContactNo;
-                        otpRequest.Message = CurrentActivity.Message;
-                        var response = await _httpService.PostAsync<SendOTP, HttpResponseMessage>("/api/v1/otp-config/sendotp", otpRequest);
+                        otpRequest.UserId = otp.UserId;
+                        otpRequest.PhoneNo = otp.ContactNo;
+                        otpRequest.Message = otp.Message;
+                        await _httpService.PostAsync<SendOTP, HttpResponseMessage>("/api/v1/otp-config/sendotp", otpRequest);
 
                     }
                 }
@@ -81,20 +80,18 @@ namespace Dorviro.Mobile.Logic.Services
                     if (HasConnection())
                     {
                         await _authenticationService.RefreshTokenAsync();
-                        return await SendOTP(CurrentActivity, true);
+                        return await SendOTP(otp, true);
                     }
                 }
                 throw;
             }
 
-            return CurrentActivity;
+            return otp;
         }
 
         public bool HasConnection()
         {
-            var current = Connectivity.NetworkAccess;
-
-            return current == NetworkAccess.Internet;
+            return Connectivity.NetworkAccess == NetworkAccess.Internet;
         }
     }
 }
