@@ -386,8 +386,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
                 countryCodes.Add("+880");
             }
 
-            string countryCode = countryCodes.Where(stringToCheck => stringToCheck.Contains("+880")).FirstOrDefault();
-            CountryCodeSelected = countryCode;
+            CountryCodeSelected = countryCodes.Where(stringToCheck => stringToCheck.Contains("+880")).FirstOrDefault();
 
             MinPhoneLengthSurveyPhoneNumber = 10;
             MaxPhoneLengthSurveyPhoneNumber = 10;
@@ -446,8 +445,8 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
             await InitializeAsync();
             GlobalPhoneNumber = "880" + GlobalPhoneNumber;
             currentPhoneNo = GlobalPhoneNumber;
-            var repo = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().Count(c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1);
-            if (otpConfiguration.OtpLimit > repo)
+            var confirmedInterviews = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().Count(c => c.ContactNo == GlobalPhoneNumber && c.ActivityTypeId == _interviewService.CurrentActivityType.Id && c.IsSuccessful && c.OTPStatus == 1);
+            if (otpConfiguration.OtpLimit > confirmedInterviews)
             {
                 isValid = true;
             }
@@ -576,10 +575,9 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
                 return;
             }
             var otp = Value1 + Value2 + Value3 + Value4;
-            var otp1 = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0);
-            var otp2 = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0);
+            var storedOtps = await Database.GetRepository<Dorviro.Mobile.Data.Entities.Models.OTP>().GetAllAsync(10000, 0);
             // The code last sent to the number: one sent before a cancel stays pending.
-            var otpacitvity = otp2.LastOrDefault(c => c.ContactNo == currentPhoneNo && c.OTPStatus == 0);
+            var otpacitvity = storedOtps.LastOrDefault(c => c.ContactNo == currentPhoneNo && c.OTPStatus == 0);
             int timeDiffinsec = otpacitvity != null ? (int)(DateTime.Now - otpacitvity.OTPGenerateTime).TotalSeconds : 0;
             if (otpacitvity != null && int.Parse(otp) == otpacitvity.OTPCode && timeDiffinsec <= otpConfiguration.OtpValidityTime)
             {
