@@ -53,7 +53,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main
         /// Sync can run only while the login service reports a connection. Every read of these
         /// properties builds a new command.
         /// </summary>
-        public ICommand SyncCommand => new AsyncRelayCommand(OnSyncAsync, () => _loginService.HasConnection() ? true : false, this);
+        public ICommand SyncCommand => new AsyncRelayCommand(OnSyncAsync, () => _loginService.HasConnection(), this);
         public ICommand BackCommand => new AsyncRelayCommand(OnBackAsync, () => true, this);
 
         #endregion commands

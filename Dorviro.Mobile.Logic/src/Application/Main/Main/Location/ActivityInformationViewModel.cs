@@ -33,7 +33,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 		private string _latitude = "0";
 		private string _longitude = "0";
 		private bool _useDefaultDistributionChannel;
-		private DistributionChannels distributionChannels;
+		private DistributionChannels _selectedDistributionChannel;
 
 		private ObservableCollection<ActivityType> _activityTypeToShow = new ObservableCollection<ActivityType>();
 		private bool _blockActivityDate;
@@ -67,11 +67,11 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 		{
 			get
 			{
-				return distributionChannels;
+				return _selectedDistributionChannel;
 			}
 			set
 			{
-				distributionChannels = value;
+				_selectedDistributionChannel = value;
 				OnPropertyChanged();
 
 			}
@@ -346,11 +346,11 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 		{
 			var now = DateTimeOffset.Now.Date;
 			var distribuitionchannels = await DatabaseService.GetRepository<DistributionChannels>().GetAllAsync();
-			var activities = await DatabaseService.GetRepository<ActivityType>().GetAllAsync();
+			var activityTypes = await DatabaseService.GetRepository<ActivityType>().GetAllAsync();
 			// Keeps only activity types valid today. A missing StartDate or EndDate leaves that
 			// side open, and only the date parts are compared, so a type ending today is still
 			// shown.
-			var dac = activities.Where(o => (!o.StartDate.HasValue || o.StartDate.Value.Date <= now) && (!o.EndDate.HasValue || o.EndDate.Value.Date >= now));
+			var activeActivityTypes = activityTypes.Where(o => (!o.StartDate.HasValue || o.StartDate.Value.Date <= now) && (!o.EndDate.HasValue || o.EndDate.Value.Date >= now));
 
 			// The lists are bound to the UI and OnNavigated resumes with ConfigureAwait(false), so
 			// the updates are marshalled back to the main thread.
@@ -361,7 +361,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
 				SelectedDistributionChannel = null;
 
 				ActivitiesToShow.Clear();
-				ActivitiesToShow.AddRange(dac.OrderBy(o => o.Name));
+				ActivitiesToShow.AddRange(activeActivityTypes.OrderBy(o => o.Name));
 				// Resetting the selection fires the ActivityTypeSelected handler with null, which
 				// hides the planned-route view. The current distribution channel stays selected
 				// until the channel list is reloaded.

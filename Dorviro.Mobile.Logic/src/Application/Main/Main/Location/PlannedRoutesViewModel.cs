@@ -160,7 +160,7 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                     // still shown.
                     var municipality = municipalities.FirstOrDefault(o => o.Id == account.MunicipalityId);
 
-                    var ambassadorAccountViewModel = new AmbassadorAccountViewModel(rows, MainViewModel.Location)
+                    return new AmbassadorAccountViewModel(rows, MainViewModel.Location)
                     {
                         AccountId = a.AccountId,
                         Account = account,
@@ -172,8 +172,6 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.Location
                         AccountAddress = account.Name + ", " + account.Address + "," + account.MunicipalityName,
                         Navigated = a.Visited
                     };
-
-                    return ambassadorAccountViewModel;
                 })
                 .Where(o => o != null)
                     .OrderBy(o => o.Sequence));

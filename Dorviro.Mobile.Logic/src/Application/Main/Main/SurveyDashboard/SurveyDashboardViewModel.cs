@@ -153,11 +153,11 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyDashboard
                         }
                         // Each distinct product id becomes one row with its number of surveys.
                         // Rows follow the order in which each product first appeared.
-                        foreach (var res in from n in productList group n by n into c select new { Product = c.Key, Count = c.Count() })
+                        foreach (var productCount in from n in productList group n by n into c select new { Product = c.Key, Count = c.Count() })
                         {
-                            var product = await productRepository.GetAsync<int>(res.Product);
+                            var product = await productRepository.GetAsync<int>(productCount.Product);
                             var record = new SurveyDashboardActivityModel
-                            {   ProductName = product.Name,    Total = $"{res.Count}" };
+                            {   ProductName = product.Name,    Total = $"{productCount.Count}" };
                       surveyDataRecords.Add(record);
                         }
                     // This appends rather than replaces. If anything above throws, no rows are
