@@ -1,6 +1,7 @@
 using Dorviro.Mobile.Core.Attributes;
 using Dorviro.Mobile.Core.Common;
 using Dorviro.Mobile.Core.Extensions;
+using Dorviro.Mobile.Core.Models;
 using Dorviro.Mobile.Core.Services.UI;
 using Dorviro.Mobile.Data.Entities.Models;
 using Dorviro.Mobile.Logic.Application.Main.Main.SurveyData.Model;
@@ -141,13 +142,13 @@ namespace Dorviro.Mobile.Logic.Application.Main.Main.SurveyData
                             // value year first.
                             switch (generalSettings.DateFormat)
                             {
-                                case 0:
+                                case DateFormat.US:
                                     firstColumn.Append(act.StartTimeActivity.LocalDateTime.ToString("MM/dd/yyyy"));
                                     break;
-                                case 1:
+                                case DateFormat.UK:
                                     firstColumn.Append(act.StartTimeActivity.LocalDateTime.ToString("dd/MM/yyyy"));
                                     break;
-                                case 2:
+                                case DateFormat.SO:
                                     firstColumn.Append(act.StartTimeActivity.LocalDateTime.ToString("yyyy/MM/dd"));
                                     break;
                                 default:
