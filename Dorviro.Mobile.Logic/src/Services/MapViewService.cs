@@ -10,9 +10,9 @@ namespace Dorviro.Mobile.Logic.Services
         {
             try
             {
-                var fullType = $"Dorviro.Mobile.Logic.PageFieldsViews.{name}";
-                var typeName = Type.GetType(Assembly.CreateQualifiedName("Dorviro.Mobile.Logic, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", fullType));
-                var instance = Activator.CreateInstance(typeName);
+                var fullTypeName = $"Dorviro.Mobile.Logic.PageFieldsViews.{name}";
+                var type = Type.GetType(Assembly.CreateQualifiedName("Dorviro.Mobile.Logic, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", fullTypeName));
+                var instance = Activator.CreateInstance(type);
                 return instance as View;
             }
             catch (Exception)

@@ -38,9 +38,9 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
                 // expression.
                 if (expressionModified.Contains(ExpressionDetector.ANY))
                 {
-                    ExpressionEvaluator eval2 = new ComplexExpressionEvaluator();
+                    ExpressionEvaluator complexEvaluator = new ComplexExpressionEvaluator();
 
-                    eval2.Variables = newValues;
+                    complexEvaluator.Variables = newValues;
 
                     List<string> complexConditions = ExpressionDetector.ExtractComplexConditions(expressionModified, "IN");
 
@@ -49,10 +49,10 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
                         // A NOT IN condition is evaluated as IN and its result negated, as the
                         // complex evaluator knows no NOT.
                         bool notIn = item.Contains(" " + ExpressionDetector.NOT + ExpressionDetector.ANY);
-                        string res = eval2.Evaluate<string>(notIn ? item.Replace(" " + ExpressionDetector.NOT + ExpressionDetector.ANY, ExpressionDetector.ANY) : item);
+                        string conditionResult = complexEvaluator.Evaluate<string>(notIn ? item.Replace(" " + ExpressionDetector.NOT + ExpressionDetector.ANY, ExpressionDetector.ANY) : item);
                         // Replace changes every identical occurrence of the condition text, so
                         // repeated copies are evaluated once.
-                        expressionModified = expressionModified.Replace(item, notIn ? (!bool.Parse(res)).ToString().ToLower() : res.ToLower());
+                        expressionModified = expressionModified.Replace(item, notIn ? (!bool.Parse(conditionResult)).ToString().ToLower() : conditionResult.ToLower());
                     }
 
                 }

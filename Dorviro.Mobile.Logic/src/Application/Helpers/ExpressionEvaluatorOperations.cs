@@ -61,11 +61,11 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
                 string leftExp = (string)ProcessStack(stack);
 
                 string query = expression.Substring(i + 1);
-                int ii = 0;
-                if (query.Substring(ii, 1).Equals("("))
+                int index = 0;
+                if (query.Substring(index, 1).Equals("("))
                 {
-                    ii++;
-                    var expressions = GetExpressionsBetweenParenthesesOrOtherImbricableBrackets(query, ref ii, true, ",", "(", ")");
+                    index++;
+                    var expressions = GetExpressionsBetweenParenthesesOrOtherImbricableBrackets(query, ref index, true, ",", "(", ")");
                     var rights = new List<string>();
                     foreach (var item in expressions)
                     {
@@ -188,10 +188,10 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
             int start = 0;
             int previous = 0;
             int count = 0;
-            MatchCollection mc = Regex.Matches(expression, @"\b" + op + @"\b");
-            for (int i = 0; i < mc.Count; i++)
+            MatchCollection matches = Regex.Matches(expression, @"\b" + op + @"\b");
+            for (int i = 0; i < matches.Count; i++)
             {
-                start = mc[i].Index;
+                start = matches[i].Index;
                 // Starting two characters out from the match assumes a two-letter op with a space
                 // before it.
                 int j = start - 2;
@@ -253,8 +253,8 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
 
             foreach (string v in parameters)
             {
-                if (!eliminateDuplicate.Contains(v.ToString()))
-                    eliminateDuplicate.Add(v.ToString());
+                if (!eliminateDuplicate.Contains(v))
+                    eliminateDuplicate.Add(v);
             }
 
             return eliminateDuplicate;

@@ -81,15 +81,15 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
             {
                 // Images are compared by the last path segment only, so a changed URL with the
                 // same file name is not downloaded again.
-                var store = activityType.ActivityImage.Split('/').Last();
+                var imageFileName = activityType.ActivityImage.Split('/').Last();
                 var storedactivityimage = Preferences.Get(Constants.ActivityBackgroundImage, string.Empty);
                 if (_synchronizationService.isOnline())
                 {
-                    if (string.IsNullOrEmpty(storedactivityimage) || storedactivityimage.Split('/').Last() != store)
+                    if (string.IsNullOrEmpty(storedactivityimage) || storedactivityimage.Split('/').Last() != imageFileName)
                     {
                         try
                         {
-                            var filepath = await _synchronizationService.DownloadImageResource(activityType.ActivityImage, store);
+                            var filepath = await _synchronizationService.DownloadImageResource(activityType.ActivityImage, imageFileName);
                             Preferences.Set(Constants.ActivityBackgroundImage, filepath);
                             storedactivityimage = filepath;
                         }

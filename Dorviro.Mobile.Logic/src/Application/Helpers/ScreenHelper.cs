@@ -18,7 +18,6 @@ namespace Dorviro.Mobile.Logic.Application.Helpers
             {
 
                 VisualElement parent = (VisualElement)view.Parent;
-                var bound = parent.Bounds;
 
                 while (parent != null)
                 {

@@ -77,10 +77,10 @@ namespace Dorviro.Mobile.Logic.Application.Login.Login
 
         public async Task OnLoginAsync()
         {
-            var accessDeniedKey = T["LOGIN_INCORRECT"];
+            var accessDeniedText = T["LOGIN_INCORRECT"];
             // The lookup returns the key itself when no translation exists; only then is the
             // built-in "Access denied" text kept.
-            if (accessDeniedKey != "LOGIN_INCORRECT") AccessDeniedMsg = accessDeniedKey;
+            if (accessDeniedText != "LOGIN_INCORRECT") AccessDeniedMsg = accessDeniedText;
             
             // The username setter trims, so a whitespace-only username arrives here empty and ends
             // the attempt before any validation message; the password is kept as typed.

@@ -44,13 +44,13 @@ namespace Dorviro.Mobile.Logic.Application.Shared.Templates
 
             // The background image is added only when a path is stored. It is added first, so the
             // gradient and content draw over it.
-            var qimagePath = Xamarin.Essentials.Preferences.Get(Constants.BackgroundImage, string.Empty);
-            if (!string.IsNullOrEmpty(qimagePath))
+            var imagePath = Xamarin.Essentials.Preferences.Get(Constants.BackgroundImage, string.Empty);
+            if (!string.IsNullOrEmpty(imagePath))
             {
                 var absoluteLayout = new AbsoluteLayout();
                 var background = new Infrastructure.CustomControls.CustomCachedImage
                 {
-                    Source = qimagePath,
+                    Source = imagePath,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand
                 };
