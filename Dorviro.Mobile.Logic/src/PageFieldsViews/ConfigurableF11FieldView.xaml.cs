@@ -18,7 +18,7 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
         {
             base.OnBindingContextChanged();
 
-            if (this.BindingContext is InterviewBaseViewModel viewModel1) viewModel1.PropertyChanged += ViewModel_PropertyChanged;
+            if (this.BindingContext is InterviewBaseViewModel viewModel) viewModel.PropertyChanged += ViewModel_PropertyChanged;
         }
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -30,13 +30,13 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
 
             // The semi-transparent white is the fallback when the primary colour resource is
             // absent; a present value replaces it.
-            SelectionIndicatorSettings ss = new SelectionIndicatorSettings { Color = Color.FromHex("#66FFFFFF") };
+            SelectionIndicatorSettings selectionIndicator = new SelectionIndicatorSettings { Color = Color.FromHex("#66FFFFFF") };
             var color = Dorviro.Mobile.Logic.Application.Helpers.Resources.GetResourceValue(Constants.PrimaryColor);
             if (color != null)
-                ss.Color = Color.FromHex(color.ToString());
-            ss.Position = SelectionIndicatorPosition.Top;
-            ss.StrokeThickness = 5;
-            TabContainer.SelectionIndicatorSettings = ss;
+                selectionIndicator.Color = Color.FromHex(color.ToString());
+            selectionIndicator.Position = SelectionIndicatorPosition.Top;
+            selectionIndicator.StrokeThickness = 5;
+            TabContainer.SelectionIndicatorSettings = selectionIndicator;
         }
 
         protected override void OnBindingContextChanged()

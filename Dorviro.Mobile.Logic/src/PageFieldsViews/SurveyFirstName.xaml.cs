@@ -30,22 +30,22 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
         {
             if (BindingContext is InterviewBaseViewModel)
             {
-                var vmsender = BindingContext as InterviewBaseViewModel;
+                var viewModel = BindingContext as InterviewBaseViewModel;
                 // Matched by string; must stay equal to the view model property name.
                 if (e.PropertyName == "QuestionValueFirstName")
                 {
                     // Null or empty text changes neither label nor placeholder.
-                    if (!string.IsNullOrEmpty(vmsender.QuestionValueFirstName))
+                    if (!string.IsNullOrEmpty(viewModel.QuestionValueFirstName))
                     {
                         // Text above 20 characters shows the bound label; 20 or fewer goes into
                         // the placeholder instead.
-                        if (vmsender.QuestionValueFirstName.Length > 20)
+                        if (viewModel.QuestionValueFirstName.Length > 20)
                         {
                             questionLbl.IsVisible = true;
                         }
                         else
                         {
-                            entry.Placeholder = vmsender.QuestionValueFirstName;
+                            entry.Placeholder = viewModel.QuestionValueFirstName;
                         }
                     }
 
