@@ -52,7 +52,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
         private CriteriaModel criteriaModel;
         private CancellationTokenSource cts;
 
-        private int _ageGroup = -1;
+        private int _ageGroup = Core.Enumerations.Reporting.AgeGroup.Invalid;
         private bool _ageVerificationSelected;
         private int _genderSegmentSelected = -1;
         private int _smokerSegmentSelected = -1;
@@ -601,7 +601,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
         /// </summary>
         private void ClearUi()
         {
-            AgeGroup = -1;
+            AgeGroup = Core.Enumerations.Reporting.AgeGroup.Invalid;
             AgeVerificationSelected = false;
             GenderSegmentSelected = -1;
             SmokerSegmentSelected = -1;
