@@ -76,7 +76,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 ProposedProductSelected = _interviewService.ProposedProduct;
             }
 
-            var productsToShowNoOutOfStock = new ObservableCollection<Data.Entities.Models.Product>();
+            var outOfStockProducts = new ObservableCollection<Data.Entities.Models.Product>();
             foreach (var productToShowitem in ProposedProductsToShow)
             {
                 // A product is collected here when any stock analysis row marks it out of stock,
@@ -84,14 +84,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 var stk = stockAnalysis.FirstOrDefault(o => (o.ProductId == productToShowitem.Id) && o.OutOfStock);
                 if (stk != null)
                 {
-                    productsToShowNoOutOfStock.Add(productToShowitem);
+                    outOfStockProducts.Add(productToShowitem);
                 }
             }
             // The selection is reset to the first remaining product only when something was
             // removed; otherwise the selection set from ProposedProduct above is kept.
-            if (productsToShowNoOutOfStock.Any())
+            if (outOfStockProducts.Any())
             {
-                var result = ProposedProductsToShow.Except(productsToShowNoOutOfStock).ToList();
+                var result = ProposedProductsToShow.Except(outOfStockProducts).ToList();
                 ProposedProductsToShow = new ObservableCollection<Data.Entities.Models.Product>();
                 ProposedProductsToShow.AddRange(result);
                 InitialProposedProduct = ProposedProductSelected = ProposedProductsToShow.FirstOrDefault();
@@ -158,7 +158,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 // A rule applies when any of the three proposed slots satisfies its brand,
                 // sub-brand and minimum quantity; a null BrandId or SubBrandId in the rule acts as
                 // a wildcard.
-                var existsList = await _databaseService.GetRepository<IncentiveRule>().GetAllAsync(filter: o =>
+                var matchingRules = await _databaseService.GetRepository<IncentiveRule>().GetAllAsync(filter: o =>
                 incentivesIds.Contains(o.IncentiveId) &&
                 (((o.BrandId == proposedBrandId || o.BrandId == null) && (o.SubBrandId == proposedSubBrandId || o.SubBrandId == null)) && (o.MinPurchasedQty <= minPurchased) ||
                 ((o.BrandId == proposedBrandId2 || o.BrandId == null) && (o.SubBrandId == proposedSubBrandId2 || o.SubBrandId == null)) && (o.MinPurchasedQty <= minPurchased2) ||
@@ -166,25 +166,25 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 
                 // Rules with the highest ForceQty are taken first, and at most five incentives are
                 // listed, so lower-ForceQty rules can be cut off when more than five match.
-                foreach (var incentiveRule in existsList.OrderByDescending(o => o.ForceQty))
+                foreach (var incentiveRule in matchingRules.OrderByDescending(o => o.ForceQty))
                 {
                     if (incentiveList.Count >= 5)
                     {
                         break;
                     }
-                    var con = incentives.FirstOrDefault(o => o.Id == incentiveRule.IncentiveId);
-                    if (con != null)
+                    var incentive = incentives.FirstOrDefault(o => o.Id == incentiveRule.IncentiveId);
+                    if (incentive != null)
                     {
-                        var incentiveCode = con == null ? "" : con.Code;
+                        var incentiveCode = incentive == null ? "" : incentive.Code;
                         // For purchased-product incentives the product name is preferred and the
                         // incentive type is the fallback; for other kinds the order is reversed.
-                        var incentiveName = (con != null && con.Kind == IncentiveKind.PurchasedProduct)
+                        var incentiveName = (incentive != null && incentive.Kind == IncentiveKind.PurchasedProduct)
                                          ? (string.IsNullOrWhiteSpace(incentiveRule.ProductName) ? incentiveRule.IncentiveType : incentiveRule.ProductName)
                                          : (string.IsNullOrWhiteSpace(incentiveRule.IncentiveType) ? incentiveRule.ProductName : incentiveRule.IncentiveType);
 
                         incentiveList.Add(new IncentiveModel(Theme, T)
                         {
-                            Id = con.Id,
+                            Id = incentive.Id,
                             IncentiveCode = incentiveCode,
                             IncentiveName = incentiveName,
                             IncentivePurchasedSelected = -1,
@@ -210,7 +210,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 var location = await Geolocation.GetLastKnownLocationAsync();
                 // The cached location is tried first; a fresh fix at medium accuracy is requested
                 // only when no cached location exists, waiting up to ten seconds.
-                if ((location == null))
+                if (location == null)
                 {
                     var request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10));
                     cts = new CancellationTokenSource();

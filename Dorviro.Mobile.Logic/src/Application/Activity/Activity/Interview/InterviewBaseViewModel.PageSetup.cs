@@ -290,11 +290,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
         /// otherwise it becomes the country names, with "" for a missing name. Null input returns
         /// null, not an empty list, and callers store that null as is.
         /// </summary>
-        private async Task<List<string>> GetCountry(string countryName, bool isCountryCode)
+        private async Task<List<string>> GetCountry(string countryIdList, bool isCountryCode)
         {
-            if (countryName != null)
+            if (countryIdList != null)
             {
-                var countryIds = countryName.Split(';');
+                var countryIds = countryIdList.Split(';');
                 var countryCodes = new List<string>();
                 // Reads at most 10000 rows, so ids beyond that page would not be found.
                 var countryCodesDb = await _databaseService.GetRepository<CountryCode>().GetAllAsync(10000, 0, null);

@@ -38,10 +38,10 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             // nextCriteria when several share the top score; the tie case is handled below through
             // highCriteria. Without a survey there are no criteria: an empty pair leaves
             // highCriteria empty, so the stock-based fallback below proposes the product.
-            var criteriaDict2 =
+            var topCriterion =
                     criteriaDict.DefaultIfEmpty().Aggregate((l, r) => l.Value > r.Value ? l : r);
 
-            var nextCriteria = criteriaDict2.Key;
+            var nextCriteria = topCriterion.Key;
             // Defaults to the appearance rating, so a tie reports the appearance value in
             // criteriaModel even when another criterion tied with it.
             var criteriaValue = _appeareance;
@@ -49,7 +49,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
             // Every criterion sharing the top score. For Taste 4, Price 4, Appearance 2, BoxSize 1
             // this holds Taste and Price, count 2.
             var highCriteria = criteriaDict.Where(c =>
-                c.Value == criteriaDict2.Value);
+                c.Value == topCriterion.Value);
 
             if (highCriteria != null && highCriteria.Any() && matrix != null)
             {

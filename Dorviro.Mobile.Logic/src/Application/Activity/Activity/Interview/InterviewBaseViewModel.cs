@@ -163,9 +163,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                         // Sub-brand and the extra products are kept on the interview service, not
                         // on the survey record, though they are still set only while a survey
                         // exists.
-                        _interviewService.SelectedSubBrand = SubBrandSelected == null
-                            ? null
-                            : SubBrandSelected;
+                        _interviewService.SelectedSubBrand = SubBrandSelected;
                     }
                     return Task.FromResult(0);
                 });
@@ -174,9 +172,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 {
                     if (_interviewService.CurrentSurvey != null)
                     {
-                        _interviewService.SelectedProduct2 = Product2Selected == null
-                            ? null
-                            : Product2Selected;
+                        _interviewService.SelectedProduct2 = Product2Selected;
                     }
                     return Task.FromResult(0);
                 });
@@ -185,9 +181,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 {
                     if (_interviewService.CurrentSurvey != null)
                     {
-                        _interviewService.SelectedProduct3 = Product3Selected == null
-                            ? null
-                            : Product3Selected;
+                        _interviewService.SelectedProduct3 = Product3Selected;
                     }
                     return Task.FromResult(0);
                 });
