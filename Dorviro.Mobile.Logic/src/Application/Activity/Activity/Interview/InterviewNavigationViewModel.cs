@@ -97,37 +97,37 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 if (!_interviewService.CurrentActivityType.PageConfigurationId.HasValue)
                 {
                     var pageList = new List<PageValue>();
-                    var auxpage = 1;
+                    var pageOrder = 1;
                     pageList.Add(new PageValue
                     {
                         Id = 0,
                         Name = "Profile",
-                        Order = auxpage++
+                        Order = pageOrder++
                     });
 
                     pageList.Add(new PageValue
                     {
                         Id = 1,
                         Name = "Criteria",
-                        Order = auxpage++
+                        Order = pageOrder++
                     });
 
                     pageList.Add(new PageValue
                     {
                         Id = 2,
                         Name = "ProposedProduct",
-                        Order = auxpage++
+                        Order = pageOrder++
                     });
 
                     pageList.Add(new PageValue
                     {
                         Id = 3,
                         Name = "Product",
-                        Order = auxpage++
+                        Order = pageOrder++
                     });
 
                     // "Conclusion" gets Order 10 so that it sorts after the other pages. The other
-                    // pages take orders 1 to 4 from auxpage.
+                    // pages take orders 1 to 4 from pageOrder.
                     pageList.Add(new PageValue
                     {
                         Id = 4,
@@ -151,10 +151,10 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                     // configuration is null, the exception is caught below and the app returns to
                     // the main module.
                     var pages = pageValues.Where(p => p.PageId == configuration.pageId);
-                    var emptypages = await _databaseService.GetRepository<PageQuestion>().GetAllAsync();
+                    var storedPageQuestions = await _databaseService.GetRepository<PageQuestion>().GetAllAsync();
                     // Questions flagged Delete are dropped here. CreateCustomPageAsync also drops
                     // them again.
-                    var pagequestions = emptypages.Where(p => !p.Delete && p.PageConfigurationId == configuration.Id);
+                    var pagequestions = storedPageQuestions.Where(p => !p.Delete && p.PageConfigurationId == configuration.Id);
 
                     await CreatePageStructure(configuration, pages.ToList(), pagequestions.ToList());
                 }
@@ -569,14 +569,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 result.BindingContext = bindingSurvey;
 
                 // Question views are laid out in QuestionOrder. Deleted questions are left out.
-                var currentpage = questions.Where(q => !q.Delete).OrderBy(q => q.QuestionOrder);
+                var pageQuestions = questions.Where(q => !q.Delete).OrderBy(q => q.QuestionOrder);
                 var dynamicQuestionaries = new List<DQViewModel>();
                 bool AreFieldsMandatory = false;
-                foreach (var elto in currentpage)
+                foreach (var question in pageQuestions)
                 {
                     try
                     {
-                        var view = MapViewService.GetView(elto.QuestionName);
+                        var view = MapViewService.GetView(question.QuestionName);
                         if (view == null)
                         {
                             // A question name with no matching view is skipped without any notice.
@@ -584,11 +584,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                             continue;
                         }
 
-                        view.IsEnabled = !elto.IsReadOnly;
+                        view.IsEnabled = !question.IsReadOnly;
                         // The mandatory hint label is shown when at least one shown field is
                         // mandatory.
-                        AreFieldsMandatory = AreFieldsMandatory || elto.isMandatory;
-                        var questiontype = _questionTypes.FirstOrDefault(q => q.Id == elto.QuestionTypeId);
+                        AreFieldsMandatory = AreFieldsMandatory || question.isMandatory;
+                        var questiontype = _questionTypes.FirstOrDefault(q => q.Id == question.QuestionTypeId);
                         if (questiontype != null)
                         {
                             if (questiontype.IsDq.GetValueOrDefault())
@@ -596,22 +596,22 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                                 var dq = new DQViewModel();
                                 dynamicQuestionaries.Add(dq);
                                 view.BindingContext = dq;
-                                dq.CurrentPageQuestion = elto;
+                                dq.CurrentPageQuestion = question;
                             }
                         }
 
-                        if (elto.QuestionName == "ProductFieldView" || elto.QuestionName == "ProposedProductFieldView")
+                        if (question.QuestionName == "ProductFieldView" || question.QuestionName == "ProposedProductFieldView")
                         {
                             // When a product view shares its page with other fields, it gets a
                             // fixed height. When it is the only field, it fills the page. Only the
                             // proposed product page can be marked as a key visual page.
-                            if (currentpage.Count() > 1)
+                            if (pageQuestions.Count() > 1)
                             {
                                 view.HeightRequest = 450;
                             }
                             else
                             {
-                                if (elto.QuestionName == "ProposedProductFieldView")
+                                if (question.QuestionName == "ProposedProductFieldView")
                                 {
                                     result.IsKeyVisualPage = true;
                                 }
@@ -625,11 +625,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                         // ignore the flag.
                         if (view is BaseContentView)
                         {
-                            (view as BaseContentView).Mandatory = elto.isMandatory;
+                            (view as BaseContentView).Mandatory = question.isMandatory;
                         }
 
                         stack.Children.Add(view);
-                        (result.BindingContext as InterviewBaseViewModel).QuestionFields.Add(elto, pageId);
+                        (result.BindingContext as InterviewBaseViewModel).QuestionFields.Add(question, pageId);
                     }
                     catch (Exception e)
                     {
