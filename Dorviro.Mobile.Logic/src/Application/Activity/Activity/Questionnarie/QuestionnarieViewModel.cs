@@ -402,13 +402,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                         {
                             // The -1 screen is only a placeholder, because the id decides the
                             // match. A missing linked question leaves the property null.
-                            var qRelatedOne = ConvertToCustomQuestions(questionary, questions, questionsValues, -1, questionValues.ResponseQuestion1)?.FirstOrDefault();
-                            qAdd.ResponseQuestion1 = qRelatedOne;
+                            qAdd.ResponseQuestion1 = ConvertToCustomQuestions(questionary, questions, questionsValues, -1, questionValues.ResponseQuestion1)?.FirstOrDefault();
                         }
                         if (questionValues.ResponseQuestion2 != null)
                         {
-                            var qRelatedTwo = ConvertToCustomQuestions(questionary, questions, questionsValues, -1, questionValues.ResponseQuestion2)?.FirstOrDefault();
-                            qAdd.ResponseQuestion2 = qRelatedTwo;
+                            qAdd.ResponseQuestion2 = ConvertToCustomQuestions(questionary, questions, questionsValues, -1, questionValues.ResponseQuestion2)?.FirstOrDefault();
                         }
 
                         result.Add(qAdd);
@@ -552,9 +550,9 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
         /// </summary>
         private void ClearUI()
         {
-            foreach (var answerType in Questions.Values)
+            foreach (var pageQuestions in Questions.Values)
             {
-                foreach (var item in answerType)
+                foreach (var item in pageQuestions)
                 {
                     switch (item.QuestionType)
                     {
