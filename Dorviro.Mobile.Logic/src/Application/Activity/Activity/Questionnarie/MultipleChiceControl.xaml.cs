@@ -46,7 +46,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
         /// Labels of the switched-on rows in multiple-choice mode; duplicate labels share one
         /// entry.
         /// </summary>
-        private HashSet<string> myHashSet = new HashSet<string>();
+        private HashSet<string> _selectedOptions = new HashSet<string>();
 
         public MultipleChiceControl()
         {
@@ -73,7 +73,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                 if (Options is List<string> options)
                 {
                     Container.Children.Clear();
-                    myHashSet.Clear();
+                    _selectedOptions.Clear();
                     BuildOptions(options);
                 }
             }
@@ -150,15 +150,15 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
 
                         // Switching other rows off raises their Toggled events, but with IsToggled
                         // false they leave Selected unchanged.
-                        foreach (View child1 in Container.Children)
+                        foreach (View row in Container.Children)
                         {
-                            var child2 = child1 as StackLayout;
+                            var rowLayout = row as StackLayout;
                             // Relies on every row having the layout BuildOptions creates: label at
                             // index 0, switch at index 1.
-                            var Lb = ((CustomLabel)((StackLayout)child2).Children[0]).Text;
-                            if (Lb != Selected)
+                            var rowText = ((CustomLabel)rowLayout.Children[0]).Text;
+                            if (rowText != Selected)
                             {
-                                ((Switch)((StackLayout)child2).Children[1]).IsToggled = false;
+                                ((Switch)rowLayout.Children[1]).IsToggled = false;
                             }
                         }
                     }
@@ -177,23 +177,23 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
 
                         if (((Switch)sender).IsToggled)
                         {
-                            myHashSet.Add(selectedItem);
+                            _selectedOptions.Add(selectedItem);
                         }
                         else
                         {
-                            myHashSet.Remove(selectedItem);
+                            _selectedOptions.Remove(selectedItem);
                         }
                     }
                 }
             // Labels are joined in HashSet order, e.g. "Red" and "Blue" on gives "Red,Blue" or
             // "Blue,Red". A label containing a comma cannot be told apart afterwards.
-            Selected = string.Join(",", myHashSet);
+            Selected = string.Join(",", _selectedOptions);
         }
 
         void SelectedChanged(string oldSelected, string newSelected)
         {
             // Only null or empty clears. Each switch turned off fires its Toggled handler, which
-            // in multiple-choice mode also empties myHashSet. A non-empty value never turns
+            // in multiple-choice mode also empties _selectedOptions. A non-empty value never turns
             // switches on.
             if (string.IsNullOrEmpty(newSelected))
             {
@@ -201,11 +201,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                 {
                     if (child is StackLayout)
                     {
-                        foreach (View child1 in ((StackLayout)child).Children)
+                        foreach (View rowChild in ((StackLayout)child).Children)
                         {
-                            if (child1 is Switch)
+                            if (rowChild is Switch)
                             {
-                                ((Switch)child1).IsToggled = false;
+                                ((Switch)rowChild).IsToggled = false;
                             }
                         }
                     }
