@@ -322,20 +322,20 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                     productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).Where(c => c.SubBrandId == productToGetTheSubbrand.SubBrandId && c.IsSOLVATIAProduct && c.Id != InternalProductToShow.Id && !c.Inactive);
                     AllproductsSubBrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync());
 
-                    List<Data.Entities.Models.Product> products2 = new List<Data.Entities.Models.Product>();
+                    List<Data.Entities.Models.Product> inStockProducts = new List<Data.Entities.Models.Product>();
                     // A product counts as in stock only when it has a stock analysis row that is
                     // not OutOfStock. Products with no row are dropped.
                     for (int i = 0; i < productsSubBrandProposed.Count(); i++)
                     {
                         if (_stockAnalisys.FirstOrDefault(c => c.ProductId == productsSubBrandProposed.ElementAt(i).Id) != null && !_stockAnalisys.FirstOrDefault(c => c.ProductId == productsSubBrandProposed.ElementAt(i).Id).OutOfStock)
                         {
-                            products2.Add(productsSubBrandProposed.ElementAt(i));
+                            inStockProducts.Add(productsSubBrandProposed.ElementAt(i));
                         }
                     }
-                    if(products2 != null)
+                    if(inStockProducts != null)
                     {
                         // Sub-brand siblings are listed in ascending Id order.
-                        productsSubBrandProposed =products2.OrderBy(c => c.Id);
+                        productsSubBrandProposed =inStockProducts.OrderBy(c => c.Id);
                         products.AddRange(productsSubBrandProposed);
                     }
                 }
@@ -347,31 +347,31 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
                 AllproductsSubBrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync());
 
-                List<Data.Entities.Models.Product> products2 = new List<Data.Entities.Models.Product>();
-                List<Data.Entities.Models.Product> cpi = new List<Data.Entities.Models.Product>();
+                List<Data.Entities.Models.Product> inStockProducts = new List<Data.Entities.Models.Product>();
+                List<Data.Entities.Models.Product> allProductsCopy = new List<Data.Entities.Models.Product>();
                 // All products are copied into a concrete list because later steps remove items
                 // from it.
                 for(int i = 0; i < AllproductsSubBrand.Count(); i++)
                 {
-                    cpi.Add(AllproductsSubBrand.ElementAt(i));
+                    allProductsCopy.Add(AllproductsSubBrand.ElementAt(i));
                 }
                 for (int i = 0; i < productsSubBrandProposed.Count(); i++)
                 {
                     if (_stockAnalisys.FirstOrDefault(c => c.ProductId == productsSubBrandProposed.ElementAt(i).Id) != null && !_stockAnalisys.FirstOrDefault(c => c.ProductId == productsSubBrandProposed.ElementAt(i).Id).OutOfStock)
                     {
-                        products2.Add(productsSubBrandProposed.ElementAt(i));
+                        inStockProducts.Add(productsSubBrandProposed.ElementAt(i));
                     }
                 }
 
-                productsSubBrandProposed = products2;
-                AllproductsSubBrand = cpi;
+                productsSubBrandProposed = inStockProducts;
+                AllproductsSubBrand = allProductsCopy;
                 if (switchBoardMatrix != null)
                 {
                     // Criteria and alternative sub-brands are gathered only when at least one
                     // matrix row matched.
                     if (switchBoardMatrix.Any(c => c != null))
                     {
-                        var sbmFirstProduct = await _interviewService.GetValidSwitchBoardMatrix();
+                        var validMatrix = await _interviewService.GetValidSwitchBoardMatrix();
                         // This flag records that the displayed product is the criteria product. It
                         // decides the group order when the slider appearance value is 5.
                         if (_interviewService.CriteriaProductId != null && InternalProductToShow.Id == _interviewService.CriteriaProductId.Value)
@@ -404,11 +404,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                             }
                         }
                         //add subbrand alternative
-                        if (sbmFirstProduct != null)
+                        if (validMatrix != null)
                         {
-                            if (sbmFirstProduct.AlternativeProductId != null)
+                            if (validMatrix.AlternativeProductId != null)
                             {
-                                var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == sbmFirstProduct.AlternativeProductId.Value && !c.Inactive)).FirstOrDefault();
+                                var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == validMatrix.AlternativeProductId.Value && !c.Inactive)).FirstOrDefault();
                                 if (productToGetTheSubbrand != null)
                                 {
                                     productsSubBrandAlternative = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.SubBrandId == productToGetTheSubbrand.SubBrandId && c.IsSOLVATIAProduct == true && c.Id != InternalProductToShow.Id && !c.Inactive));
@@ -434,11 +434,11 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                         // With a slider appearance value of 5, the proposed group is rebuilt from
                         // the matrix's proposed product's sub-brand instead of the interview
                         // proposal's sub-brand.
-                        if (sbmFirstProduct != null)
+                        if (validMatrix != null)
                         {
-                            if (sbmFirstProduct.ProposedProductId != 0 && _interviewService.CurrentSurvey.SliderAppearanceValue == 5)
+                            if (validMatrix.ProposedProductId != 0 && _interviewService.CurrentSurvey.SliderAppearanceValue == 5)
                             {
-                                var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == sbmFirstProduct.ProposedProductId && !c.Inactive)).FirstOrDefault();
+                                var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.Id == validMatrix.ProposedProductId && !c.Inactive)).FirstOrDefault();
                                 if (productToGetTheSubbrand != null)
                                 {
                                     productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync(1000, 0, c => c.SubBrandId == productToGetTheSubbrand.SubBrandId && c.IsSOLVATIAProduct == true && c.Id != InternalProductToShow.Id  && !c.Inactive));
@@ -521,10 +521,6 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                 }
             }
 
-            // query is the same list object as allProducts, not a copy. Removing the listed
-            // products here also removes them from allProducts, and so from the AllProducts
-            // published at the end.
-            var query = allProducts;
             // Only active products with a stock screen image are kept, because each thumbnail
             // needs that image. Distinct removes products repeated across groups.
             var filteredProducts = products.Where(c => !c.Inactive && c.ContentStockScreenId != null).Distinct().ToList();
@@ -541,7 +537,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
             foreach (var product in products)
             {
-                query.Remove(product);
+                allProducts.Remove(product);
             }
 
 
@@ -554,14 +550,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             }
             else
             {
-                var sbmFirstProduct = await _interviewService.GetValidSwitchBoardMatrix();
-                if (sbmFirstProduct != null)
+                var validMatrix = await _interviewService.GetValidSwitchBoardMatrix();
+                if (validMatrix != null)
                 {
-                    if (sbmFirstProduct.AppearanceProductId != null)
+                    if (validMatrix.AppearanceProductId != null)
                     {
                         // This search uses allProducts after the removals, so the appearance
                         // product is found only if it was not already a candidate.
-                        var appearanceProduct = allProducts.FirstOrDefault(p => p.Id == sbmFirstProduct.AppearanceProductId.Value);
+                        var appearanceProduct = allProducts.FirstOrDefault(p => p.Id == validMatrix.AppearanceProductId.Value);
                         if (appearanceProduct != null && !filteredProducts.Contains(appearanceProduct))
                             filteredProducts.Add(appearanceProduct);
                     }
