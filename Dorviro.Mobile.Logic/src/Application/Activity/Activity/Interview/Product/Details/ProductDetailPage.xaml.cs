@@ -28,7 +28,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
 
         StackLayout CreateLoading()
         {
-            var _loadingLayout = new StackLayout()
+            var loadingLayout = new StackLayout()
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -41,7 +41,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                 }
             };
 
-            return _loadingLayout;
+            return loadingLayout;
         }
 
         protected override void OnBindingContextChanged()
