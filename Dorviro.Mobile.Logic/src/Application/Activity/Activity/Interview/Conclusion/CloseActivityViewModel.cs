@@ -89,7 +89,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusio
             // Each handler copies the selection onto CurrentActivity as soon as it changes, not at
             // save time, so cancelling does not undo an answer already picked. Clearing a
             // selection writes null.
-            RegisterChange(nameof(ConsumerFrequencySelected), new Func<Task> (async () =>
+            RegisterChange(nameof(ConsumerFrequencySelected), async () =>
             {
                 if (this._interviewService.CurrentActivity != null)
                 {
@@ -98,39 +98,39 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusio
                 // The handlers finish synchronously. The completed task is awaited only so the
                 // lambda fits Func<Task>.
                 await Task.FromResult(0);
-            }));
-            RegisterChange(nameof(BestFrequencySelected), new Func<Task> (async () =>
+            });
+            RegisterChange(nameof(BestFrequencySelected), async () =>
             {
                 if (this._interviewService.CurrentActivity != null)
                 {
                     _interviewService.CurrentActivity.ValuesBestFrequencyAnswer = BestFrequencySelected?.Value; 
                 }
                 await Task.FromResult(0);
-            }));
-            RegisterChange(nameof(CooperateSelected), new Func<Task> (async () =>
+            });
+            RegisterChange(nameof(CooperateSelected), async () =>
             {
                 if (this._interviewService.CurrentActivity != null)
                 {
                     _interviewService.CurrentActivity.ValuesCooperateAnswer = CooperateSelected?.Value; 
                 }
                 await Task.FromResult(0);
-            }));
-            RegisterChange(nameof(PlacementSelected), new Func<Task> (async () =>
+            });
+            RegisterChange(nameof(PlacementSelected), async () =>
             {
                 if (this._interviewService.CurrentActivity != null)
                 {
                     _interviewService.CurrentActivity.ValuesPlacementAnswer = PlacementSelected?.Value; 
                 }
                 await Task.FromResult(0);
-            }));
-            RegisterChange(nameof(GenericQuestionAnswer), new Func<Task>(async () =>
+            });
+            RegisterChange(nameof(GenericQuestionAnswer), async () =>
             {
                 if (this._interviewService.CurrentActivity != null)
                 {
                     _interviewService.CurrentActivity.GenericQuestionAnswer = GenericQuestionAnswer;
                 }
                 await Task.FromResult(0);
-            }));
+            });
             _initialized = true;
         }
         
