@@ -106,13 +106,13 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Conclusio
             }
         }
 
-        private Color _incentiveColor;
+        private Color _segmentColor;
         public Color SegmentColor
         {
-            get { return _incentiveColor; }
+            get { return _segmentColor; }
             set
             {
-                _incentiveColor = value;
+                _segmentColor = value;
                 OnPropertyChanged("SegmentColor");
             }
         }
