@@ -7,7 +7,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 {
     public partial class InterviewBasePage : ContentPage
     {
-        private bool _initialize;
+        private bool _initialized;
 
         public int PageId { get; set; }
         public bool IsKeyVisualPage { get; set; }
@@ -31,7 +31,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
 
             // Used to ensure that page multiple apears dont fire
             // multiple event.
-            if (!_initialize)
+            if (!_initialized)
             {
                 if (BindingContext is ThemableViewModel)
                 {
@@ -39,7 +39,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview
                 }
 
                 // Set whatever the context's type, so initialization is tried only once.
-                _initialize = true;
+                _initialized = true;
             }
 
             if (BindingContext is ThemableViewModel)
