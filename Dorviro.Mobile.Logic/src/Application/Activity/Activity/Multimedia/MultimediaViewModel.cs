@@ -108,7 +108,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Multimedia
             // platform other than iOS or Android, every game is kept. First throws if no loaded
             // Content has the game's IconId, which ends this whole navigation step.
             Games = new ObservableCollection<ImageEntry>
-                (pageGames.Where(g=> g.Kind == (int)GameKind.Both || (Device.RuntimePlatform == "iOS" ? g.Kind == (int)GameKind.Ios : Device.RuntimePlatform == "Android" ? g.Kind == (int)GameKind.Android : true)).Select(o =>
+                (pageGames.Where(g=> g.Kind == (int)GameKind.Both || (Device.RuntimePlatform == Device.iOS ? g.Kind == (int)GameKind.Ios : Device.RuntimePlatform == Device.Android ? g.Kind == (int)GameKind.Android : true)).Select(o =>
                 new ImageEntry(content.First(x => x.Id == o.IconId).Url, o.Name, o.Id, async id =>
                 {
                     // Only native games go through the package manager; Web games open in the web
@@ -153,14 +153,14 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Multimedia
             // The icon path differs by platform because iOS resolves bundled images under
             // Resources, while other platforms take the bare file name.
             Videos = new ObservableCollection<ImageEntry>(content.Where(o => o.CategoryId == 13)
-                .Select(o => new ImageEntry(Device.RuntimePlatform == "iOS" ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
+                .Select(o => new ImageEntry(Device.RuntimePlatform == Device.iOS ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
                 {
                     await NavigationService.NavigateToAsync<VideoPlayerPage>(o.Url, NavigationMode.Modal);
                 })));
             // Augmented-reality items reuse the video icon but open their Url in the web player,
             // not the video player.
             AugmentedReality = new ObservableCollection<ImageEntry>(content.Where(o => o.CategoryId == 18)
-                .Select(o => new ImageEntry(Device.RuntimePlatform == "iOS" ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
+                .Select(o => new ImageEntry(Device.RuntimePlatform == Device.iOS ? "Resources/video.png" : "video.png", o.Name, o.Id, async id =>
                 {
                     await NavigationService.NavigateToAsync<WebPlayerPage>(o.Url, NavigationMode.Modal);
                 })));

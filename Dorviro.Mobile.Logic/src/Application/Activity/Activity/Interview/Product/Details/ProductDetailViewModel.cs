@@ -218,7 +218,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
                 await InitializeProductList();
                 // 3D is shown only off Android, on OS major version 14 or higher, with the global
                 // 3D flag on, and with both a texture image and a model URL present.
-                Show3d = Device.RuntimePlatform != "Android" && DeviceInfo.Version.Major >= 14 && Product3dModel.Is3dEnabled && !string.IsNullOrWhiteSpace(Product3dImage) && !string.IsNullOrWhiteSpace(Product3dModelUrl);
+                Show3d = Device.RuntimePlatform != Device.Android && DeviceInfo.Version.Major >= 14 && Product3dModel.Is3dEnabled && !string.IsNullOrWhiteSpace(Product3dImage) && !string.IsNullOrWhiteSpace(Product3dModelUrl);
 
             });
 
