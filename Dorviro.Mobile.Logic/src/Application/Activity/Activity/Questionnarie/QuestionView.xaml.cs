@@ -116,7 +116,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                         }
                         else
                         {
-                            var hasErrorLabel = new CustomLabel()
+                            var errorLabel = new CustomLabel()
                             {
                                 Text = "Error",
                                 VerticalOptions = LayoutOptions.Center,
@@ -124,7 +124,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Questionnarie
                                 TextColor = _textColor
                             };
                             content.Children.Add(title);
-                            content.Children.Add(hasErrorLabel);
+                            content.Children.Add(errorLabel);
                         }
 
                         break;
