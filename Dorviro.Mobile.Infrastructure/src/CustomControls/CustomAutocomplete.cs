@@ -23,6 +23,14 @@ namespace Dorviro.Mobile.Infrastructure.CustomControls
 
         public bool Mandatory { get; set; }
 
+        /// <summary>
+        /// Marks the placeholder as mandatory with one trailing asterisk, however often it is called.
+        /// </summary>
+        public void MarkMandatory()
+        {
+            Placeholder = Placeholder.TrimEnd('*') + "*";
+        }
+
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);

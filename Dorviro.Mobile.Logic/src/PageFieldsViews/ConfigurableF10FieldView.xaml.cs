@@ -66,10 +66,9 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                         case nameof(viewModel.IsMandatoryConfigurableF10):
                             if (viewModel.IsMandatoryConfigurableF10)
                             {
-                                // Only the country-code picker gets the asterisk, once however often
-                                // true is notified.
-                                entryCountryCode.Placeholder = entryCountryCode.Placeholder.TrimEnd('*') + "*";
-                                entryCountryCodeiOS.Placeholder = entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
+                                // Only the country-code picker gets the asterisk.
+                                entryCountryCode.MarkMandatory();
+                                entryCountryCodeiOS.MarkMandatory();
                             }
                             break;
                     }

@@ -67,8 +67,8 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                             // asterisk.
                             if (viewModel.IsMandatoryConfigurableF11)
                             {
-                                entryCountryCode.Placeholder = entryCountryCode.Placeholder.TrimEnd('*') + "*";
-                                entryCountryCodeiOS.Placeholder = entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
+                                entryCountryCode.MarkMandatory();
+                                entryCountryCodeiOS.MarkMandatory();
                             }
                                 
                             break;

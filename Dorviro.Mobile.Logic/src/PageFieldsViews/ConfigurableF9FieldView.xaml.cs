@@ -72,8 +72,8 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                             {
                                 // The star is added once to the current text and never removed, so
                                 // "Country code" becomes "Country code*".
-                                this.entryCountryCode.Placeholder = this.entryCountryCode.Placeholder.TrimEnd('*') + "*";
-                                this.entryCountryCodeiOS.Placeholder = this.entryCountryCodeiOS.Placeholder.TrimEnd('*') + "*";
+                                this.entryCountryCode.MarkMandatory();
+                                this.entryCountryCodeiOS.MarkMandatory();
                             }
                             break;
 

@@ -55,7 +55,7 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                         {
                             // The mandatory mark goes on the country-code picker's placeholder,
                             // not on the number entry.
-                            entryPhoneCode.Placeholder = entryPhoneCode.Placeholder.TrimEnd('*') + "*";
+                            entryPhoneCode.MarkMandatory();
                         }
                         break;
                 }

@@ -50,9 +50,8 @@ namespace Dorviro.Mobile.Logic.PageFieldsViews
                     case "IsMandatoryGlobalPhoneNumber":
                         if (vm.IsMandatoryGlobalPhoneNumber)
                         {
-                            // Builds on the current placeholder: one asterisk after "Country code",
-                            // however often true is notified.
-                            entryPhoneCode.Placeholder = entryPhoneCode.Placeholder.TrimEnd('*') + "*";
+                            // The asterisk goes after the current placeholder, "Country code".
+                            entryPhoneCode.MarkMandatory();
                         }
 
                         break;
