@@ -311,10 +311,12 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             // These are matrix rows for the current activity type and the selected product. With
             // no selection, -1 is used as the product id.
             var switchBoardMatrix = (await DatabaseService.GetRepository<Data.Entities.Models.SwitchBoardMatrix>().GetAllAsync()).Where(c => (c.ActivityTypeId == _interviewService.CurrentActivityType.Id) && c.CurrentProductId == (_interviewService.SelectedProduct?.Id ?? -1));
+            // Without a proposal, the product shown (the activity type's own) stands for it here
+            // and below.
+            var proposedProduct = _interviewService.ProposedProduct ?? InternalProductToShow;
             // This branch is taken when no matrix row matches and the proposal is the activity
-            // type's default product. Only that product's sub-brand is offered. Without a
-            // proposal, the product shown (the activity type's own) stands for it here and below.
-            if (switchBoardMatrix != null && switchBoardMatrix.Count() == 0 && _interviewService.CurrentActivityType.ProductId != null && (_interviewService.ProposedProduct ?? InternalProductToShow).Id == _interviewService.CurrentActivityType.ProductId.Value)
+            // type's default product. Only that product's sub-brand is offered.
+            if (switchBoardMatrix != null && switchBoardMatrix.Count() == 0 && _interviewService.CurrentActivityType.ProductId != null && proposedProduct.Id == _interviewService.CurrentActivityType.ProductId.Value)
             {
                 var productToGetTheSubbrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).FirstOrDefault(c => c.Id == _interviewService.CurrentActivityType.ProductId.Value && !c.Inactive);
                 if (productToGetTheSubbrand != null)
@@ -342,7 +344,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             }
             else
             {
-                productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).Where(c => c.SubBrandId == (_interviewService.ProposedProduct ?? InternalProductToShow).SubBrandId && c.IsSOLVATIAProduct && c.Id != InternalProductToShow.Id && !c.Inactive);
+                productsSubBrandProposed = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync()).Where(c => c.SubBrandId == proposedProduct.SubBrandId && c.IsSOLVATIAProduct && c.Id != InternalProductToShow.Id && !c.Inactive);
                 productsSubBrandProposed = productsSubBrandProposed.OrderBy(c => c.Id);
 
                 AllproductsSubBrand = (await DatabaseService.GetRepository<Data.Entities.Models.Product>().GetAllAsync());
@@ -529,7 +531,7 @@ namespace Dorviro.Mobile.Logic.Application.Activity.Activity.Interview.Product.D
             // of it.
             if (filteredProducts.Count >= 2 && _interviewService.SelectedProduct != null)
             {
-                if (_interviewService.SelectedProduct.Id != (_interviewService.ProposedProduct ?? InternalProductToShow).Id)
+                if (_interviewService.SelectedProduct.Id != proposedProduct.Id)
                 {
                     filteredProducts = filteredProducts.Where(o => o.Id != _interviewService.SelectedProduct.Id).ToList();
                 }
